@@ -1,0 +1,16 @@
+namespace MELDERIA.IxleRex.Data.Enumerations
+{
+    /// <summary>
+    /// Kinds of dataset that can be requested.
+    /// </summary>
+    public enum PdokDatasetState
+    {
+        Bgt,
+        Brk,
+        Aerial,
+        Infrared,
+        Gwsw,
+        Ahn,
+        BgtMap
+    }
+}

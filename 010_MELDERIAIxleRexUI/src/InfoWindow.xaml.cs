@@ -1,0 +1,29 @@
+#region Using Directives
+using MELDERIA.IxleRex.UI.BaseComponents;
+using MELDERIA.IxleRex.ViewModels.Interfaces;
+#endregion
+
+namespace MELDERIA.IxleRex.UI;
+
+public partial class InfoWindow : IxleRexWindow<IInfoViewModel>
+{
+    #region Constructors
+
+    public InfoWindow(IInfoViewModel viewModel) : base(viewModel)
+    {
+    }
+
+    #endregion
+    #region Methods
+
+    /// <summary>
+    /// Initialize the window.
+    /// </summary>
+    protected override void InitializeWindow()
+    {
+        // Called by the base constructor once the view model is set.
+        InitializeComponent();
+    }
+
+    #endregion
+}

@@ -1,0 +1,17 @@
+using MELDERIA.IxleRex.UI.BaseComponents;
+using MELDERIA.IxleRex.ViewModels.Interfaces;
+
+namespace MELDERIA.IxleRex.UI.Nlcs
+{
+    public partial class BlockAttributesEditor
+    {
+        /// <summary>
+        /// Content is built by the base class through InitializeWindow.
+        /// </summary>
+        public BlockAttributesEditor(IBlockAttributesViewModel viewModel) : base(viewModel)
+        {
+        }
+
+        protected override void InitializeWindow() => InitializeComponent();
+    }
+}

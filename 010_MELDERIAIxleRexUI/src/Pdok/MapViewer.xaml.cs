@@ -1,0 +1,56 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using MELDERIA.IxleRex.UI.BaseComponents;
+using MELDERIA.IxleRex.ViewModels.Constants;
+using MELDERIA.IxleRex.ViewModels.Interfaces;
+
+namespace MELDERIA.IxleRex.UI.Pdok
+{
+    public partial class MapViewer
+    {
+        public MapViewer()
+        {
+            // Left drag pans the map; the wrapper treats a short left press as a click.
+            MapView.DragButton = MouseButton.Left;
+            // These bounds also limit the wrapper's Zoom setter.
+            MapView.MinZoom = 2;
+            MapView.MaxZoom = 20;
+            MapView.MouseWheelZoomType = GMapInfo.MouseWheelZoomType;
+            MapView.CanDragMap = true;
+
+            TextBoxSearch.KeyUp += (s, e) => TextBoxAddress_KeyUp(e);
+
+            DataContextChanged += MapViewer_DataContextChanged;
+        }
+
+        public IMapViewModel ViewModel => DataContext as IMapViewModel;
+
+        protected override void InitializeControl() => InitializeComponent();
+
+        private void MapViewer_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            // A new wrapper is made for each view model, and it hooks the map's mouse events
+            // again.
+            if (ViewModel != null)
+            {
+                var wrapper = new GMapControlWrapper(MapView, ViewModel);
+                ViewModel.MapControl = wrapper;
+            }
+        }
+
+        private void TextBoxAddress_KeyUp(KeyEventArgs e)
+        {
+            if (e.Key == Key.Return)
+            {
+                // Start the search -> retrieve coordinates from OSM
+                ViewModel.CommandSearch.Execute(null);
+            }
+            else
+            {
+                // Any other key clears the not-found state while the user edits the search text.
+                ViewModel.HasLocationBeenFound = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+#region Using Directives
+using MELDERIA.IxleRex.UI.BaseComponents;
+using MELDERIA.IxleRex.ViewModels.Interfaces;
+#endregion
+
+namespace MELDERIA.IxleRex.UI.Updates;
+
+public partial class ResourceUpdateWindow : IxleRexWindow<ISoftwareUpdatesViewModel>
+{
+    #region Constructors
+
+    public ResourceUpdateWindow(ISoftwareUpdatesViewModel viewModel) : base(viewModel)
+    {
+    }
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// Initialize the window.
+    /// </summary>
+    protected override void InitializeWindow()
+    {
+        // Called by the base constructor once the view model is set.
+        InitializeComponent();
+    }
+
+    #endregion
+}

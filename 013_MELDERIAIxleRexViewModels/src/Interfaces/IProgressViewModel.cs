@@ -1,0 +1,11 @@
+namespace MELDERIA.IxleRex.ViewModels.Interfaces
+{
+  /// <summary>
+  /// Progress as Current out of Total items.
+  /// </summary>
+  public interface IProgressViewModel
+  {
+    int Current { get; set; }
+    int Total { get; set; }
+  }
+}
