@@ -39,7 +39,7 @@ namespace MELDERIA.IxleRex.AutoCADInterface
         /// The metadata has no default here, unlike the other create methods, so callers pass it
         /// explicitly, even when it is null.
         /// </summary>
-        IPolyline CreatePolyline(IDocument document, ITransaction transaction, IEnumerable<ICoordinate> coordinates, IElementMetaData metaData, IEntityColor overrideColor = null, double? overrideLineWeight = null, string overrideLineType = null, IHyperLink hyperlink = null);
+        IPolyline CreatePolyline(IDocument document, ITransaction transaction, IEnumerable<ICoordinate> coordinates, IElementMetaData metaData = null, IEntityColor overrideColor = null, double? overrideLineWeight = null, string overrideLineType = null, IHyperLink hyperlink = null);
         IEntity CreateBuildingSurface(ITransaction transaction, IDocument document, IEnumerable<ICoordinate> coordinates);
         /// <summary>
         /// The symbol file is found from the folder plus the file name. A null insertion point

@@ -9,6 +9,7 @@ using MELDERIA.IxleRex.AutoCADInterface.Utils;
 using MELDERIA.IxleRex.AutoCADWrappers;
 using MELDERIA.IxleRex.AutoCADWrappers.Documents;
 using MELDERIA.IxleRex.AutoCADWrappers.Utils;
+using MELDERIA.IxleRex.Core;
 using MELDERIA.IxleRex.Core.Constants;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Services;
@@ -165,6 +166,7 @@ namespace MELDERIA.IxleRex.AddIn
                                                         imageUtils,
                                                         TelemetryClient,
                                                         Environment);
+                MessageHandler.Initialize(DialogManager, ViewModelFactory);
 
                 // Instance is not stored; whatever it registers through its constructor keeps it
                 // in use.
@@ -184,7 +186,7 @@ namespace MELDERIA.IxleRex.AddIn
             {
                 // Creates the telemetry client before Initialize so the logger and the
                 // RelayCommand telemetry can use it.
-                TelemetryClient = new Desktop.Common.Models.ApplicationInsightsClient(Links.ApplicationInsightsConnectionString);
+                TelemetryClient = new Desktop.Common.Models.ApplicationInsightsClient(Data.Constants.Links.ApplicationInsightsConnectionString);
                 // Initialize the relaycommand telemetry logging
                 Desktop.Common.Models.RelayCommand.InitializeTelemetry(TelemetryClient);
             }

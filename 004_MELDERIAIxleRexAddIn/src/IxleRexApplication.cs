@@ -18,6 +18,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Exception = System.Exception;
 
 namespace MELDERIA.IxleRex.AddIn
 {

@@ -25,5 +25,10 @@ public partial class InfoWindow : IxleRexWindow<IInfoViewModel>
         InitializeComponent();
     }
 
+    private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
+    {
+        ((IInfoViewModel)DataContext).CommandOpenHyperlink.Execute(e);
+    }
+
     #endregion
 }

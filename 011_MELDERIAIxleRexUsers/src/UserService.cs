@@ -7,8 +7,6 @@ using System.Diagnostics;
 using System.Timers;
 using Window = System.Windows.Window;
 using Timer = System.Timers.Timer;
-using ILoggerAdapter = MELDERIA.Desktop.Common.Logger.ILogger;
-using System.CodeDom;
 
 namespace MELDERIA.IxleRex.Users {
     /// <summary>

@@ -64,13 +64,13 @@ public class InfoViewModel : ViewModelBase, IInfoViewModel
         }
     }
 
-    public string NlcsVersions => string.Join(',', _dependencyVersionInfo.NlcsVersions);
-    public string AhnVersion => string.Join(',', _dependencyVersionInfo.AhnVersion);
+    public string NlcsVersions => string.Join(",", _dependencyVersionInfo.NlcsVersions);
+    public string AhnVersion => _dependencyVersionInfo.AhnVersion;
     public string AhnServiceUrl => _dependencyVersionInfo.AhnServiceUrl;
-    public string Bag3DVersion => string.Join(',', _dependencyVersionInfo.Bag3DVersion);
+    public string Bag3DVersion => _dependencyVersionInfo.Bag3DVersion;
     public string Bag3DReleaseNotesUrl => _dependencyVersionInfo.Bag3DReleaseNotesUrl;
-    public string Nlcs50Url => Constants.Links.NLCS50 ?? string.Empty;
-    public string WhatsNewUrl => Constants.Links.WebsiteWhatsNew ?? string.Empty;
+    public string Nlcs50Url => Data.Constants.Links.NLCS50 ?? string.Empty;
+    public string WhatsNewUrl => Data.Constants.Links.WebsiteWhatsNew ?? string.Empty;
 
     /// <summary>
     /// Private so instances come from Create, which awaits the version info first.

@@ -69,7 +69,7 @@ public class SoftwareUpdatesViewModel : ViewModelBase, ISoftwareUpdatesViewModel
             _generalSettings.RequestSave();
         }
     }
-    public string WhatsNewURL => Constants.Links.WebsiteWhatsNew;
+    public string WhatsNewURL => Data.Constants.Links.WebsiteWhatsNew;
     public bool IsClosingApplication { get; set; }
     public bool IsWindowClosed { get; set; }
 

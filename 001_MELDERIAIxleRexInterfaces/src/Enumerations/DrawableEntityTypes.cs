@@ -13,6 +13,7 @@ namespace MELDERIA.IxleRex.Interfaces.Enumerations
         Symbol = 4,
         Aggregate = 5,
         MultiLineText = 6,
-        LineString = 7
+        LineString = 7,
+        Point = 8
     }
 }

@@ -87,7 +87,8 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Documents
         /// <param name="color"></param>
         /// <param name="lineType"></param>
         /// <param name="lineWeight"></param>
-        void SetCurrentLayer(ITransaction transaction, string layerName, IEntityColor color, string lineType, double lineWeight);
+        /// <remarks>The default lineWeight -0.03 becomes -3 (the default line weight) after the x100 in CreateUpdateLayer.</remarks>
+        void SetCurrentLayer(ITransaction transaction, string layerName, IEntityColor color, string lineType = "Continuous", double lineWeight = -0.03);
 
         /// <summary>
         /// Sets DimensionStyleRecord as current
@@ -148,7 +149,7 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Documents
         /// <summary>
         /// Creates the layer, or updates it when it already exists, and returns the layer handle.
         /// </summary>
-        long CreateUpdateLayer(ITransaction transaction, string layerName, IEntityColor color, string lineType, double lineWeight);
+        long CreateUpdateLayer(ITransaction transaction, string layerName, IEntityColor color, string lineType = "Continuous", double lineWeight = -0.03);
 
         /// <summary>
         /// Loads all available block references in current dwg merging external references
@@ -187,6 +188,6 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Documents
         /// <param name="italic"></param>
         /// <param name="annotative"></param>
         /// <param name="setAsCurrent"></param>
-        Task<long?> LoadTextStyle(string fontName, int scale, string textHeight, bool italic, bool annotative, bool setAsCurrent = true);
+        Task<long?> LoadTextStyle(string fontName, int scale, string textHeight, bool italic = false, bool annotative = false, bool setAsCurrent = true);
     }
 }

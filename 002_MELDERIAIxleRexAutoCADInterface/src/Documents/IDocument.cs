@@ -74,9 +74,9 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Documents
         ITransaction StartTransaction(bool lockDocument = true);
 
         /// <summary>
-        /// Shows a notification balloon. isError selects the error form.
+        /// Shows a notification balloon. haveYellowBackground selects the error form.
         /// </summary>
-        void ShowBubbleMessage(string caption, string message, bool isError);
+        void ShowBubbleMessage(string caption, string message, bool haveYellowBackground);
 
         /// <summary>
         /// Places the raster image with the given handle, scaled to the height and width and

@@ -55,6 +55,6 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Documents
         /// units are the database's units.
         /// </summary>
         long? GetNestedObjectHandle(ITransaction transaction, ICoordinate coordinate, Desktop.Common.Enumerations.Units databaseUnits);
-        IEnumerable<IEntity> SelectImplied(ITransaction transaction, DBObjectOpenMode openMode);
+        IEnumerable<IEntity> SelectImplied(ITransaction transaction, DBObjectOpenMode openMode = DBObjectOpenMode.ForRead);
     }
 }

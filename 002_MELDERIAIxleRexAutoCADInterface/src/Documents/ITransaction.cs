@@ -17,12 +17,12 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Documents
         /// first in draw order.
         /// </summary>
         void AddNewlyCreatedDBObject<T>(T newObject, bool moveToBottom = false);
-        T GetObjectByHandle<T>(long objectHandle, DBObjectOpenMode openMode);
+        T GetObjectByHandle<T>(long objectHandle, DBObjectOpenMode openMode = DBObjectOpenMode.ForRead);
         /// <summary>
         /// Returns the native object rather than a wrapper. Erased objects are returned only when
         /// openErased is true.
         /// </summary>
-        T GetNativeObjectByHandle<T>(long objectHandle, DBObjectOpenMode openMode, bool openErased = false);
+        T GetNativeObjectByHandle<T>(long objectHandle, DBObjectOpenMode openMode = DBObjectOpenMode.ForRead, bool openErased = false);
         void Commit();
     }
 }

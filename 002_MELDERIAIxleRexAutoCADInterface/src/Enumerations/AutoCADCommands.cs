@@ -28,6 +28,9 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Enumerations
         BSave,
         BClose,
         QSave, 
-        Close
+        Close,
+        ColorCyan,
+        Undo,
+        All
     }
 }

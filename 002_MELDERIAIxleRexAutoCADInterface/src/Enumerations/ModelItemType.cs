@@ -7,6 +7,9 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Enumerations
         /// </summary>
         Polyline,
         Symbol,
-        Hatching
+        Hatching,
+        Layer,
+        Insert,
+        XRef
     }
 }

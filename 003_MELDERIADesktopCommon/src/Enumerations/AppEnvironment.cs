@@ -5,7 +5,7 @@ namespace MELDERIA.Desktop.Common.Enumerations;
 /// </summary>
 public enum AppEnvironment
 {
-    Live,
+    Production,
     Staging,
     Development
 }

@@ -7,6 +7,7 @@ public enum LogLevel
 {
     DoNotLog,
     LogError,
+    LogWarning,
     LogInformation,
     LogDebug,
 }

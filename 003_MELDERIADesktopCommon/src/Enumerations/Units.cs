@@ -13,5 +13,6 @@ public enum Units
     Inches = 4,
     Yards = 5,
     Kilometers = 6,
-    Miles = 7
+    Miles = 7,
+    LocalUnits = 8
 }

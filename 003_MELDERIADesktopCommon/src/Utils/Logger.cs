@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text;
 using MELDERIA.Desktop.Common.Enumerations;
 using MELDERIA.Desktop.Common.Interfaces;

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Formatting;
 using System.Threading.Tasks;
 using MELDERIA.Desktop.Common.Enumerations;
 using MELDERIA.Desktop.Common.Interfaces;
@@ -11,7 +10,8 @@ namespace MELDERIA.Desktop.Common.Utils
 {
 	public class UpdateSoftwareHelper : IUpdateSoftwareHelper
 	{
-		private const string BaseUrlApi = "https://versionapi.example/version";
+		// IXLEREX_SERVER (scheme://host[:port]) points the version service elsewhere, e.g. at a local server.
+		private static string BaseUrlApi => (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("IXLEREX_SERVER")) ? "https://versionapi.example" : Environment.GetEnvironmentVariable("IXLEREX_SERVER").TrimEnd('/')) + "/version";
 		private readonly string _currentInstalledVersion;
 		private readonly HttpClient _httpClient;
 		private readonly string _environment;

@@ -33,7 +33,7 @@ public class WindowsIEHelper
     /// </summary>
     public static bool SetOption(int settingCode, int? option)
     {
-        nint ptrOption = nint.Zero;
+        nint ptrOption = IntPtr.Zero;
         int iSize = 0;
         if (option.HasValue)
         {
@@ -46,7 +46,7 @@ public class WindowsIEHelper
         bool retval = InternetSetOption(0, settingCode, ptrOption, iSize);
         // Freed only after the call returns; when no value was given nothing was allocated, so
         // nothing is freed.
-        if (ptrOption != nint.Zero)
+        if (ptrOption != IntPtr.Zero)
         {
             Marshal.FreeCoTaskMem(ptrOption);
         }

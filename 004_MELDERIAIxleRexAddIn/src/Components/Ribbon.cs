@@ -221,7 +221,7 @@ namespace MELDERIA.IxleRex.AddIn.Components
                 panel,
                 _buttonStartId,
                 "Ribbon_Start",
-                "Ribbon_Start_ToolTip",
+                "Ribbon_Start_Tooltip",
                 "IXLEREXLogo_Transparent.png",
                 new RelayCommand(
                     _ =>
@@ -265,7 +265,7 @@ namespace MELDERIA.IxleRex.AddIn.Components
                 panel,
                 _buttonSettingsId,
                 "Ribbon_Settings",
-                "Ribbon_Settings_ToolTip",
+                "Ribbon_Settings_Tooltip",
                 imageSource,
                 new RelayCommand(async _ => await RibbonCommandHandler.OpenSettings(), null, "Ribbon - Settings", null, null, false)
              );
@@ -279,7 +279,7 @@ namespace MELDERIA.IxleRex.AddIn.Components
                 panel,
                 _buttonInfoId,
                 "Ribbon_Info",
-                "Ribbon_Info_ToolTip",
+                "Ribbon_Info_Tooltip",
                 imageSource,
                 new RelayCommand(async _ => await RibbonCommandHandler.OpenInfo(), null, "Ribbon - Meer info", null, null, false)
              );
@@ -293,7 +293,7 @@ namespace MELDERIA.IxleRex.AddIn.Components
                 panel,
                 _buttonFeedbackId,
                 "Ribbon_Feedback",
-                "Ribbon_Feedback_ToolTip",
+                "Ribbon_Feedback_Tooltip",
                 imageSource,
                 new RelayCommand(_ => RibbonCommandHandler.OpenFeedback(), null, "Ribbon - Feedback", null, null, false)
              );
@@ -307,7 +307,7 @@ namespace MELDERIA.IxleRex.AddIn.Components
                 panel,
                 _buttonHelpId,
                 "Ribbon_Help",
-                "Ribbon_Help_ToolTip",
+                "Ribbon_Help_Tooltip",
                 imageSource,
                 new RelayCommand(_ => RibbonCommandHandler.OpenHelp(), null, "Ribbon - Help", null, null, false)
              );

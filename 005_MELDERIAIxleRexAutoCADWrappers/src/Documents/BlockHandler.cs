@@ -57,7 +57,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                 var blockName = System.IO.Path.GetFileNameWithoutExtension(filePath).ToUpper();
                 return InsertBlock(transaction, database, editor, new DatabaseWrapper(blockDatabase, _serviceContainer), blockTable, filePath, blockName, autocadScale, metaData, insertionPoint, rotation);
             }
-            Logger.LogAction(LogLevel.Error, $"Symbol file {filePath} could not be found");
+            Logger.LogAction(LogLevel.LogError, $"Symbol file {filePath} could not be found");
             MessageHandler.Instance?.ShowMessage(new List<IMessageOption>
             {
                 new MessageOption (Logger.OpenLogFile, SymbolNotFoundOption.Log),

@@ -413,7 +413,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             }
             else
             {
-                Logger.LogAction(Desktop.Common.Enumerations.LogLevel.Error, $"Symbol file {blockFilePath} could not be found");
+                Logger.LogAction(Desktop.Common.Enumerations.LogLevel.LogError, $"Symbol file {blockFilePath} could not be found");
             }
 
             return null;
@@ -502,10 +502,10 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             // below works the same way.
             var textStyleHandle = GetCreateTextStyleRecord(textStyle);
             // Example: a conversion factor of 0.001 with scale 100 gives a scaleFactor of 0.1.
-            var scaleFactor = UnitHelper.GetConversionFactor(Units.mm, Units) * scale;
+            var scaleFactor = UnitHelper.GetConversionFactor(Units.Millimeters, Units) * scale;
             // Annotative text keeps its scaled size unconverted. Other text is converted from
             // millimetres into the drawing's units.
-            var textSizeWithUnits = dimensionStyle.Annotative ? textStyle.ScaledTextSize : textStyle.ScaledTextSize * UnitHelper.GetConversionFactor(Units.mm, Units);
+            var textSizeWithUnits = dimensionStyle.Annotative ? textStyle.ScaledTextSize : textStyle.ScaledTextSize * UnitHelper.GetConversionFactor(Units.Millimeters, Units);
             var styleName = dimensionStyle.StyleName;
             DimStyleTableRecord tableRecord;
             var arrowBlockHandle = GetArrowBlockId(dimensionStyle.ArrowName);
@@ -544,8 +544,8 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             var textHeight = multileaderStyle.TextHeight;
             var textStyle = await GetTextStyle(scale, textHeight, multileaderStyle.Italic, multileaderStyle.FontName, multileaderStyle.Annotative);
             var textStyleHandle = GetCreateTextStyleRecord(textStyle);
-            var scaleFactor = UnitHelper.GetConversionFactor(Units.mm, Units) * scale;
-            var textSizeWithUnits = multileaderStyle.Annotative ? textStyle.ScaledTextSize : textStyle.ScaledTextSize * UnitHelper.GetConversionFactor(Units.mm, Units);
+            var scaleFactor = UnitHelper.GetConversionFactor(Units.Millimeters, Units) * scale;
+            var textSizeWithUnits = multileaderStyle.Annotative ? textStyle.ScaledTextSize : textStyle.ScaledTextSize * UnitHelper.GetConversionFactor(Units.Millimeters, Units);
             var styleName = multileaderStyle.StyleName;
             var arrowBlockHandle = GetArrowBlockId(multileaderStyle.ArrowName);
 
@@ -664,7 +664,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         public long? GetCreateTextStyleRecord(ITextStyle style, bool setAsCurrent = true)
         {
             long? textStyleHandle = null;
-            double textSizeWithUnits = style.Annotative ? style.ScaledTextSize : style.ScaledTextSize * UnitHelper.GetConversionFactor(Units.mm, Units);
+            double textSizeWithUnits = style.Annotative ? style.ScaledTextSize : style.ScaledTextSize * UnitHelper.GetConversionFactor(Units.Millimeters, Units);
             string fontFileName = GetNlcsFontFileName(style.FontName);
 
             using (var transaction = StartTransaction())
@@ -900,7 +900,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                 }
                 else
                 {
-                    Logger.LogAction(Desktop.Common.Enumerations.LogLevel.Error, $"Multileader Arrow style of name {multileaderArrowStyleName} is not present in the database.");
+                    Logger.LogAction(Desktop.Common.Enumerations.LogLevel.LogError, $"Multileader Arrow style of name {multileaderArrowStyleName} is not present in the database.");
                 }
 
                 transaction.Commit();

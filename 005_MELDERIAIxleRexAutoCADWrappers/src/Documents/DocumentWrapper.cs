@@ -451,7 +451,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             // A missing reference is only logged as a warning, and no exception is raised.
             if (!isErased)
             {
-                Desktop.Common.Utils.Logger.LogAction(Desktop.Common.Enumerations.LogLevel.Warning, "An attempt was made to recmove klic message with number " + klicNumber + " but this does not exist in the dwg.");
+                Desktop.Common.Utils.Logger.LogAction(Desktop.Common.Enumerations.LogLevel.LogWarning, "An attempt was made to recmove klic message with number " + klicNumber + " but this does not exist in the dwg.");
             }
         }
 

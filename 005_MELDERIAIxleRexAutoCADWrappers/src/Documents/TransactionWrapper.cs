@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.GraphicsInterface;
-using MELDERIA.Desktop.Common.Units;
 using MELDERIA.Desktop.Common.Utils;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
 using MELDERIA.IxleRex.AutoCADInterface.Enumerations;

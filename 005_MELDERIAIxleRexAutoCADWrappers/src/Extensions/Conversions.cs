@@ -20,7 +20,7 @@ public static class Conversions
     /// millimetre drawing gives 1500.
     /// </summary>
     public static Point2d ConvertToLocalUnits2d(this ICoordinate input, Units documentUnits,
-        Units inputUnits = Units.Meter)
+        Units inputUnits = Units.Meters)
     {
         return new Point2d(
             UnitHelper.ConvertUnits(inputUnits, documentUnits, input.X),
@@ -28,7 +28,7 @@ public static class Conversions
     }
 
     public static Point3d ConvertToLocalUnits3d(this ICoordinate input, Units documentUnits,
-        Units inputUnits = Units.Meter)
+        Units inputUnits = Units.Meters)
     {
         return new Point3d
         (
@@ -39,19 +39,19 @@ public static class Conversions
     }
 
     /// <summary>
-    /// With the Invalid output default the conversion target is left to UnitHelper, so values may
+    /// With the Undefined output default the conversion target is left to UnitHelper, so values may
     /// come back unconverted.
     /// </summary>
     public static ICoordinate ConvertToICoordinate(this Point2d input, Units documentUnits,
-        Units outputUnits = Units.Invalid)
+        Units outputUnits = Units.Undefined)
     {
         return new Coordinate(
             UnitHelper.ConvertUnits(documentUnits, outputUnits, input.X),
             UnitHelper.ConvertUnits(documentUnits, outputUnits, input.Y));
     }
 
-    public static ICoordinate ConvertToICoordinate(this Point3d input, Units documentUnits = Units.Invalid,
-        Units outputUnits = Units.Invalid)
+    public static ICoordinate ConvertToICoordinate(this Point3d input, Units documentUnits = Units.Undefined,
+        Units outputUnits = Units.Undefined)
     {
         return new Coordinate(
             UnitHelper.ConvertUnits(documentUnits, outputUnits, input.X),
@@ -60,30 +60,30 @@ public static class Conversions
     }
 
     /// <summary>
-    /// Any drawing unit not listed maps to Invalid rather than throwing.
+    /// Any drawing unit not listed maps to Undefined rather than throwing.
     /// </summary>
     public static Units ConvertToUnits(this UnitsValue unitsValue)
     {
         switch (unitsValue)
         {
             case UnitsValue.Meters:
-                return Units.Meter;
+                return Units.Meters;
             case UnitsValue.Centimeters:
-                return Units.Centimeter;
+                return Units.Centimeters;
             case UnitsValue.Millimeters:
-                return Units.Millimeter;
+                return Units.Millimeters;
             case UnitsValue.Feet:
-                return Units.Foot;
+                return Units.Feet;
             case UnitsValue.Inches:
-                return Units.Inch;
+                return Units.Inches;
             case UnitsValue.Yards:
-                return Units.Yard;
+                return Units.Yards;
             case UnitsValue.Kilometers:
-                return Units.Kilometer;
+                return Units.Kilometers;
             case UnitsValue.Miles:
-                return Units.Mile;
+                return Units.Miles;
             default:
-                return Units.Invalid;
+                return Units.Undefined;
         }
     }
 
@@ -94,21 +94,21 @@ public static class Conversions
     {
         switch (units)
         {
-            case Units.Meter:
+            case Units.Meters:
                 return UnitsValue.Meters;
-            case Units.Centimeter:
+            case Units.Centimeters:
                 return UnitsValue.Centimeters;
-            case Units.Millimeter:
+            case Units.Millimeters:
                 return UnitsValue.Millimeters;
-            case Units.Foot:
+            case Units.Feet:
                 return UnitsValue.Feet;
-            case Units.Inch:
+            case Units.Inches:
                 return UnitsValue.Inches;
-            case Units.Yard:
+            case Units.Yards:
                 return UnitsValue.Yards;
-            case Units.Kilometer:
+            case Units.Kilometers:
                 return UnitsValue.Kilometers;
-            case Units.Mile:
+            case Units.Miles:
                 return UnitsValue.Miles;
             default:
                 return UnitsValue.Undefined;

@@ -77,7 +77,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
             }
             else
             {
-                Logger.LogAction(LogLevel.Debug, $"Preview image could not be generated because file with name {filePath} does not exist.");
+                Logger.LogAction(LogLevel.LogDebug, $"Preview image could not be generated because file with name {filePath} does not exist.");
             }
 
             return null;

@@ -30,7 +30,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
             {
                 _folders.Add(folder);
                 SetSupportFolders();
-                Logger.LogAction(LogLevel.INFO, $"Successfully added support folder {folder} to AutoCAD.");
+                Logger.LogAction(LogLevel.LogInformation, $"Successfully added support folder {folder} to AutoCAD.");
             }
         }
 
@@ -40,7 +40,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
             {
                 _folders.Remove(folder);
                 SetSupportFolders();
-                Logger.LogAction(LogLevel.INFO, $"Successfully removed support folder {folder} from AutoCAD.");
+                Logger.LogAction(LogLevel.LogInformation, $"Successfully removed support folder {folder} from AutoCAD.");
             }
         }
 

@@ -1,6 +1,5 @@
 using MELDERIA.Desktop.Common.Interfaces;
 using MELDERIA.IxleRex.AutoCADInterface.Utils;
-using MELDERIA.IxleRex.Core.Documents;
 using System;
 using System.Collections.Generic;
 

@@ -38,9 +38,9 @@ namespace MELDERIA.IxleRex.Core.Interfaces
         void AddTable<T>(IEnumerable<IPdfTableColumnDefinition<T>> columnDefinitions, IEnumerable<T> items, int columnMargins);
 
         /// <summary>
-        /// A maxWidth of 0 means the text is not wrapped to a width.
+        /// A maxWidth of 0 means the text is not wrapped to a width. Bold draws it in the bold face of Font.
         /// </summary>
-        void AddText(string text, int offsetHorizontal = 0, bool newLine = false, int maxWidth = 0);
+        void AddText(string text, int offsetHorizontal = 0, bool newLine = false, int maxWidth = 0, bool bold = false);
 
         void AddText(string text, XFont font, int offsetHorizontal = 0, bool newLine = false, int maxWidth = 0);
 

@@ -15,14 +15,14 @@ public class MessageOption : IMessageOption
     /// </summary>
     /// <param name="action">The action.</param>
     /// <param name="option">The option.</param>
-    /// <param name="isPrimary">If it is the primary.</param>
-    /// <param name="isDefault">If it is the default.</param>
-    public MessageOption(Action action, Enum option, bool isPrimary, bool isDefault)
+    /// <param name="isChecked">If it is the primary.</param>
+    /// <param name="closeDialog">If it is the default when the window is closed.</param>
+    public MessageOption(Action action, Enum option, bool isChecked = false, bool closeDialog = false)
     {
         Action = action;
         Option = option;
-        IsPrimary = isPrimary;
-        IsDefault = isDefault;
+        IsPrimary = isChecked;
+        IsDefault = closeDialog;
     }
 
     /// <inheritdoc/>
@@ -91,7 +91,7 @@ public class MessageOption : IMessageOption
     /// </summary>
     private static void HandleOkLog(ErrorOkLog option)
     {
-        if (option == ErrorOkLog.Log)
+        if (option == ErrorOkLog.OpenLog)
         {
             Logger.OpenLogFile();
         }

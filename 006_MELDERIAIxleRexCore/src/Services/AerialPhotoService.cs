@@ -40,8 +40,8 @@ namespace MELDERIA.IxleRex.Core.Services
             // name is never empty.
             var fileName = mapType switch
             {
-                MapType.aerialphoto_rgb => "aerialphoto",
-                MapType.infraredphoto_cir => "infraredphoto",
+                MapType.Aerial => "aerialphoto",
+                MapType.Infrared => "infraredphoto",
                 _ => "bgtmap",
             };
             // A null result means nothing is inserted and no message is shown.
@@ -74,9 +74,9 @@ namespace MELDERIA.IxleRex.Core.Services
             // for the job result name.
             var routeName = photo.MapType switch
             {
-                MapType.aerialphoto_rgb => "AerialPhoto",
-                MapType.infraredphoto_cir => "InfraredPhoto",
-                MapType.bgtmap => "BgtMap",
+                MapType.Aerial => "AerialPhoto",
+                MapType.Infrared => "InfraredPhoto",
+                MapType.BgtMap => "BgtMap",
                 _ => "AerialPhoto",
             };
             var url = $"{routeName}/download?aerialPhotoYear={photo.Year}&tileMatrixValue={photo.ZoomFactor}&downloadFile={fileName}";
@@ -90,7 +90,7 @@ namespace MELDERIA.IxleRex.Core.Services
                         IPolyline? polyline = null;
                         if (clipBoundaryHandle != null)
                         {
-                            polyline = t.GetObjectByHandle<IPolyline>((long)clipBoundaryHandle, DBObjectOpenMode.OpenForRead);
+                            polyline = t.GetObjectByHandle<IPolyline>((long)clipBoundaryHandle, DBObjectOpenMode.ForRead);
                         }
                         // A null polyline inserts the image without clipping.
                         doc.InsertImage(t, (long)fileId, polyline, photo.InsertionPoint, photo.Height, photo.Width);

@@ -2,16 +2,12 @@ using MELDERIA.IxleRex.AutoCADInterface;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
 using MELDERIA.IxleRex.AutoCADInterface.Entities;
 using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
-using MELDERIA.IxleRex.AutoCADInterface.Extensions;
 using MELDERIA.IxleRex.AutoCADInterface.Models;
 using MELDERIA.IxleRex.AutoCADInterface.Tables;
-using MELDERIA.IxleRex.Core.Decorators.Models;
-using MELDERIA.IxleRex.Core.Decorators.Models.ModelItems;
 using MELDERIA.IxleRex.Core.Enumerations;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Models;
 using MELDERIA.IxleRex.Core.Settings;
-using MELDERIA.IxleRex.Data.Messages.FhrPConfiguratorBridge;
 using MELDERIA.IxleRex.Interfaces.Models;
 using MELDERIA.Desktop.Common.Enumerations;
 using MELDERIA.Desktop.Common.Utils;
@@ -61,7 +57,7 @@ namespace MELDERIA.IxleRex.Core.Services
 				return CollectModelItemGroups(transaction, entities, progressHelper);
 			}
 
-			Logger.LogAction(LogLevel.Warn, "No document was active so the analysis could not be completed.");
+			Logger.LogAction(LogLevel.LogWarning, "No document was active so the analysis could not be completed.");
 			return null;
 		}
 
@@ -74,7 +70,7 @@ namespace MELDERIA.IxleRex.Core.Services
 				return CollectModelItemGroups(transaction, entities, progressHelper);
 			}
 
-			Logger.LogAction(LogLevel.Warn, "No document was active so the analysis could not be completed.");
+			Logger.LogAction(LogLevel.LogWarning, "No document was active so the analysis could not be completed.");
 			return null;
 		}
 
@@ -103,10 +99,10 @@ namespace MELDERIA.IxleRex.Core.Services
 			using (ITable<ITableModelItemGroup> table = _entityFactory.CreateTable(database, transaction, columns, scaleFactor, rowSpacingMetres * scaleFactor, false))
 			{
 				await CreateTableStyle(scale, tableSettings, database, scaleFactor, unitsDisplay, table);
-				table.SetTitle(_languageResourceManager.GetTranslatedTextValue("Analysis", "Quantities").ToUpper(), TableCellAlignment.Center);
-				table.GenerateSubgroup(GetQuantitiesText("Groups", "LineBased"), lineBasedGroups, TableCellAlignment.Center);
-				table.GenerateSubgroup(GetQuantitiesText("Groups", "AreaBased"), areaBasedGroups, TableCellAlignment.Center);
-				table.GenerateSubgroup(GetQuantitiesText("Groups", "PointBased"), pointBasedGroups, TableCellAlignment.Center);
+				table.SetTitle(_languageResourceManager.GetTranslatedTextValue("Analysis", "Quantities").ToUpper(), TableCellAlignment.MiddleCenter);
+				table.GenerateSubgroup(GetQuantitiesText("Groups", "LineBased"), lineBasedGroups, TableCellAlignment.MiddleCenter);
+				table.GenerateSubgroup(GetQuantitiesText("Groups", "AreaBased"), areaBasedGroups, TableCellAlignment.MiddleCenter);
+				table.GenerateSubgroup(GetQuantitiesText("Groups", "PointBased"), pointBasedGroups, TableCellAlignment.MiddleCenter);
 				table.Rotation = rotation;
 				_documentManager.ActiveDocument.InsertBlock(transaction, table);
 			}
@@ -135,10 +131,10 @@ namespace MELDERIA.IxleRex.Core.Services
 			using (ITable<ITableModelItemGroup> table = _entityFactory.CreateTable(database, transaction, columns, scaleFactor, rowSpacingMetres * scaleFactor, false))
 			{
 				await CreateTableStyle(scale, tableSettings, database, scaleFactor, unitsDisplay, table);
-				table.SetTitle(_languageResourceManager.GetTranslatedTextValue("Analysis", "Legend").ToUpper(), TableCellAlignment.Center);
-				table.GenerateSubgroup(GetLegendText("Groups", "Lines"), lineGroups, TableCellAlignment.Center);
-				table.GenerateSubgroup(GetLegendText("Groups", "Hatches"), hatchGroups, TableCellAlignment.Center);
-				table.GenerateSubgroup(GetLegendText("Groups", "Symbols"), symbolGroups, TableCellAlignment.Center);
+				table.SetTitle(_languageResourceManager.GetTranslatedTextValue("Analysis", "Legend").ToUpper(), TableCellAlignment.MiddleCenter);
+				table.GenerateSubgroup(GetLegendText("Groups", "Lines"), lineGroups, TableCellAlignment.MiddleCenter);
+				table.GenerateSubgroup(GetLegendText("Groups", "Hatches"), hatchGroups, TableCellAlignment.MiddleCenter);
+				table.GenerateSubgroup(GetLegendText("Groups", "Symbols"), symbolGroups, TableCellAlignment.MiddleCenter);
 				table.Rotation = rotation;
 				_documentManager.ActiveDocument.InsertBlock(transaction, table);
 			}
@@ -166,7 +162,7 @@ namespace MELDERIA.IxleRex.Core.Services
 			using (ITable<ICheckReport> table = _entityFactory.CreateTable(database, transaction, report, scaleFactor, rowSpacingMetres * scaleFactor, true))
 			{
 				await CreateTableStyle(scale, tableSettings, database, scaleFactor, unitsDisplay, table);
-				table.SetTitle(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "Report", "Title"), TableCellAlignment.Center);
+				table.SetTitle(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "Report", "Title"), TableCellAlignment.MiddleCenter);
 				// The report table has exactly one data row, the given report.
 				table.Generate(new[] { checkReport });
 				table.Rotation = rotation;
@@ -184,7 +180,7 @@ namespace MELDERIA.IxleRex.Core.Services
 			// Any unit other than millimetre is treated as metres. The units text also becomes
 			// part of the table style name.
 			unitsDisplay = "M";
-			if (database.Units == Units.Millimetre)
+			if (database.Units == Units.Millimeters)
 			{
 				scaleFactor *= 1000;
 				unitsDisplay = "MM";
@@ -242,13 +238,13 @@ namespace MELDERIA.IxleRex.Core.Services
 
 			List<ITableColumn<ICheckReport>> checkReportColumns = new List<ITableColumn<ICheckReport>>
 			{
-				_entityFactory.CreateTableColumn(GetReportHeaderText($"{nameof(ICheckReport.NlcsVersion)}"), r => r.NlcsVersion, columnHeight * 5, null, null, TableCellAlignment.Left, TableCellAlignment.Left),
-				_entityFactory.CreateTableColumn(GetReportHeaderText("GwwVersion"), r => r.IxleRexVersion, columnHeight * 5, null, null, TableCellAlignment.Left, TableCellAlignment.Left),
-				_entityFactory.CreateTableColumn(GetReportHeaderText($"{nameof(ICheckReport.Date)}"), r => DateTime.Now.ToString("dd MMMM yyyy"), columnHeight * 5, null, null, TableCellAlignment.Left, TableCellAlignment.Left),
-				_entityFactory.CreateTableColumn(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidLayers"), r => $"{r.LayerItems.Count(x => x.IsValid)}/{r.LayerItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.Left, TableCellAlignment.Left),
-				_entityFactory.CreateTableColumn(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidObjects"), r => $"{r.ObjectItems.Count(x => x.IsValid)}/{r.ObjectItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.Left, TableCellAlignment.Left),
-				_entityFactory.CreateTableColumn(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidStyles"), r => $"{r.StyleItems.Count(x => x.IsValid)}/{r.StyleItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.Left, TableCellAlignment.Left),
-				_entityFactory.CreateTableColumn(GetReportHeaderText($"{nameof(ICheckReport.Result)}"), r => HasPassed(r) ? "✔" : "❌", columnHeight * 5, null, r => HasPassed(r) ? green : red, TableCellAlignment.Left, TableCellAlignment.Left),
+				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText($"{nameof(ICheckReport.NlcsVersion)}"), r => r.NlcsVersion, columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("GwwVersion"), r => r.IxleRexVersion, columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("Date"), r => DateTime.Now.ToString("dd MMMM yyyy"), columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidLayers"), r => $"{r.LayerItems.Count(x => x.IsValid)}/{r.LayerItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidObjects"), r => $"{r.ObjectItems.Count(x => x.IsValid)}/{r.ObjectItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidStyles"), r => $"{r.StyleItems.Count(x => x.IsValid)}/{r.StyleItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("Result"), r => HasPassed(r) ? "✔" : "❌", columnHeight * 5, null, r => HasPassed(r) ? green : red, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
 			};
 
 			return checkReportColumns;
@@ -299,23 +295,23 @@ namespace MELDERIA.IxleRex.Core.Services
 
 			List<ITableColumn<ITableModelItemGroup>> columns = new List<ITableColumn<ITableModelItemGroup>>
 			{
-				_entityFactory.CreateTableColumn<ITableModelItemGroup>(string.Empty, i => i.ImageBlockHandle, columnHeight * tableSettings.ColumnScale_Preview, null, null, TableCellAlignment.Left, TableCellAlignment.Center),
-				_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Description"), i => i.Description, columnHeight * tableSettings.ColumnScale_Description, null, null, TableCellAlignment.Left, TableCellAlignment.Left)
+				_entityFactory.CreateTableColumn<ITableModelItemGroup>(string.Empty, i => i.ImageBlockHandle, columnHeight * tableSettings.ColumnScale_Preview, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleCenter),
+				_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Description"), i => i.Description, columnHeight * tableSettings.ColumnScale_Description, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft)
 			};
 
 			if (tableSettings.Quantities_ShowCount ?? false)
 			{
-				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Count"), i => i.Count, columnHeight * tableSettings.ColumnScale_Count, null, null, TableCellAlignment.Left, TableCellAlignment.Right));
+				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Count"), i => i.Count, columnHeight * tableSettings.ColumnScale_Count, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
 			}
 
 			if (tableSettings.Quantities_ShowLength ?? false)
 			{
-				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Length"), i => i.TotalLength, columnHeight * tableSettings.ColumnScale_Length, null, null, TableCellAlignment.Left, TableCellAlignment.Right));
+				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Length"), i => i.TotalLength, columnHeight * tableSettings.ColumnScale_Length, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
 			}
 
 			if (tableSettings.Quantities_ShowArea ?? false)
 			{
-				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Area"), i => i.TotalArea, columnHeight * tableSettings.ColumnScale_Area, null, null, TableCellAlignment.Left, TableCellAlignment.Right));
+				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Area"), i => i.TotalArea, columnHeight * tableSettings.ColumnScale_Area, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
 			}
 
 			return columns;
@@ -327,15 +323,15 @@ namespace MELDERIA.IxleRex.Core.Services
 
 			List<ITableColumn<ITableModelItemGroup>> columns = new List<ITableColumn<ITableModelItemGroup>>
 			{
-				_entityFactory.CreateTableColumn<ITableModelItemGroup>(string.Empty, i => i.ImageBlockHandle, columnHeight * tableSettings.ColumnScale_Preview, null, null, TableCellAlignment.Left, TableCellAlignment.Center),
-				_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetLegendText("Description"), i => i.Description, columnHeight * tableSettings.ColumnScale_Description, null, null, TableCellAlignment.Left, TableCellAlignment.Left),
+				_entityFactory.CreateTableColumn<ITableModelItemGroup>(string.Empty, i => i.ImageBlockHandle, columnHeight * tableSettings.ColumnScale_Preview, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleCenter),
+				_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetLegendText("Description"), i => i.Description, columnHeight * tableSettings.ColumnScale_Description, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
 			};
 
 			// A null setting counts as false, so the count column is shown only when the setting
 			// is explicitly true.
 			if (tableSettings.Legend_ShowCount ?? false)
 			{
-				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetLegendText("Count"), i => i.Count, columnHeight * tableSettings.ColumnScale_Count, null, null, TableCellAlignment.Left, TableCellAlignment.Right));
+				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetLegendText("Count"), i => i.Count, columnHeight * tableSettings.ColumnScale_Count, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
 			}
 
 			return columns;
@@ -397,7 +393,7 @@ namespace MELDERIA.IxleRex.Core.Services
 			}
 			else
 			{
-				Logger.LogAction(LogLevel.Warn, "Layer for tables could not be found. Using current layer instead.");
+				Logger.LogAction(LogLevel.LogWarning, "Layer for tables could not be found. Using current layer instead.");
 			}
 		}
 

@@ -193,8 +193,8 @@ namespace MELDERIA.IxleRex.Core.Services
                         // The three style tables are written one after another on the same page
                         // run, with no page break between them.
                         AppendStylesSectionToPDF(pdfDocument, checkReport.StyleItems.Where(item => item.StyleType == NlcsStyleType.Text), NlcsStyleType.Text, GetPdfText("Topics", "TextStyles"), includeCorrectItems);
-                        AppendStylesSectionToPDF(pdfDocument, checkReport.StyleItems.Where(item => item.StyleType == NlcsStyleType.Dimensions), NlcsStyleType.Dimensions, GetPdfText("Topics", "DimensionStyles"), includeCorrectItems);
-                        AppendStylesSectionToPDF(pdfDocument, checkReport.StyleItems.Where(item => item.StyleType == NlcsStyleType.MultiLeaderStyle), NlcsStyleType.MultiLeaderStyle, GetPdfText("Topics", "MultiLeaderStyles"), includeCorrectItems);
+                        AppendStylesSectionToPDF(pdfDocument, checkReport.StyleItems.Where(item => item.StyleType == NlcsStyleType.Dimension), NlcsStyleType.Dimension, GetPdfText("Topics", "DimensionStyles"), includeCorrectItems);
+                        AppendStylesSectionToPDF(pdfDocument, checkReport.StyleItems.Where(item => item.StyleType == NlcsStyleType.MLeader), NlcsStyleType.MLeader, GetPdfText("Topics", "MultiLeaderStyles"), includeCorrectItems);
                     }
 
                     // Only reached when no exception was thrown; on failure the error is logged, a
@@ -300,7 +300,7 @@ namespace MELDERIA.IxleRex.Core.Services
         private void AppendCheckSectionToPDF(IPdfDocument pdfDocument, bool includeLayers, bool includeObjects, bool includeStyles, bool includeDefaults, bool includeExternalReferences, bool includeCorrectItems)
         {
             #region Checked objects
-            pdfDocument.AddText(GetPdfText("Contents", "Checked"), bold: true);
+            pdfDocument.AddText(GetPdfText("Contents", "Checked"), newLine: true, bold: true);
 
             pdfDocument.AddText(GetPdfText("Topics", "Layers"));
             pdfDocument.AddText(languageResourceManager.ConvertBooleanToYesNo(includeLayers), 120, true);
@@ -313,7 +313,7 @@ namespace MELDERIA.IxleRex.Core.Services
             pdfDocument.NewLine();
             #endregion Checked Objects
 
-            pdfDocument.AddText(GetPdfText("Contents", "Include"), bold: true);
+            pdfDocument.AddText(GetPdfText("Contents", "Include"), newLine: true, bold: true);
 
             pdfDocument.AddText(GetPdfText("Contents", "Defaults"));
             pdfDocument.AddText(languageResourceManager.ConvertBooleanToYesNo(includeDefaults), 120, true);

@@ -56,7 +56,7 @@ public class CustomLibraryService : ICustomLibraryService
         _customLibrary.CreateChildObject(parent, type);
 
     public ICustomLibraryObject CreateObject(string mainGroup) =>
-        _customLibrary.CreateObject(mainGroup, NlcsRecordType.None);
+        _customLibrary.CreateObject(mainGroup, NlcsRecordType.Object);
 
     public ICustomInsert CreateSymbol(INlcsObject parent) => 
         _customLibrary.CreateSymbol(parent);

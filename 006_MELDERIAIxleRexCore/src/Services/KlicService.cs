@@ -118,7 +118,7 @@ namespace MELDERIA.IxleRex.Core.Services
                                 }
                                 else
                                 {
-                                    Logger.LogAction(LogLevel.Error, "Failed to add image to drawing");
+                                    Logger.LogAction(LogLevel.LogError, "Failed to add image to drawing");
                                 }
                             }
 
@@ -214,7 +214,7 @@ namespace MELDERIA.IxleRex.Core.Services
             }
             else
             {
-                Logger.LogAction(LogLevel.Error, $"File '{filePath}' does not exist or is empty.");
+                Logger.LogAction(LogLevel.LogError, $"File '{filePath}' does not exist or is empty.");
             }
             return null;
         }

@@ -59,7 +59,7 @@ namespace MELDERIA.IxleRex.Core.Services
                 return await _nlcsClient.Get<IEnumerable<NlcsRecord>>($"symbols/filter?mainGroup={symbolInfoSplit[0]}&searchTerm={symbolInfoSplit[1]}");
             }
 
-            Logger.LogAction(LogLevel.Info, $"Search term {symbolInfo} cannot be used to load symbols.");
+            Logger.LogAction(LogLevel.LogInformation, $"Search term {symbolInfo} cannot be used to load symbols.");
             return null;
         }
 
@@ -73,7 +73,7 @@ namespace MELDERIA.IxleRex.Core.Services
                 return await _nlcsClient.Get<IEnumerable<NlcsRecord>>($"hatchings/filter?mainGroup={hatchingInfoSplit[0]}&searchTerm={hatchingInfoSplit[1]}");
             }
 
-            Logger.LogAction(LogLevel.Info, $"Search term {hatchingInfo} cannot be used to load hatchings.");
+            Logger.LogAction(LogLevel.LogInformation, $"Search term {hatchingInfo} cannot be used to load hatchings.");
             return null;
         }
 

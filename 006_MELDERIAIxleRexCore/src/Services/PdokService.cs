@@ -71,12 +71,12 @@ namespace MELDERIA.IxleRex.Core.Services
         {
             // The endpoint string doubles as the route name and must match the MapType passed
             // alongside it.
-            return await SendBackgroundImageRequest(tiles, "AerialPhoto", zoomLevel, IxleRex.Interfaces.Enumerations.MapType.AerialPhoto, year, boundaryHandle, boundaryHandleValue);
+            return await SendBackgroundImageRequest(tiles, "AerialPhoto", zoomLevel, IxleRex.Interfaces.Enumerations.MapType.Aerial, year, boundaryHandle, boundaryHandleValue);
         }
 
         public async Task<bool> SendInfraredPhotoRequest(IEnumerable<IWebMapTile> tiles, int zoomLevel, IxleRex.Interfaces.Enumerations.AerialPhotoVersion year, string boundaryHandle, long boundaryHandleValue)
         {
-            return await SendBackgroundImageRequest(tiles, "InfraredPhoto", zoomLevel, IxleRex.Interfaces.Enumerations.MapType.InfraredPhoto, year, boundaryHandle, boundaryHandleValue);
+            return await SendBackgroundImageRequest(tiles, "InfraredPhoto", zoomLevel, IxleRex.Interfaces.Enumerations.MapType.Infrared, year, boundaryHandle, boundaryHandleValue);
         }
 
         /// <summary>
@@ -114,10 +114,10 @@ namespace MELDERIA.IxleRex.Core.Services
                 (dataset == IxleRex.Data.Enumerations.PdokDatasetState.Brk)       ? "Brk" :
                 (dataset == IxleRex.Data.Enumerations.PdokDatasetState.Bgt)       ? "Bgt" :
                 (dataset == IxleRex.Data.Enumerations.PdokDatasetState.Gwsw)      ? "Gwsw" :
-                (dataset == IxleRex.Data.Enumerations.PdokDatasetState.AerialPhoto)    ? "AerialPhoto" :
-                (dataset == IxleRex.Data.Enumerations.PdokDatasetState.InfraredPhoto)   ? "InfraredPhoto" :
+                (dataset == IxleRex.Data.Enumerations.PdokDatasetState.Aerial)    ? "AerialPhoto" :
+                (dataset == IxleRex.Data.Enumerations.PdokDatasetState.Infrared)   ? "InfraredPhoto" :
                 (dataset == IxleRex.Data.Enumerations.PdokDatasetState.BgtMap)        ? "BgtMap" :
-                (dataset == IxleRex.Data.Enumerations.PdokDatasetState.Nap)       ? "Nap" : string.Empty;
+                (dataset == IxleRex.Data.Enumerations.PdokDatasetState.Ahn)       ? "Nap" : string.Empty;
 
             string endpoint = $"{datasetEndpoint}/pdok-state";
             return await _geoDataClient.GetStringResult(endpoint);

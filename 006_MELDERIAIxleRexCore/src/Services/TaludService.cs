@@ -64,10 +64,10 @@ public class TaludService : ITaludService
                 using (var transaction = _documentManager.ActiveDocument.StartTransaction(true))
                 {
                     var database = _documentManager.ActiveDocument.Database;
-                    var topLine = _selectionHandler.SelectEntity<ICurve>(GetTaludPromptMessage("TopLine"), GetTaludPromptMessage("TopLine", "Invalid"), DBObjectOpenMode.OpenForRead);
+                    var topLine = _selectionHandler.SelectEntity<ICurve>(GetTaludPromptMessage("TopLine"), GetTaludPromptMessage("TopLine", "Invalid"), DBObjectOpenMode.ForRead);
                     if (topLine != null)
                     {
-                        var bottomLine = _selectionHandler.SelectEntity<ICurve>(GetTaludPromptMessage("BottomLine"), GetTaludPromptMessage("BottomLine", "Invalid"), DBObjectOpenMode.OpenForRead);
+                        var bottomLine = _selectionHandler.SelectEntity<ICurve>(GetTaludPromptMessage("BottomLine"), GetTaludPromptMessage("BottomLine", "Invalid"), DBObjectOpenMode.ForRead);
                         if (bottomLine != null)
                         {
                             // The setting is taken as meters and turned into millimetres when the
@@ -223,7 +223,7 @@ public class TaludService : ITaludService
         }
         else
         {
-            Logger.LogAction(LogLevel.Info, "Talud layer could not be found, using current layer instead.");
+            Logger.LogAction(LogLevel.LogInformation, "Talud layer could not be found, using current layer instead.");
         }
 
         return layer;

@@ -207,7 +207,7 @@ namespace MELDERIA.IxleRex.Core.Settings
                 BindExternalReferences = BindExternalReferences ?? true;
                 InsertToLocalUcs = InsertToLocalUcs ?? true;
 
-                TooltipMode = TooltipMode ?? AutoCADInterface.Enumerations.TooltipMode.Scaled;
+                TooltipMode = TooltipMode ?? AutoCADInterface.Enumerations.TooltipMode.Default;
 
                 UseAnnotativeScaling = UseAnnotativeScaling ?? false;
 

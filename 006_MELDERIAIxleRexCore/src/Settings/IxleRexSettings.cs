@@ -93,7 +93,7 @@ namespace MELDERIA.IxleRex.Core.Settings
             //If the file was not found create a default settings instance.
             else
             {
-                Logger.LogAction(LogLevel.Warning, "Settings file could not be located, creating default settings.");
+                Logger.LogAction(LogLevel.LogWarning, "Settings file could not be located, creating default settings.");
 
                 try
                 {
@@ -128,7 +128,7 @@ namespace MELDERIA.IxleRex.Core.Settings
             BeforeSave();
             if (!string.IsNullOrEmpty(SettingsFilePath)) return FileHelper.WriteObjectToJsonFile(this, SettingsFilePath);
 
-            Logger.LogAction(LogLevel.Error, "Save action could not be completed because there is no specified save location.");
+            Logger.LogAction(LogLevel.LogError, "Save action could not be completed because there is no specified save location.");
             return false;
         }
 
@@ -197,6 +197,8 @@ namespace MELDERIA.IxleRex.Core.Settings
                 TableSettings.CreateDefault(), KlicSettings.CreateDefault(), PdokSettings.CreateDefault(),
                 GeneralSettings.CreateDefault(), Buildings3DSettings.CreateDefault(), CheckerSettings.CreateDefault(),
                 TaludSettings.CreateDefault());
+            // Wires the save events, so changes made after a default start are written too.
+            settings.Initialize();
 
             try
             {

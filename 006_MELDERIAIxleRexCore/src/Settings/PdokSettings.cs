@@ -99,7 +99,7 @@ namespace MELDERIA.IxleRex.Core.Settings
 
                 UseGroundLevel = UseGroundLevel ?? true;
 
-                AerialPhotoYearLastSelected = AerialPhotoYearLastSelected ?? AerialPhotoVersion.Undistributed;
+                AerialPhotoYearLastSelected = AerialPhotoYearLastSelected ?? AerialPhotoVersion.Current;
 
                 base.Initialize();
             }

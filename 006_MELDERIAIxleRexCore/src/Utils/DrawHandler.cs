@@ -217,7 +217,7 @@ namespace MELDERIA.IxleRex.Core.Utils
                 }
                 case DrawableEntityTypes.Polyline:
                 case DrawableEntityTypes.Arc:
-                case DrawableEntityTypes.Line:
+                case DrawableEntityTypes.LineString:
                 {
                     var entity = AddEntity(transaction, document, drawableEntity);
                     if (entity != null)
@@ -225,7 +225,7 @@ namespace MELDERIA.IxleRex.Core.Utils
                         return new List<long> { entity.Handle };
                     }
 
-                    Logger.LogAction(LogLevel.Warning, $"Entity of type {drawableEntity.EntityType} could not be created.");
+                    Logger.LogAction(LogLevel.LogWarning, $"Entity of type {drawableEntity.EntityType} could not be created.");
                     break;
                 }
                 case DrawableEntityTypes.Symbol:
@@ -347,7 +347,7 @@ namespace MELDERIA.IxleRex.Core.Utils
                         }
                         else
                         {
-                            Logger.LogAction(LogLevel.Warning, "Cannot create an arc because there was an invalid number of coordinates");
+                            Logger.LogAction(LogLevel.LogWarning, "Cannot create an arc because there was an invalid number of coordinates");
                         }
                         break;
                     case DrawableEntityTypes.Label:
@@ -370,7 +370,7 @@ namespace MELDERIA.IxleRex.Core.Utils
                     case DrawableEntityTypes.Polyline:
                         SetEntityLayer(transaction, document.Database, entity);
                         return _entityFactory.CreatePolyline(document, transaction, entity.Coordinates, entity.MetaData, entity.OverrideColor, entity.OverrideLineWeight, entity.OverrideLineType, entity.HyperLink);
-                    case DrawableEntityTypes.Line:
+                    case DrawableEntityTypes.LineString:
                         SetEntityLayer(transaction, document.Database, entity);
                         return _entityFactory.CreateLine(transaction, document.Database, entity.Coordinates.First(), entity.Coordinates.Last(), entity.LayerProperties, entity.MetaData);
                     case DrawableEntityTypes.Symbol:
@@ -394,7 +394,7 @@ namespace MELDERIA.IxleRex.Core.Utils
                             // Any missing symbol disables all later symbol, point and label
                             // drawing for the process.
                             _symbolFilesMissing = blockReference is null; // Do not try again
-                            Logger.LogAction(LogLevel.Warning, "Symbol files are missing, symbols will be skipped from drawing.");
+                            Logger.LogAction(LogLevel.LogWarning, "Symbol files are missing, symbols will be skipped from drawing.");
                         }
 
                         return blockReference;
@@ -421,7 +421,7 @@ namespace MELDERIA.IxleRex.Core.Utils
                     return SetLayer(transaction, database, entity.LayerProperties);
                 }
 
-                Logger.LogAction(LogLevel.Warning, $"Entity of type {entity.EntityType} does not have a set layer.");
+                Logger.LogAction(LogLevel.LogWarning, $"Entity of type {entity.EntityType} does not have a set layer.");
                 return string.Empty;
             }
             catch (Exception ex)

@@ -42,7 +42,7 @@ namespace MELDERIA.IxleRex.Core.Utils
         /// Re-prompts when the picked entity is not a T or on any status other than OK or Cancel.
         /// Returns default on cancel.
         /// </summary>
-        public T SelectEntity<T>(string promptMessage, string promptMessageInvalid, DBObjectOpenMode objectOpenMode = DBObjectOpenMode.ForReadOnly) where T : IEntity
+        public T SelectEntity<T>(string promptMessage, string promptMessageInvalid, DBObjectOpenMode objectOpenMode = DBObjectOpenMode.ForRead) where T : IEntity
         {
             IDocument document = _documentManager.ActiveDocument;
             IEditor editor = document.Editor;

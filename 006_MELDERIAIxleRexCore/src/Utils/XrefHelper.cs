@@ -21,7 +21,7 @@ namespace MELDERIA.IxleRex.Core.Utils
 				IPolyline clippingPolyline = null;
 				if (clippingBoundary.HasValue)
 				{
-					clippingPolyline = transaction.GetObjectByHandle<IPolyline>(clippingBoundary.Value, DBObjectOpenMode.OpenForRead);
+					clippingPolyline = transaction.GetObjectByHandle<IPolyline>(clippingBoundary.Value, DBObjectOpenMode.ForRead);
 				}
 				objectId = document.Database.AttachXref(filePath, "");
 				if (objectId.HasValue)

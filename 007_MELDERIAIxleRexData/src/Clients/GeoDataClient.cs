@@ -216,7 +216,7 @@ namespace MELDERIA.IxleRex.Data.Clients
 
                     if (jobFailure != null)
                     {
-                        Logger.LogAction(MELDERIA.Desktop.Common.Enumerations.LogLevel.Error, $"An error occurred while processing {topic} data on the server {jobFailure.ErrorMessage}");
+                        Logger.LogAction(MELDERIA.Desktop.Common.Enumerations.LogLevel.LogError, $"An error occurred while processing {topic} data on the server {jobFailure.ErrorMessage}");
                     }
                 }
                 else

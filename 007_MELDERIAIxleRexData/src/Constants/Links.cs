@@ -24,8 +24,10 @@ namespace MELDERIA.IxleRex.Data.Constants
 
         /// <summary>
         /// The API and hub addresses are built from this base address, so it must end with a slash.
+        /// The environment variable IXLEREX_SERVER (scheme://host[:port]) replaces the host of the
+        /// service addresses, e.g. to reach a local server.
         /// </summary>
-        public static string GeoDataBaseUrl => "https://geodata-api.example/";
+        public static string GeoDataBaseUrl => Server("https://geodata-api.example") + "/";
 
         /// <summary>
         /// For example, the base address followed by "api/" gives the GeoData REST root used as
@@ -35,7 +37,13 @@ namespace MELDERIA.IxleRex.Data.Constants
 
         public static string GeoDataHub => GeoDataBaseUrl + @"signalR/";
 
-        public static string NlcsAPI => @"https://nlcs-api.example/api/";
+        public static string NlcsAPI => Server("https://nlcs-api.example") + @"/api/";
+
+        private static string Server(string defaultHost)
+        {
+            var server = Environment.GetEnvironmentVariable("IXLEREX_SERVER");
+            return string.IsNullOrEmpty(server) ? defaultHost : server.TrimEnd('/');
+        }
 
         public static string ApplicationInsightsConnectionString => "InstrumentationKey=<instrumentation-key>;IngestionEndpoint=https://westeurope-5.in.applicationinsights.azure.com/;LiveEndpoint=https://westeurope.livediagnostics.monitor.azure.com/";
 
@@ -52,7 +60,7 @@ namespace MELDERIA.IxleRex.Data.Constants
                 // the last value wins.
                 switch (url.Key)
                 {
-                    case WebsiteLinkTypes.Website:
+                    case WebsiteLinkTypes.BaseUrl:
                         Website = url.Value;
 
                         break;
@@ -60,11 +68,11 @@ namespace MELDERIA.IxleRex.Data.Constants
                         WebsiteFAQ = url.Value;
 
                         break;
-                    case WebsiteLinkTypes.SendFeedback:
+                    case WebsiteLinkTypes.Feedback:
                         WebsiteSendFeedback = url.Value;
 
                         break;
-                    case WebsiteLinkTypes.InstructionVideos:
+                    case WebsiteLinkTypes.Instructions:
                         WebsiteInstructionVideos = url.Value;
 
                         break;
@@ -72,7 +80,7 @@ namespace MELDERIA.IxleRex.Data.Constants
                         WebsiteContact = url.Value;
 
                         break;
-                    case WebsiteLinkTypes.TermsAndConditions:
+                    case WebsiteLinkTypes.TermsOfUse:
                         WebsiteTermsAndConditions = url.Value;
 
                         break;

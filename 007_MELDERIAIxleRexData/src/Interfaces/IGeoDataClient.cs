@@ -16,7 +16,7 @@ namespace MELDERIA.IxleRex.Data.Interfaces
         /// <param name="topic">Websocket topic to listen to</param>
         /// <param name="request">Job description, depends on the workload of the job</param>
         /// <returns>Awaited job result</returns>
-        Task<TResponse> PostJobAndAwaitResult<TRequest, TResponse>(string endPointStart, string endPointDownload, string topic, TRequest request, bool getFileContent);
+        Task<TResponse> PostJobAndAwaitResult<TRequest, TResponse>(string endPointStart, string endPointDownload, string topic, TRequest request, bool getFileContent = false);
 
         Task<bool> PostAsJson<TContent>(string endpoint, TContent value);
 
@@ -27,7 +27,7 @@ namespace MELDERIA.IxleRex.Data.Interfaces
         /// <summary>
         /// Returns the raw response body, or an empty string on failure.
         /// </summary>
-        Task<string> PostJobRequest<T>(T request, string topic, string boundaryHandle, long? boundaryHandleValue);
+        Task<string> PostJobRequest<T>(T request, string topic, string boundaryHandle, long? boundaryHandleValue = null);
 
         Task Remove(string jobId, string topic);
 

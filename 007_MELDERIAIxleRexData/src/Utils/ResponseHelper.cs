@@ -23,7 +23,7 @@ namespace MELDERIA.IxleRex.Data.Utils
                 reason = content;
             }
 
-            Logger.LogAction(LogLevel.Error, string.Format(messageTemplate, endpoint, reason));
+            Logger.LogAction(LogLevel.LogError, string.Format(messageTemplate, endpoint, reason));
         }
     }
 }

@@ -161,7 +161,7 @@ namespace MELDERIA.IxleRex.UI.Pdok
                 return true;
             }
 
-            Logger.LogAction(LogLevel.Warning,
+            Logger.LogAction(LogLevel.LogWarning,
                 $@"Location with search term {searchTerm} could not be found.");
             return false;
         }

@@ -26,5 +26,10 @@ namespace MELDERIA.IxleRex.UI.Updates
             // Loads the XAML-defined layout for the update window.
             this.InitializeComponent();
         }
+
+        private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
+        {
+            ((ISoftwareUpdatesViewModel)DataContext).CommandOpenHyperlink.Execute(e);
+        }
     }
 }

@@ -14,7 +14,8 @@ using System.Windows.Input;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
 using MELDERIA.IxleRex.AutoCADInterface.Entities;
 using MELDERIA.IxleRex.AutoCADInterface.Models;
-using MELDERIA.IxleRex.ViewModels.Models.Analysis;
+using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
+using ErrorOptions = MELDERIA.IxleRex.Core.Enumerations.ErrorOptions;
 
 namespace MELDERIA.IxleRex.ViewModels.Analysis;
 
@@ -68,9 +69,9 @@ public class AnalysisViewModel : ViewModelBase, IAnalysisViewModel
         _errorHandler = errorHandler;
 
         // The command strings are passed as the command names for each action.
-        CommandRunQuantitiesAnalysis = new RelayCommand(_ => { RunAnalysis(true); }, command: "Analyse - Hoeveelheden");
-        CommandRunLegendAnalysis = new RelayCommand(_ => { RunAnalysis(false); }, command: "Analyse - Legenda");
-        CommandRunChecker = new RelayCommand(async _ => { await RunChecker(); }, command: "Analyse - NLCS controle");
+        CommandRunQuantitiesAnalysis = new RelayCommand(_ => { RunAnalysis(true); }, actionName: "Analyse - Hoeveelheden");
+        CommandRunLegendAnalysis = new RelayCommand(_ => { RunAnalysis(false); }, actionName: "Analyse - Legenda");
+        CommandRunChecker = new RelayCommand(async _ => { await RunChecker(); }, actionName: "Analyse - NLCS controle");
 
         // These subscriptions are never removed, so the document manager keeps this view model
         // alive.

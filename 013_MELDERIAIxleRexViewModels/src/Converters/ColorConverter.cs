@@ -79,7 +79,7 @@ public class ColorConverter : IValueConverter
         }
 
         // Reached when channels or the index are out of range and the index is not 256.
-        Logger.LogAction(LogLevel.Warning, "The color could not be converted to a color brush.");
+        Logger.LogAction(LogLevel.LogWarning, "The color could not be converted to a color brush.");
         return DefaultColor;
     }
 

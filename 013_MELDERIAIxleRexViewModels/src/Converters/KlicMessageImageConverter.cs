@@ -23,11 +23,11 @@ public class KlicMessageImageConverter : IValueConverter
         {
             switch (type)
             {
-                case KlicMessageType.Unkown:
+                case KlicMessageType.Unknown:
                     return ImageSourceUnknown;
-                case KlicMessageType.GravingWerkzaamheden:
+                case KlicMessageType.DiggingMessage:
                     return ImageSourceDigging;
-                case KlicMessageType.Oriëntatie:
+                case KlicMessageType.OrientationRequest:
                     return ImageSourceOrientation;
                 default:
                     break;

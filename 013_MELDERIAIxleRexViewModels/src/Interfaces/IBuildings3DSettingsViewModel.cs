@@ -13,5 +13,9 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
         IEntityColor RoofColor { get; set; }
 
         IEntityColor WallColor { get; set; }
+
+        System.Windows.Input.ICommand CommandEditRoofColor { get; }
+
+        System.Windows.Input.ICommand CommandEditWallColor { get; }
     }
 }

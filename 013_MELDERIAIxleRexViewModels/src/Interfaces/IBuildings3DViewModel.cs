@@ -15,6 +15,8 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
         /// </summary>
         event Action DownloadStarted;
 
+        IMapViewModel MapViewModel { get; }
+
         /// <summary>
         /// Sends the GeoTiff request to the cloud API.
         /// </summary>

@@ -86,5 +86,7 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
         string Bag3DReleaseNotesUrl { get; }
         string WhatsNewUrl { get; }
         string Nlcs50Url { get; }
+        IUserInfo UserInfo { get; }
+        string CurrentVersion { get; }
     }
 }

@@ -18,6 +18,12 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
         /// </summary>
         INotificationViewModel NotificationsViewModel { get; }
 
+        INlcsViewModel NlcsViewModel { get; }
+        IKlicViewModel KlicViewModel { get; }
+        IBuildings3DViewModel Buildings3DViewModel { get; }
+        IAnalysisViewModel AnalysisViewModel { get; }
+        GeneralSettings GeneralSettings { get; }
+
         /// <summary>
         /// Contains all view models and logic for the pdok integration.
         /// </summary>

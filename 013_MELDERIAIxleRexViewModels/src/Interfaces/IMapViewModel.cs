@@ -38,5 +38,8 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
     IGMapControl? MapControl { get; set; }
     ICommand CommandZoomIn { get; set; }
     ICommand CommandZoomOut { get; set; }
+    ICommand CommandInsert { get; }
+    ICommand CommandClear { get; }
+    ICommand CommandToggleDrawMode { get; }
   }
 }

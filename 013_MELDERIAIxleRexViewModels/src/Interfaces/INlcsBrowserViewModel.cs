@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using MELDERIA.Desktop.Common.Models;
-using MELDERIA.Desktop.Common.Structures;
 
 namespace MELDERIA.IxleRex.ViewModels.Interfaces
 {
@@ -8,7 +7,7 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
   /// Browser for the standard layer, symbol and hatch tree, with search, create, copy, cut and
   /// paste.
   /// </summary>
-  public interface INlcsBrowserViewModel
+  public interface INlcsBrowserViewModel : IViewModelBase
   {
     /// <summary>
     /// Raised when ItemGroups changes so the view can update.

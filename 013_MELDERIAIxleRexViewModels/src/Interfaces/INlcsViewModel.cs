@@ -21,6 +21,16 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
     INlcsSelector LayerSelector { get; }
     INlcsSelector SymbolSelector { get; }
     INlcsSelector HatchingSelector { get; }
+    INlcsSettingsViewModel NlcsSettingsViewModel { get; }
+    ICommand CommandInsertText { get; }
+    ICommand CommandInsertDimension { get; }
+    ICommand CommandInsertMultileader { get; }
+    ICommand CommandPickText { get; }
+    ICommand CommandPickDimension { get; }
+    ICommand CommandPickMultileader { get; }
+    ICommand CommandEditTextOptions { get; }
+    ICommand CommandEditDimensionOptions { get; }
+    ICommand CommandEditMultileaderOptions { get; }
     /// <summary>
     /// Busy flags, so the view can block input while layers or styles update.
     /// </summary>

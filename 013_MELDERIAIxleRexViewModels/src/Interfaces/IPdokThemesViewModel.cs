@@ -4,7 +4,7 @@ using MELDERIA.IxleRex.ViewModels.Common;
 
 namespace MELDERIA.IxleRex.ViewModels.Interfaces
 {
-  public interface IPdokThemesViewModel
+  public interface IPdokThemesViewModel : IViewModelBase
   {
     /// <summary>
     /// Each theme is wrapped so it can be ticked on or off.

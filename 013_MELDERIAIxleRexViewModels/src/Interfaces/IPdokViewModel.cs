@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using MELDERIA.Desktop.Common.Structures;
 using MELDERIA.IxleRex.AutoCADInterface.Entities;
 using MELDERIA.IxleRex.Core.Enumerations;
 using MELDERIA.IxleRex.Interfaces.Models;
@@ -17,6 +16,8 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
     /// Raised when a download begins.
     /// </summary>
     event Action DownloadStarted;
+    IMapViewModel MapViewModel { get; }
+    Pdok.INapHeightsViewModel NapHeightsViewModel { get; }
     ICommand CommandSendRequest { get; set; }
     /// <summary>
     /// Null until an area has been chosen.

@@ -7,5 +7,8 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
   {
     int Current { get; set; }
     int Total { get; set; }
+    string Display { get; }
+    bool IsIndeterminate { get; }
+    System.Windows.Input.ICommand CommandCancel { get; }
   }
 }

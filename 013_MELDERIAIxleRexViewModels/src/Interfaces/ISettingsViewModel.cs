@@ -3,7 +3,7 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
   /// <summary>
   /// Groups every settings page; SelectedTab picks the shown page by name.
   /// </summary>
-  public interface ISettingsViewModel
+  public interface ISettingsViewModel : IViewModelBase
   {
     IGeneralSettingsViewModel GeneralSettingsViewModel { get; }
     IKlicSettingsViewModel KlicSettingsViewModel { get; }

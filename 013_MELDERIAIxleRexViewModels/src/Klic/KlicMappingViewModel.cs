@@ -81,7 +81,7 @@ namespace MELDERIA.IxleRex.ViewModels.Klic
             // Sorted by numeric value so the list runs from thin to thick, whatever order the enum
             // declares its members in.
             LineWeightOptions = System.Enum.GetValues(typeof(LineWeight)).Cast<LineWeight>().OrderBy(x => (int)x);
-            CommandEditColor = new RelayCommand(_ => EditColor(), logMessage: "Settings - KLIC - Bewerk kleur (mapping)");
+            CommandEditColor = new RelayCommand(_ => EditColor(), actionName: "Settings - KLIC - Bewerk kleur (mapping)");
         }
 
         #endregion Constructors

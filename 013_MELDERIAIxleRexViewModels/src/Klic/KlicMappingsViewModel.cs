@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using MELDERIA.Desktop.Common.Models;
-using MELDERIA.Desktop.Common.Services.Interfaces;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Settings;
@@ -47,8 +46,8 @@ namespace MELDERIA.IxleRex.ViewModels.Klic
         {
             Mappings = mappings;
             _klicSettings = klicSettings;
-            CommandResetAll = new RelayCommand(_ => ResetAll(), logMessage: "Settings - KLIC - Reset alle mappings");
-            CommandReset = new RelayCommand(o => Reset((IKlicMappingViewModel)o), logMessage: "Settings - KLIC - Reset mapping");
+            CommandResetAll = new RelayCommand(_ => ResetAll(), actionName: "Settings - KLIC - Reset alle mappings");
+            CommandReset = new RelayCommand(o => Reset((IKlicMappingViewModel)o), actionName: "Settings - KLIC - Reset mapping");
         }
 
         /// <summary>

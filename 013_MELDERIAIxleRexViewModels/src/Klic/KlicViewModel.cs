@@ -202,10 +202,10 @@ namespace MELDERIA.IxleRex.ViewModels.Klic
             _klicSettings = klicSettings;
             _messageHandler = messageHandler;
 
-            CommandOpenFile = new RelayCommand(_ => OpenFile(), logMessage: "KLIC - Open bestand");
-            CommandInsert = new RelayCommand(_ => InsertKlicData(), logMessage: "KLIC - Data invoegen");
-            CommandZoomToMessage = new RelayCommand(m => ZoomTo((IKlicMessageViewModel)m), logMessage: "KLIC - Zoom in");
-            CommandRemove = new RelayCommand(m => Remove((IKlicMessageViewModel)m), logMessage: "KLIC - Verwijder uit tekening");
+            CommandOpenFile = new RelayCommand(_ => OpenFile(), actionName: "KLIC - Open bestand");
+            CommandInsert = new RelayCommand(_ => InsertKlicData(), actionName: "KLIC - Data invoegen");
+            CommandZoomToMessage = new RelayCommand(m => ZoomTo((IKlicMessageViewModel)m), actionName: "KLIC - Zoom in");
+            CommandRemove = new RelayCommand(m => Remove((IKlicMessageViewModel)m), actionName: "KLIC - Verwijder uit tekening");
             LoadedMessages = new MultiThreadObservableCollection<IKlicMessageViewModel>();
             _documentManager.ActiveDocumentChanged += OnDocumentChanged;
 

@@ -342,7 +342,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
                     return;
             }
 
-            var subObject = new SubObject(getValueFunc, setValueFunc, ValidateRow, RefreshName, AddRow, ClearRow);
+            var subObject = new SubObject(getValueFunc, setValueFunc, ValidateRow, RefreshName, AddRow, ClearRow, false);
 
             SubObjects.Add(subObject);
         }

@@ -41,12 +41,12 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
                 if (record.MainGroup != "***")
                 {
                     canAddLayer = await nlcsService.CanAddSublayer(record.MainGroup, record.Id);
-                    canDuplicate = record.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Layer;
+                    canDuplicate = record.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Object;
                 }
             }
             else if (browserType == NlcsObjectBrowserType.Symbol)
             {
-                if (record.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Layer)
+                if (record.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Object)
                     canAddSymbol = await nlcsService.CanAddSymbol(record.MainGroup?.Replace("***", "ZZ"), record.Id);
                 // Only a record of the browser's own type can be duplicated: symbols here,
                 // hatchings in the next branch.
@@ -54,7 +54,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
             }
             else if (browserType == NlcsObjectBrowserType.Hatching)
             {
-                if (record.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Layer)
+                if (record.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Object)
                     canAddHatching = await nlcsService.CanAddHatching(record.MainGroup?.Replace("***", "ZZ"), record.Id);
                 canDuplicate = record.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Hatching;
             }
@@ -71,7 +71,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
             if (browserType == NlcsObjectBrowserType.Layer)
             {
                 canAddLayer = await nlcsService.CanAddSublayer(customLibraryObject);
-                canDuplicate = customLibraryObject.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Layer;
+                canDuplicate = customLibraryObject.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Object;
             }
             else if (browserType == NlcsObjectBrowserType.Symbol)
             {

@@ -14,7 +14,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
         /// Group header constructor: id is -1, the node has children and can take a layer, but has
         /// no other actions.
         /// </summary>
-        public NlcsItemViewModel(string mainGroupKey, string displayName) : this(-1, mainGroupKey, displayName, true, MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Group, true, false, false, false)
+        public NlcsItemViewModel(string mainGroupKey, string displayName) : this(-1, mainGroupKey, displayName, true, MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Folder, true, false, false, false)
         {
         }
 

@@ -38,7 +38,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
         /// </summary>
         public override bool CanAddNew => (_copiedObject != null || _cutObject != null) && SelectedListItem != null && SelectedListItem.CanAddLayer;
 
-        protected override MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType Type { get => MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Layer; }
+        protected override MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType Type { get => MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Object; }
         #endregion properties
 
         #region Methods
@@ -84,7 +84,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
         protected override async Task CreateChildObject(INlcsItemViewModel parent)
         {
             MELDERIA.IxleRex.Core.Interfaces.ICustomLibraryObject newObject = null;
-            if (parent.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Group)
+            if (parent.Type == MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs.NlcsRecordType.Folder)
             {
                 newObject = _customLibraryService.CreateObject(parent.MainGroupKey);
             }

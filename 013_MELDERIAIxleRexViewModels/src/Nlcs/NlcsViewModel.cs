@@ -553,13 +553,13 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
                             string aspectCode = string.Empty;
                             if (aspect.HasValue && !string.IsNullOrEmpty(discCode))
                             {
-                                // Cross maps to "D" and Longitudinal to "N". Any other aspect
+                                // Profile maps to "D" and Hidden to "N". Any other aspect
                                 // gives an empty suffix, but the first character of the discipline
                                 // code is still kept.
                                 aspectCode =
                                     (
-                                    aspect == NlcsAspect.Cross ? "D" :
-                                    aspect == NlcsAspect.Longitudinal ? "N" :
+                                    aspect == NlcsAspect.Profile ? "D" :
+                                    aspect == NlcsAspect.Hidden ? "N" :
                                     string.Empty
                                 );
                                 // The first letter of the existing discipline code is kept and the
@@ -678,7 +678,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
 
         private async Task Initialize()
         {
-            this.MainGroups = await _nlcsService.GetMainGroups();
+            this.MainGroups = await _nlcsService.GetMainGroups(true, false, false);
 
             if (this.MainGroups != null)
             {
@@ -700,7 +700,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
                 // An empty list is used so bindings always have something to show, and no layer
                 // lookup is attempted.
                 this.MainGroups = new Dictionary<string, string>();
-                Logger.LogAction(LogLevel.Warning, "Main groups could not be loaded.");
+                Logger.LogAction(LogLevel.LogWarning, "Main groups could not be loaded.");
             }
         }
 

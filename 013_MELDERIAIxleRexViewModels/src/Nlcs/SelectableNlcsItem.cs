@@ -9,7 +9,6 @@ using MELDERIA.IxleRex.Core.Constants;
 using MELDERIA.IxleRex.Core.Enumerations;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Models.CustomLibrary;
-using MELDERIA.IxleRex.Data.Models.Nlcs;
 using MELDERIA.IxleRex.Interfaces.Models;
 using MELDERIA.IxleRex.Nlcs.Data.Models;
 using MELDERIA.IxleRex.ViewModels.Enumerations;
@@ -114,7 +113,7 @@ public class SelectableNlcsItem : ViewModelBase, IDisposable, ISelectableNlcsIte
             // Groups may yield null and other types an empty string; RefreshPreview skips both.
             return _type switch
             {
-                NlcsObjectBrowserType.Group => Layer?.PreviewImageUrl,
+                NlcsObjectBrowserType.Layer => Layer?.PreviewImageUrl,
                 _ => Insert?.PreviewImageUrl ?? string.Empty,
             };
         }
@@ -134,7 +133,7 @@ public class SelectableNlcsItem : ViewModelBase, IDisposable, ISelectableNlcsIte
         {
             return _type switch
             {
-                NlcsObjectBrowserType.Group => Layer?.LayerName,
+                NlcsObjectBrowserType.Layer => Layer?.LayerName,
                 _ => Insert?.FullName ?? string.Empty,
             };
         }
@@ -161,6 +160,11 @@ public class SelectableNlcsItem : ViewModelBase, IDisposable, ISelectableNlcsIte
     ///     Checks if item has been removed from custom library.
     /// </summary>
     /// <returns>True if missing.</returns>
+    public Core.Settings.Models.NlcsItem ConvertToNlcsItem()
+    {
+        return new Core.Settings.Models.NlcsItem(NlcsId, Layer, MainGroup, Insert);
+    }
+
     public bool HasBeenRemoved()
     {
         if (_isCustomLayer)
@@ -232,15 +236,15 @@ public class SelectableNlcsItem : ViewModelBase, IDisposable, ISelectableNlcsIte
         if (_nlcsService != null)
         {
             // Builds the type code from the browser type and aspect, e.g. Hatching with
-            // NlcsAspect.Three gives "AN". Groups give "G", and aspects other than Two and Three
+            // NlcsAspect.Hidden gives "AN". Groups give "G", and aspects other than Profile and Hidden
             // add no suffix.
             var type = _type == NlcsObjectBrowserType.Symbol ? "S" : _type == NlcsObjectBrowserType.Hatching ? "A" : "G";
 
-            if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Two)
+            if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Profile)
             {
                 type += "D";
             }
-            else if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Three)
+            else if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Hidden)
             {
                 type += "N";
             }

@@ -153,8 +153,8 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
 
         public LineWeight LineWeightOverride
         {
-            // Null is only possible before the first assignment; callers then see Unset.
-            get => _lineWeightOverride ?? LineWeight.Unset;
+            // Null is only possible before the first assignment; callers then see ByLayer.
+            get => _lineWeightOverride ?? LineWeight.ByLayer;
             set
             {
                 if (_lineWeightOverride != value)
@@ -206,7 +206,7 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
             FillColorOverride = EntityColor.ByLayer();
             LineColorOverride = EntityColor.ByLayer();
             LineTypeOverride = "ByLayer";
-            LineWeightOverride = LineWeight.Unset;
+            LineWeightOverride = LineWeight.ByLayer;
         }
 
         private IDictionary<string, Func<object, object>> CreateTelemetryDefinitions()

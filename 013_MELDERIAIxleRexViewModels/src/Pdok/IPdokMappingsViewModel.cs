@@ -11,6 +11,7 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
         bool IsBrkSelected { get; set; }
 
         IEnumerable<IEditBgtMappingViewModel> BgtMappings { get; set; }
+        IEnumerable<IEditBrkMappingViewModel> BrkMappings { get; }
         IPdokTheme SelectedTheme { get; set; }
         IEnumerable<IPdokTheme> BgtThemes { get; set; }
         /// <summary>

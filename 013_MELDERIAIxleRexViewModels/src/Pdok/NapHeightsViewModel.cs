@@ -281,7 +281,7 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
 
         private async Task InitializePdokStatusUrlsAsync()
         {
-            _pdokStatusUrl = await _pdokService.GetPdokStateUrl(PdokDatasetState.NapHeights);
+            _pdokStatusUrl = await _pdokService.GetPdokStateUrl(PdokDatasetState.Ahn);
         }
     }
 }

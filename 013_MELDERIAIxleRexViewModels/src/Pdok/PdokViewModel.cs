@@ -475,7 +475,7 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 		Datasets = Enum.GetValues(typeof(PdokDataset)).Cast<PdokDataset>();
 		ZoomFactors = Enum.GetValues(typeof(ZoomFactor)).Cast<ZoomFactor>();
 		// The default zoom level is 14, the same level the BGT background map always requests.
-		_zoomFactor = ZoomFactor.ZoomLevel14;
+		_zoomFactor = ZoomFactor.Standard;
 		MapViewModel = mapViewModel;
 		NapHeightsViewModel = napHeightsViewModel;
 		ContentGroups = new ExpanderGroup(new ExpanderGroupItem(_pdokSettings.OpenExpander_PdokTopography.GetValueOrDefault(), "Topography", delegate(bool b)
@@ -620,7 +620,7 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 	private async Task<bool> ChooseArea()
 	{
 		IsSelectingArea = true;
-		SelectedArea = _selectionHandler.SelectEntity<IPolyline>(Resource.GetTranslatedValueByKey("PromptMessages_SelectPolyline"), Resource.GetTranslatedValueByKey("PromptMessages_InvalidSelection_Polyline"), DBObjectOpenMode.forRead);
+		SelectedArea = _selectionHandler.SelectEntity<IPolyline>(Resource.GetTranslatedValueByKey("PromptMessages_SelectPolyline"), Resource.GetTranslatedValueByKey("PromptMessages_InvalidSelection_Polyline"), DBObjectOpenMode.ForRead);
 		if (SelectedArea != null)
 		{
 			SelectedPhotoTiles = await _pdokService.PostAerialPhotoTilesRequest(SelectedArea.GetCoordinatesInMeters(_documentManager.ActiveDocument.Units), ZoomFactorValue, AerialPhotoYear);
@@ -721,7 +721,7 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 	{
 		_aerialPhotoVersions = await _pdokService.GetAerialPhotoYears();
 		// Infrared offers every year except 2021.
-		_infraredPhotoVersions = _aerialPhotoVersions.Where((AerialPhotoVersion v) => v != AerialPhotoVersion.Y2021);
+		_infraredPhotoVersions = _aerialPhotoVersions.Where((AerialPhotoVersion v) => v != AerialPhotoVersion.Ortho2021);
 	}
 
 	private void SelectThemesFeatureTypes()
@@ -807,7 +807,7 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 		if (SelectedArea != null)
 		{
 			// Millimeter is used when no document is open, so the conversion still has a unit.
-			Units displayUnits = ((_documentManager.ActiveDocument != null) ? _documentManager.ActiveDocument.Units : Units.Millimeter);
+			Units displayUnits = ((_documentManager.ActiveDocument != null) ? _documentManager.ActiveDocument.Units : Units.Millimeters);
 			SelectedPhotoTiles = await _pdokService.PostAerialPhotoTilesRequest(SelectedArea.GetCoordinatesInMeters(displayUnits), ZoomFactorValue, AerialPhotoYear);
 		}
 	}
@@ -831,7 +831,7 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 				PdokDataset? selectedDataset = SelectedDataset;
 				// The 10 limit is in the units returned by GetAreaIn and does not apply to aerial
 				// photos. The message shows the same 10, so the two values must change together.
-				if (selectedDataset.GetValueOrDefault() != PdokDataset.Aerial && SelectedArea.GetAreaIn(_documentManager.ActiveDocument) > 10.0)
+				if (selectedDataset.GetValueOrDefault() != PdokDataset.Aerial && SelectedArea.GetAreaIn(_documentManager.ActiveDocument, Units.Kilometers) > 10.0)
 				{
 					CannotStartMessage = string.Format(_languageResourceManager.GetTranslatedTextValue("Pdok", "CannotStart", "TooLarge"), 10);
 					return false;
@@ -870,7 +870,7 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 	{
 		return new Dictionary<string, double>
 		{
-			["Oppervlakte"] = (SelectedArea?.GetAreaIn(_documentManager.ActiveDocument) ?? 0.0),
+			["Oppervlakte"] = (SelectedArea?.GetAreaIn(_documentManager.ActiveDocument, Units.Kilometers) ?? 0.0),
 			["Aantal tegels"] = ((SelectedDataset == PdokDataset.Aerial) ? (SelectedPhotoTiles?.Count() ?? 0) : 0),
 			["Aantal onderdelen"] = ((SelectedDataset == PdokDataset.Bgt) ? (BgtThemes?.Where((SelectableItem<IPdokTheme> t) => t.IsSelected)?.Count() ?? 0) : ((SelectedDataset == PdokDataset.Brk) ? (BrkThemes?.Where((SelectableItem<IPdokTheme> t) => t.IsSelected)?.Count() ?? 0) : 0))
 		};
@@ -882,15 +882,14 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 		PdokDataset? selectedDataset = SelectedDataset;
 		if (selectedDataset.GetValueOrDefault() == PdokDataset.Brk)
 		{
-			state = PdokDatasetState.BrkSelected;
+			state = PdokDatasetState.Brk;
 		}
 		else
 		{
 			selectedDataset = SelectedDataset;
 			PdokDataset pdokDataset = PdokDataset.Bgt;
-			// BGT without the background map gives BgtSelected, and BGT with it gives
-			// BgtBackgroundMapSelected. No dataset, or any case not matched, falls back to
-			// BrkSelected.
+			// BGT without the background map gives Bgt, and BGT with it gives BgtMap. No dataset,
+			// or any case not matched, falls back to Brk.
 			if (!(selectedDataset.GetValueOrDefault() == pdokDataset && selectedDataset.HasValue) || UseBgtBackgroundMap)
 			{
 				selectedDataset = SelectedDataset;
@@ -900,7 +899,7 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 					selectedDataset = SelectedDataset;
 					if (selectedDataset.GetValueOrDefault() == PdokDataset.Gwsw)
 					{
-						state = PdokDatasetState.GwswSelected;
+						state = PdokDatasetState.Gwsw;
 					}
 					else
 					{
@@ -908,22 +907,22 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 						if (selectedDataset.GetValueOrDefault() != PdokDataset.Aerial || UseInfraRed)
 						{
 							selectedDataset = SelectedDataset;
-							state = ((selectedDataset.GetValueOrDefault() == PdokDataset.Aerial && UseInfraRed) ? PdokDatasetState.InfraRedSelected : PdokDatasetState.BrkSelected);
+							state = ((selectedDataset.GetValueOrDefault() == PdokDataset.Aerial && UseInfraRed) ? PdokDatasetState.Infrared : PdokDatasetState.Brk);
 						}
 						else
 						{
-							state = PdokDatasetState.AerialPhotoSelected;
+							state = PdokDatasetState.Aerial;
 						}
 					}
 				}
 				else
 				{
-					state = PdokDatasetState.BgtBackgroundMapSelected;
+					state = PdokDatasetState.BgtMap;
 				}
 			}
 			else
 			{
-				state = PdokDatasetState.BgtSelected;
+				state = PdokDatasetState.Bgt;
 			}
 		}
 		PdokStatusUrl = await _pdokService.GetPdokStateUrl(state);

@@ -103,9 +103,9 @@ public class KlicSettingsViewModel : ViewModelBase, IKlicSettingsViewModel
 
 		// A null from the colour dialog is taken as cancel and keeps the current colour, so
 		// cancelling never clears it.
-		CommandEditAnnotationColor = new RelayCommand(_ => AnnotationColor = PickColor(AnnotationColor) ?? AnnotationColor, description: "Settings - KLIC - Bewerk annotatiekleur");
-		CommandEditDimensionColor = new RelayCommand(_ => DimensionColor = PickColor(DimensionColor) ?? DimensionColor, description: "Settings - PDOK - Bewerk maatvoeringkleur");
-		CommandEditEvZoneColor = new RelayCommand(_ => EvZoneColor = PickColor(EvZoneColor) ?? EvZoneColor, description: "Settings - PDOK - Bewerk EV-zonekleur");
+		CommandEditAnnotationColor = new RelayCommand(_ => AnnotationColor = PickColor(AnnotationColor) ?? AnnotationColor, actionName: "Settings - KLIC - Bewerk annotatiekleur");
+		CommandEditDimensionColor = new RelayCommand(_ => DimensionColor = PickColor(DimensionColor) ?? DimensionColor, actionName: "Settings - PDOK - Bewerk maatvoeringkleur");
+		CommandEditEvZoneColor = new RelayCommand(_ => EvZoneColor = PickColor(EvZoneColor) ?? EvZoneColor, actionName: "Settings - PDOK - Bewerk EV-zonekleur");
 
 		// Reset sets both colour and line weight to null, which is the stored "no override" state,
 		// unlike cancelling the picker, which keeps the old value.

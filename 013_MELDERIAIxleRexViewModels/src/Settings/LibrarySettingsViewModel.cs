@@ -32,8 +32,8 @@ public class LibrarySettingsViewModel : ViewModelBase, ILibrarySettingsViewModel
 		_languageResourceManager = languageResourceManager;
 		LibrarySettings = librarySettings;
 
-		CommandEditSaveFolder = new RelayCommand(_ => UpdateLibraryFile(), description: "Settings - Eigen biblioteek - Bestandslocatie");
-		CommandResetFileToDefault = new RelayCommand(_ => ResetLibraryToDefault(), description: "");
+		CommandEditSaveFolder = new RelayCommand(_ => UpdateLibraryFile(), actionName: "Settings - Eigen biblioteek - Bestandslocatie");
+		CommandResetFileToDefault = new RelayCommand(_ => ResetLibraryToDefault(), actionName: "");
 	}
 
 	/// <summary>

@@ -20,24 +20,24 @@ public class PdokSettingsViewModel : ViewModelBase, IPdokSettingsViewModel
 	public IEnumerable<TextHeight> TextHeightOptions { get; set; }
 
 	/// <summary>
-	/// With no PdokSettings the getter falls back to Height18. The setter only writes when the
+	/// With no PdokSettings the getter falls back to T18. The setter only writes when the
 	/// value differs and raises no change notification.
 	/// </summary>
 	public TextHeight TextHeightOverrideAnnotations
 	{
-		get => PdokSettings?.TextHeightOverrideAnnotations ?? TextHeight.Height18;
+		get => PdokSettings?.TextHeightOverrideAnnotations ?? TextHeight.T18;
 		set { if (PdokSettings?.TextHeightOverrideAnnotations != value) { PdokSettings.TextHeightOverrideAnnotations = value; } }
 	}
 
 	public TextHeight TextHeightOverrideStreetnames
 	{
-		get => PdokSettings?.TextHeightOverrideStreetnames ?? TextHeight.Height18;
+		get => PdokSettings?.TextHeightOverrideStreetnames ?? TextHeight.T18;
 		set { if (PdokSettings?.TextHeightOverrideStreetnames != value) { PdokSettings.TextHeightOverrideStreetnames = value; } }
 	}
 
 	public TextHeight TextHeightOverrideBuildingnumber
 	{
-		get => PdokSettings?.TextHeightOverrideBuildingnumber ?? TextHeight.Height18;
+		get => PdokSettings?.TextHeightOverrideBuildingnumber ?? TextHeight.T18;
 		set { if (PdokSettings?.TextHeightOverrideBuildingnumber != value) { PdokSettings.TextHeightOverrideBuildingnumber = value; } }
 	}
 

@@ -49,9 +49,9 @@ public class TableSettingsViewModel : ViewModelBase, ITableSettingsViewModel
 
 		TableSettings = tableSettings;
 		// A null from the colour dialog means cancel and keeps the current colour.
-		CommandEditTitleColor = new RelayCommand(_ => TitleColor = SelectColor(TitleColor) ?? TitleColor, description: $"Settings - Tabel - Bewerk titelkleur");
-		CommandEditHeaderColor = new RelayCommand(_ => HeaderColor = SelectColor(HeaderColor) ?? HeaderColor, description: $"Settings - Tabel - Bewerk headerkleur");
-		CommandEditDataColor = new RelayCommand(_ => DataColor = SelectColor(DataColor) ?? DataColor, description: $"Settings - Tabel - Bewerk datakleur");
+		CommandEditTitleColor = new RelayCommand(_ => TitleColor = SelectColor(TitleColor) ?? TitleColor, actionName: $"Settings - Tabel - Bewerk titelkleur");
+		CommandEditHeaderColor = new RelayCommand(_ => HeaderColor = SelectColor(HeaderColor) ?? HeaderColor, actionName: $"Settings - Tabel - Bewerk headerkleur");
+		CommandEditDataColor = new RelayCommand(_ => DataColor = SelectColor(DataColor) ?? DataColor, actionName: $"Settings - Tabel - Bewerk datakleur");
 		// Lists every TextHeight in declaration order for the height choices.
 		TextHeights = ((TextHeight[])Enum.GetValues(typeof(TextHeight))).Cast<TextHeight>();
 	}

@@ -93,18 +93,18 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
         }
 
         /// <summary>
-        /// Builds an empty child under parent; the library code gets "S" for sparse line types and
-        /// "A" for patterns, e.g. main group "X" gives "SX" or "AX".
+        /// Builds an empty child under parent; the library code gets "S" for symbols and
+        /// "A" for hatchings, e.g. main group "X" gives "SX" or "AX".
         /// </summary>
         public static CustomInsert CreateChild(int id, INlcsObject parent, NlcsRecordType type)
         {
             string bib = parent.MainGroup;
 
-            if (type == NlcsRecordType.SparseLineType)
+            if (type == NlcsRecordType.Symbol)
             {
                 bib = "S" + bib;
             }
-            else if (type == NlcsRecordType.Pattern)
+            else if (type == NlcsRecordType.Hatching)
             {
                 bib = "A" + bib;
             }
@@ -161,12 +161,12 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
             {
                 filePath = customInsert.FilePath;
             }
-            else if (type == NlcsRecordType.SparseLineType)
+            else if (type == NlcsRecordType.Symbol)
             {
                 // For example, library "B" and full name "N" resolve to NlcsSymbolsFolder\B\N.dwg.
                 filePath = Path.Combine(ApplicationFolders.NlcsSymbolsFolder, original.Bib, $"{original.FullName}.dwg");
             }
-            else if (type == NlcsRecordType.Pattern)
+            else if (type == NlcsRecordType.Hatching)
             {
                 filePath = Path.Combine(ApplicationFolders.SupportFolder, $"{original.FullName}.pat");
             }

@@ -7,7 +7,6 @@ using MELDERIA.Desktop.Common.Enumerations;
 using MELDERIA.Desktop.Common.Extensions;
 using MELDERIA.Desktop.Common.Utils;
 using MELDERIA.IxleRex.AutoCADInterface.Utils;
-using MELDERIA.IxleRex.Core.FunctionHandlers;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Settings;
 using MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs;
@@ -318,7 +317,7 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
         {
             if (!(LibraryObjects.FirstOrDefault(x => x.Id == id) is CustomLibraryObject libraryObject))
             {
-                Logger.LogAction(LogLevel.Warning, $"Custom layer with id {id} was not found in the custom library.");
+                Logger.LogAction(LogLevel.LogWarning, $"Custom layer with id {id} was not found in the custom library.");
                 return null;
             }
 
@@ -329,7 +328,7 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
         {
             if (!(Symbols.FirstOrDefault(x => x.Id == id) is CustomInsert symbol))
             {
-                Logger.LogAction(LogLevel.Warning, $"Custom symbol with id {id} was not found in the custom library.");
+                Logger.LogAction(LogLevel.LogWarning, $"Custom symbol with id {id} was not found in the custom library.");
                 return null;
             }
 
@@ -340,7 +339,7 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
         {
             if (!(Hatchings.FirstOrDefault(x => x.Id == id) is CustomInsert hatching))
             {
-                Logger.LogAction(LogLevel.Warning, $"Custom hatching with id {id} was not found in the custom library.");
+                Logger.LogAction(LogLevel.LogWarning, $"Custom hatching with id {id} was not found in the custom library.");
                 return null;
             }
 
@@ -554,7 +553,7 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
             }
             else
             {
-                Logger.LogAction(LogLevel.Error, "Save action could not be completed because there is no specified save location.");
+                Logger.LogAction(LogLevel.LogError, "Save action could not be completed because there is no specified save location.");
                 _errorHandler.ShowMessage(MessageOption.GenerateOkOption(), "Settings_Library_SaveToFile_FileNotSpecified");
             }
 

@@ -10,6 +10,7 @@ using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Interfaces.Models;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 
 namespace MELDERIA.IxleRex.Core.Utils.PdfUtils;
@@ -54,6 +55,8 @@ public class PdfDocumentWrapper : IPdfDocument
 
 		// Makes the code-page encodings available to the process.
 		Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+		// PDFsharp finds no fonts by itself; it is given the machine's TrueType fonts.
+		GlobalFontSettings.FontResolver ??= new MachineFontResolver();
 
 		Font = new XFont("Arial", 7);
 		FontTableHeader = new XFont("Arial", 7, XFontStyleEx.Bold);
@@ -81,9 +84,9 @@ public class PdfDocumentWrapper : IPdfDocument
 	public bool UseLandScapePages { get; set; }
 
     [Obsolete]
-    public void AddText(string text, int offsetHorizontal = 0, bool newLine = false, int maxWidth = 0)
+    public void AddText(string text, int offsetHorizontal = 0, bool newLine = false, int maxWidth = 0, bool bold = false)
     {
-	    Add(text, Font, newLine, offsetHorizontal, maxWidth);
+	    Add(text, bold ? new XFont(Font.FontFamily.Name, Font.Size, XFontStyleEx.Bold) : Font, newLine, offsetHorizontal, maxWidth);
     }
 
     [Obsolete]
@@ -157,7 +160,7 @@ public class PdfDocumentWrapper : IPdfDocument
         }
         else
         {
-            Logger.LogAction(LogLevel.Debug, $"Image file {filePath} could not be found.");
+            Logger.LogAction(LogLevel.LogDebug, $"Image file {filePath} could not be found.");
         }
     }
 
@@ -186,7 +189,7 @@ public class PdfDocumentWrapper : IPdfDocument
 	        }
 	        else
 	        {
-		        Logger.LogAction(LogLevel.Debug, $"The image {image.FilePath} could not be found. Omitting image.");
+		        Logger.LogAction(LogLevel.LogDebug, $"The image {image.FilePath} could not be found. Omitting image.");
 	        }
         }
 

@@ -1,4 +1,5 @@
 using MELDERIA.IxleRex.Data.DataModels.GeoData;
+using MELDERIA.IxleRex.Interfaces.Models;
 using MELDERIA.IxleRex.Interfaces.Models.BAG3D;
 using MELDERIA.IxleRex.Data.Utils;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ namespace MELDERIA.IxleRex.Data.DataModels.GeoData
     /// </summary>
     public class ElementMetaDataEntry : IElementMetaDataEntry
     {
-        public ElementMetaDataEntry(string name, string value, bool useAsHeader, EntityColor displayColor)
+        public ElementMetaDataEntry(string name, string value, bool useAsHeader, EntityColor displayColor = null)
         {
             Name = name;
             Value = value;

@@ -242,7 +242,7 @@ public class CheckReportDetailsViewModel : ViewModelBase, ICheckReportDetailsVie
 
 	private void OpenProperties()
 	{
-		_documentManager.ActiveDocument.SendCommand(AutoCADCommands.DDMODIFY);
+		_documentManager.ActiveDocument.SendCommand(AutoCADCommands.Properties);
 	}
 
 	private void RunRepair()

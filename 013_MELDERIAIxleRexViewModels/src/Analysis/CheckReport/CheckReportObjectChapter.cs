@@ -121,27 +121,27 @@ public class CheckReportObjectChapter : CheckReportChapter<ICheckReportObjectIte
         // key; renaming one side alone breaks the lookup.
         return new[]
         {
-            viewModelFactory.CreateCheckReportFilter(
+            viewModelFactory.CreateCheckReportFilter<ICheckReportObjectItemViewModel>(
                 nameof(ShowCorrectObjects),
                 (!checkerSettings.IncludeCorrectObjects).GetValueOrDefault(),
                 x => !x.IsValid
             ),
-            viewModelFactory.CreateCheckReportFilter(
+            viewModelFactory.CreateCheckReportFilter<ICheckReportObjectItemViewModel>(
                 nameof(FilterObjects_IncorrectColor),
                 checkerSettings.FilterObjects_IncorrectColor.GetValueOrDefault(),
                 x => !x.IsValidColor
             ),
-            viewModelFactory.CreateCheckReportFilter(
+            viewModelFactory.CreateCheckReportFilter<ICheckReportObjectItemViewModel>(
                 nameof(FilterObjects_IncorrectLineType),
                 checkerSettings.FilterObjects_IncorrectLineType.GetValueOrDefault(),
                 x => !x.IsValidLineType
             ),
-            viewModelFactory.CreateCheckReportFilter(
+            viewModelFactory.CreateCheckReportFilter<ICheckReportObjectItemViewModel>(
                 nameof(FilterObjects_IncorrectLineWeight),
                 checkerSettings.FilterObjects_IncorrectLineWeight.GetValueOrDefault(),
                 x => !x.IsValidLineWeight
             ),
-            viewModelFactory.CreateCheckReportFilter(
+            viewModelFactory.CreateCheckReportFilter<ICheckReportObjectItemViewModel>(
                 nameof(FilterObjects_IncorrectLayer),
                 checkerSettings.FilterObjects_IncorrectLayer.GetValueOrDefault(),
                 x => !x.IsOnCorrectLayer

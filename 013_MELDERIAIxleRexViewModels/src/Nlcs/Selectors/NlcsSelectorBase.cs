@@ -1,3 +1,19 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows.Input;
+using MELDERIA.Desktop.Common.Models;
+using MELDERIA.IxleRex.AutoCADInterface.Documents;
+using MELDERIA.IxleRex.AutoCADInterface.Entities;
+using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
+using MELDERIA.IxleRex.Core.Enumerations;
+using MELDERIA.IxleRex.Core.Interfaces;
+using MELDERIA.IxleRex.Core.Settings;
+using MELDERIA.IxleRex.Core.Settings.Models;
+using MELDERIA.IxleRex.Interfaces.Models;
+using MELDERIA.IxleRex.Nlcs.Data.Models;
+using MELDERIA.IxleRex.ViewModels.Enumerations;
+using MELDERIA.IxleRex.ViewModels.Interfaces;
+
 namespace MELDERIA.IxleRex.ViewModels.Nlcs.Selectors;
 
 /// <summary>
@@ -245,18 +261,18 @@ public abstract class NlcsSelectorBase : ViewModelBase, IViewModelBase, INlcsSel
             Selection != null)
         {
             // The layer code starts with S for symbols, A for hatchings and G otherwise, and gets
-            // D or N appended for the IFD or IFN aspect.
+            // D or N appended for the Profile or Hidden aspect.
             string nlcsLayerID = _type == NlcsObjectBrowserType.Symbol
                                 ? "S"
                                 : _type == NlcsObjectBrowserType.Hatching
                                     ? "A"
                                     : "G";
 
-            if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.IFD)
+            if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Profile)
             {
                 nlcsLayerID += "D";
             }
-            else if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.IFN)
+            else if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Hidden)
             {
                 nlcsLayerID += "N";
             }

@@ -1,3 +1,20 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows.Input;
+using MELDERIA.Desktop.Common.Models;
+using MELDERIA.IxleRex.AutoCADInterface.Documents;
+using MELDERIA.IxleRex.AutoCADInterface.Entities;
+using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
+using MELDERIA.IxleRex.Core.Enumerations;
+using MELDERIA.IxleRex.Core.Interfaces;
+using MELDERIA.IxleRex.Core.Settings;
+using MELDERIA.IxleRex.Core.Settings.Models;
+using MELDERIA.IxleRex.Interfaces.Models;
+using MELDERIA.IxleRex.Nlcs.Data.Models;
+using MELDERIA.IxleRex.ViewModels.Enumerations;
+using MELDERIA.IxleRex.ViewModels.Interfaces;
+using MELDERIA.IxleRex.Core.Extensions;
+
 namespace MELDERIA.IxleRex.ViewModels.Nlcs.Selectors;
 
 /// <summary>

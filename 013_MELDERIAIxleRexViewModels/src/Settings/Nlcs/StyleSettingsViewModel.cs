@@ -1,6 +1,5 @@
 using MELDERIA.IxleRex.Core.Settings;
 using MELDERIA.IxleRex.ViewModels.Interfaces;
-using MELDERIA.IxleRex.Core.Languages;
 using MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,9 @@
+namespace MELDERIA.IxleRex.AutoCADInterface.Utils
+{
+    public interface ISupportFolderHelper
+    {
+        void AddFolder(string folder);
+
+        void RemoveFolder(string folder);
+    }
+}

@@ -1,0 +1,44 @@
+// Stand-in for AutoCAD (Autodesk.AutoCAD.Runtime): base classes, the command attribute and the extension-application contract.
+namespace Autodesk.AutoCAD.Runtime
+{
+    public class DisposableWrapper : MarshalByRefObject, IDisposable
+    {
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose()
+        {
+            if (IsDisposed) return;
+            IsDisposed = true;
+            OnDispose();
+        }
+
+        protected virtual void OnDispose() { }
+    }
+
+    public class RXObject : DisposableWrapper { }
+
+    public class RXClass : RXObject
+    {
+        internal RXClass(string name, string dxfName) { Name = name; DxfName = dxfName; }
+        public string Name { get; }
+        public string DxfName { get; }
+    }
+
+    public class Exception : System.Exception
+    {
+        public Exception(string errorStatus) : base(errorStatus) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class CommandMethodAttribute : Attribute
+    {
+        public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
+        public string GlobalName { get; }
+    }
+
+    public interface IExtensionApplication
+    {
+        void Initialize();
+        void Terminate();
+    }
+}

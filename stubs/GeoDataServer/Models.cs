@@ -1,0 +1,154 @@
+// Stand-in for the maker's back end: the JSON shapes that the add-in's clients send and read.
+using System.Globalization;
+using System.Text.Json;
+
+namespace GeoDataServer;
+
+public record C(double X, double Y, double Z = 0);
+
+public record EC(short IndexAci, int R = 0, int G = 0, int B = 0, bool IsRGB = false)
+{
+    public static EC Aci(int index) => new((short)index);
+    public static readonly EC ByLayer = new(256);
+    public bool Same(EC o) => IsRGB || o.IsRGB ? IsRGB == o.IsRGB && R == o.R && G == o.G && B == o.B : IndexAci == o.IndexAci;
+    public override string ToString() => IsRGB ? $"{R},{G},{B}" : IndexAci.ToString(CultureInfo.InvariantCulture);
+}
+
+public record LP(int NlcsId, string MainGroup, string LayerName, EC Color, string LineType, double LineWeight, string? PreviewImageUrl = null);
+
+public record MetaEntry(string Name, string Value, bool UseAsHeader = false, EC? DisplayColor = null);
+
+public record Meta(List<MetaEntry> Data);
+
+public record HyperLink(string Name, string Url, string? Description = null);
+
+// DrawableEntityTypes on the wire: Polyline 0, Arc 1, Hatch 2, Label 3, Symbol 4, Aggregate 5, LineString 7, Point 8.
+public class DE
+{
+    public List<C> Coordinates { get; set; } = new();
+    public int EntityType { get; set; }
+    public LP? LayerProperties { get; set; }
+    public EC? OverrideColor { get; set; }
+    public double? OverrideLineWeight { get; set; }
+    public string? OverrideLineType { get; set; }
+    public HyperLink? HyperLink { get; set; }
+    public Meta? MetaData { get; set; }
+    public string? SymbolName { get; set; }
+    public string? TextCode { get; set; }
+    public EC? FillColor { get; set; }
+    public bool FillPattern { get; set; }
+    public string? LabelText { get; set; }
+    public string? AggregateName { get; set; }
+    public List<DE> Elements { get; set; } = new();
+    public List<DE>? OuterProfile { get; set; }
+    public List<DE>? InnerProfile { get; set; }
+    public double AngleRadians { get; set; }
+}
+
+public record DrawingModel(Dictionary<string, List<DE>> DrawingItemsPerGroup, Dictionary<string, int> NumberOfDrawingItemsPerGroup);
+
+public record Ovr(int Id, EC? FillColor, EC? LineColor, string? LineType, double LineWeight, string? Theme);
+
+public class Tile
+{
+    public int Column { get; set; }
+    public int Row { get; set; }
+    public double BottomLeftX { get; set; }
+    public double BottomLeftY { get; set; }
+    public double TopRightX { get; set; }
+    public double TopRightY { get; set; }
+    public string? FilePath { get; set; }
+}
+
+// One body type for every PDOK job and the tile request; each job reads the members its request has.
+public class PdokReq
+{
+    public List<C>? BoundaryPoints { get; set; }
+    public List<C>? BoundaryCoordinates { get; set; }
+    public List<string>? BgtThemes { get; set; }
+    public List<string>? BrkThemes { get; set; }
+    public List<string>? GwswThemes { get; set; }
+    public bool FillPattern { get; set; }
+    public List<Ovr>? Overrides { get; set; }
+    public string? TextHeightBuildingNumber { get; set; }
+    public string? TextHeightStreetnames { get; set; }
+    public string? TextHeightAnnotations { get; set; }
+    public bool AddNumbersToParcels { get; set; }
+    public bool AddTownshipToParcels { get; set; }
+    public bool AddAreaToParcels { get; set; }
+    public uint DeltaX { get; set; }
+    public uint DeltaY { get; set; }
+    public string? TextCode { get; set; }
+    public bool UseGroundLevel { get; set; }
+    public List<Tile>? Tiles { get; set; }
+    public int TileMatrixValue { get; set; }
+    public int MapType { get; set; }
+    public int Year { get; set; }
+}
+
+public record KlicMap(string? Code, EC? Color, string? Key, string? LineType, double LineWeight, string? AdministratorName);
+
+public class KlicReq
+{
+    public string? KlicFolderPath { get; set; }
+    public List<KlicMap>? Mappings { get; set; }
+    public bool IncludeGeometry { get; set; }
+    public bool IncludeDimensions { get; set; }
+    public bool IncludeAnnotations { get; set; }
+    public bool IncludeAdministratorInLayerName { get; set; }
+    public bool IncludeNumberInLayerName { get; set; }
+    public EC? AnnotationColor { get; set; }
+    public double? AnnotationLineWeight { get; set; }
+    public EC? DimensionColor { get; set; }
+    public double? DimensionLineWeight { get; set; }
+    public EC? EVZoneColor { get; set; }
+    public double? EVZoneLineWeight { get; set; }
+    public string? FilePath { get; set; }
+}
+
+// The custom-library object the NLCS calls post (only the members the answers use).
+public class CustomObj
+{
+    public string? MainGroup { get; set; }
+    public string? ObjectName { get; set; }
+    public string? SubObject01 { get; set; }
+    public string? SubObject02 { get; set; }
+    public string? SubObject03 { get; set; }
+    public string? LayerName { get; set; }
+    public Attr? Attributes_New { get; set; }
+}
+
+public record Attr(EC? Color, string? LineType, double LineWeight);
+
+public record LayerIn(string? Name, EC? Color, string? LineType, double LineWeight, string? Source);
+
+public record ObjectIn(EC? Color, string? DimensionStyleName, string? DisplayName, long EntityHandle, int EntityType, string? HatchPattern,
+    string? Layer, string? LineType, double LineWeight, string? Source, double TextHeight, string? TextStyleName, bool IsExternalObject);
+
+public record StyleIn(string? FontName, string? Name, int Type);
+
+public record CheckerReq(List<LayerIn>? LayerItems, List<ObjectIn>? ObjectItems, List<StyleIn>? StyleItems);
+
+public class JobRejected(string message) : Exception(message);
+
+public static class Json
+{
+    public static void Configure(JsonSerializerOptions o)
+    {
+        o.PropertyNamingPolicy = null;
+        o.DictionaryKeyPolicy = null;
+        o.PropertyNameCaseInsensitive = true;
+        o.ReadCommentHandling = JsonCommentHandling.Skip;
+        o.AllowTrailingCommas = true;
+        o.NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowReadingFromString;
+    }
+
+    public static readonly JsonSerializerOptions Options = Make();
+
+    static JsonSerializerOptions Make()
+    {
+        var o = new JsonSerializerOptions();
+        Configure(o);
+        return o;
+    }
+}

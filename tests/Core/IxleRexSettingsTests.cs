@@ -1,0 +1,72 @@
+using System.IO;
+using MELDERIA.IxleRex.Core.Enumerations;
+using MELDERIA.IxleRex.Core.Settings;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MELDERIA.IxleRex.Tests.Core;
+
+public class IxleRexSettingsTests : IDisposable
+{
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "ixlerex-settings-" + Guid.NewGuid().ToString("N"));
+    private string SettingsFile => Path.Combine(_folder, "settings.json");
+
+    public void Dispose()
+    {
+        if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+    }
+
+    [Fact]
+    public void LoadFromFile_KeepsStoredValues_MigratesOldOnes_AndSavesLaterChanges()
+    {
+        Directory.CreateDirectory(_folder);
+        var oldLibrary = Path.Combine(_folder, "Oldvendor Labs", "library.json");
+        File.WriteAllText(SettingsFile, new JObject
+        {
+            ["GeneralSettings"] = new JObject { ["Scale"] = 500, ["Language"] = new JObject { ["CultureInfoName"] = "en-US" } },
+            ["LibrarySettings"] = new JObject { ["LibrarySaveLocation"] = oldLibrary },
+        }.ToString());
+
+        var settings = IxleRexSettings.LoadFromFile(SettingsFile);
+
+        Assert.Same(settings, IxleRexSettings.LoadedSettings);
+        Assert.Equal(PlotScale.S500, settings.GeneralSettings.Scale);
+        Assert.Equal(Path.Combine(_folder, "Newvendor Studio", "library.json"), settings.LibrarySettings.LibrarySaveLocation);
+        // Sections missing from the file get their defaults.
+        Assert.Equal(NlcsAspect.Top, settings.NlcsSettings.AspectLastSelected);
+        Assert.NotNull(settings.CheckerSettings.Repair_FixLineWeights);
+
+        settings.GeneralSettings.Scale = PlotScale.S1000;
+
+        var saved = JObject.Parse(File.ReadAllText(SettingsFile));
+        Assert.Equal(1000, (int)saved["GeneralSettings"]["Scale"]);
+        Assert.Equal(settings.LibrarySettings.LibrarySaveLocation, (string)saved["LibrarySettings"]["LibrarySaveLocation"]);
+    }
+
+    [Fact]
+    public void LoadFromFile_UnreadableFile_IsReplacedByDefaultsThatAreSavedOnChange()
+    {
+        Directory.CreateDirectory(_folder);
+        File.WriteAllText(SettingsFile, "{ this is not json");
+
+        var settings = IxleRexSettings.LoadFromFile(SettingsFile);
+
+        Assert.Equal(PlotScale.S200, settings.GeneralSettings.Scale);
+        Assert.Equal(200, (int)JObject.Parse(File.ReadAllText(SettingsFile))["GeneralSettings"]["Scale"]);
+
+        settings.GeneralSettings.Scale = PlotScale.S50;
+
+        Assert.Equal(50, (int)JObject.Parse(File.ReadAllText(SettingsFile))["GeneralSettings"]["Scale"]);
+    }
+
+    [Fact]
+    public void LoadFromFile_MissingFile_CreatesItsFolderAndWritesDefaults()
+    {
+        var settings = IxleRexSettings.LoadFromFile(SettingsFile);
+
+        Assert.Equal(TextHeight.T18, settings.GeneralSettings.TextHeight);
+        var reloaded = IxleRexSettings.LoadFromFile(SettingsFile);
+        Assert.Equal(TextHeight.T18, reloaded.GeneralSettings.TextHeight);
+        Assert.Equal(settings.LibrarySettings.LibrarySaveLocation, reloaded.LibrarySettings.LibrarySaveLocation);
+    }
+}
