@@ -20,7 +20,6 @@ using MELDERIA.IxleRex.AutoCADWrappers.Extensions;
 using MELDERIA.IxleRex.AutoCADWrappers.Tables;
 using MELDERIA.IxleRex.AutoCADWrappers.Utils;
 using MELDERIA.IxleRex.Core.Settings;
-using MELDERIA.IxleRex.Interfaces.Extensions;
 using MELDERIA.IxleRex.Interfaces.Models;
 using Line = Autodesk.AutoCAD.DatabaseServices.Line;
 using Surface = Autodesk.AutoCAD.DatabaseServices.Surface;

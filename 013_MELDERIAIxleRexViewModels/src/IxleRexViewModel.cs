@@ -73,6 +73,7 @@ public class IxleRexViewModel : ViewModelBase, IIxleRexViewModel
     public GeneralSettings GeneralSettings { get; }
     public ICommand CommandLogIn { get; }
     public ICommand CommandLogOut { get; }
+    public ICommand CommandOpenInfo { get; set; }
     public bool HasUnseenDownloads
     {
         get => _hasUnseenDownloads;

@@ -20,12 +20,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double PatternScale { get; set; } = 1;
         public double PatternSpace { get; set; } = 1;
         public double PatternAngle { get; set; }
-        public bool PatternDouble { get; set; }
         public bool Associative { get; set; }
-        public double Elevation { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
-        public int NumberOfLoops => Loops.Count;
-        public bool IsSolidFill => PatternName.Equals("SOLID", StringComparison.OrdinalIgnoreCase);
 
         public void SetHatchPattern(HatchPatternType patType, string patName)
         {
@@ -98,7 +94,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
         public string DimensionText { get; set; } = string.Empty;
-        public Point3d TextPosition { get; set; }
         public abstract double Measurement { get; }
 
         public override void SetDatabaseDefaults(Database db)
@@ -144,7 +139,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId MLeaderStyle { get; set; }
         public MText MText { get; set; }
         public ContentType ContentType { get; set; } = ContentType.MTextContent;
-        public Point3d TextLocation { get => MText?.Location ?? Point3d.Origin; set { if (MText != null) MText.Location = value; } }
 
         public int AddLeaderLine(Point3d point) { LeaderPoints.Add(point); return LeaderPoints.Count - 1; }
 
@@ -181,7 +175,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool EnableFrameText { get; set; }
         public bool EnableLanding { get; set; } = true;
         public AngleConstraint FirstSegmentAngleConstraint { get; set; }
-        public AngleConstraint SecondSegmentAngleConstraint { get; set; }
         public double LandingGap { get; set; } = 2;
         public LeaderType LeaderLineType { get; set; } = LeaderType.StraightLeader;
         public int MaxLeaderSegmentsPoints { get; set; } = 2;
@@ -194,9 +187,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (leaderDirection == LeaderDirectionType.LeftLeader) LeftAttachment = type; else RightAttachment = type;
         }
-
-        public TextAttachmentType GetTextAttachmentType(LeaderDirectionType leaderDirection) =>
-            leaderDirection == LeaderDirectionType.LeftLeader ? LeftAttachment : RightAttachment;
 
         public ObjectId PostMLeaderStyleToDb(Database db, string styleName)
         {
@@ -248,7 +238,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SetTextStyle(ObjectId id, int rowTypes) => Each(rowTypes, t => TextStyles[t] = id);
         public void SetTextHeight(double height, int rowTypes) => Each(rowTypes, t => TextHeights[t] = height);
         public void SetColor(Color color, int rowTypes) => Each(rowTypes, t => Colors[t] = color);
-        public double TextHeight(int rowType) => TextHeights.TryGetValue(rowType, out var h) ? h : 0.18;
     }
 
     public class PlotSettings : DBObject { }
@@ -329,8 +318,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Size = ReadPixelSize(SourceFileName);
             IsLoaded = true;
         }
-
-        public void Unload(bool modifyDatabase) => IsLoaded = false;
 
         // Width and height from the file header (PNG, JPEG, BMP, GIF).
         private static Vector2d ReadPixelSize(string path)
@@ -422,13 +409,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal List<Point3d> Vertices = new List<Point3d>();
         internal List<int> Faces = new List<int>();
-        public int SmoothLevel { get; private set; }
-        public int NumberOfVertices => Vertices.Count;
-        public int NumberOfFaces { get { int n = 0; for (int i = 0; i < Faces.Count; i += Faces[i] + 1) n++; return n; } }
 
         public void SetSubDMesh(Point3dCollection vertexArray, Int32Collection indexArray, int smoothLevel)
         {
-            Vertices = vertexArray.ToList(); Faces = indexArray.ToList(); SmoothLevel = smoothLevel;
+            Vertices = vertexArray.ToList(); Faces = indexArray.ToList();
         }
 
         // Triangulates a patch surface by ear clipping in its best-fit plane.
@@ -437,7 +421,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var points = (entity as Surface)?.Boundary ?? throw new Runtime.Exception("eNotApplicable");
             if (points.Count > 3 && points[0] == points[points.Count - 1]) points = points.Take(points.Count - 1).ToList();
             var poly = new Polyline3d();
-            foreach (var p in points) poly.VertexList.Add(new PolylineVertex3d(p));
+            poly.VertexList.AddRange(points);
             var plane = new Plane(points[0], poly.PlaneNormal);
             var flat = points.Select(p => p.Convert2d(plane)).ToList();
             var index = Enumerable.Range(0, flat.Count).ToList();

@@ -42,10 +42,13 @@ namespace Autodesk.AutoCAD.ApplicationServices
     {
         internal int LockCount;
         internal bool Titled;
+        internal bool Closed;
+        internal override bool AutoDelete => Closed;
 
         internal Document(Database database, string name, bool titled)
         {
             Database = database;
+            database.OwnedByDocument = true;
             Name = name;
             Titled = titled;
             Editor = new EditorInput.Editor(this);
@@ -81,7 +84,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
             return !args.Vetoed;
         }
 
-        protected override void OnDispose() => Database.Dispose();
+        protected override void OnDispose()
+        {
+            Database.OwnedByDocument = false;
+            Database.Dispose();
+        }
     }
 
     public sealed class DocumentCollection : DisposableWrapper, IEnumerable
@@ -109,8 +116,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             }
         }
 
-        public Document CurrentDocument => _active;
-
         internal Document AddDocument(Database db, string name, bool titled)
         {
             var doc = new Document(db, name ?? $"Drawing{++_untitled}.dwg", titled);
@@ -126,6 +131,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             Documents.Remove(doc);
             if (_active == doc) { _active = null; MdiActiveDocument = Documents.LastOrDefault(); }
             DocumentDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            doc.Closed = true;
             doc.Dispose();
         }
 
@@ -150,14 +156,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             var db = new Database(false, false);
             db.ReadDwgFile(fileName, FileOpenMode.OpenForReadAndAllShare, true, "");
+            db.ResolveXrefs(false, false);
             var doc = docCol.AddDocument(db, Path.GetFullPath(fileName), true);
             doc.IsReadOnly = forReadOnly;
             return doc;
-        }
-
-        public static void CloseAll(this DocumentCollection docCol)
-        {
-            foreach (Document d in docCol) docCol.Close(d);
         }
     }
 
@@ -169,8 +171,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             Core.Application.DocumentManager.Close(doc);
         }
 
-        public static void CloseAndDiscard(this Document doc) => Core.Application.DocumentManager.Close(doc);
-
         // Nothing is drawn: the preview is a blank image of the asked size.
         public static System.Drawing.Bitmap CapturePreviewImage(this Document doc, uint width, uint height) =>
             new System.Drawing.Bitmap((int)Math.Max(1, width), (int)Math.Max(1, height));
@@ -181,7 +181,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         internal readonly List<Windows.TrayItem> Items = new List<Windows.TrayItem>();
         public int Count => Items.Count;
         public int Add(Windows.TrayItem value) { Items.Add(value); return Items.Count - 1; }
-        public void Remove(Windows.TrayItem value) => Items.Remove(value);
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
@@ -195,19 +194,15 @@ namespace Autodesk.AutoCAD.ApplicationServices
     {
         private Application() { }
 
-        public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
         public static StatusBar StatusBar { get; } = new StatusBar();
         public static object AcadApplication { get; } = new Interop.AcadApplicationObject();
 
-        public static object GetSystemVariable(string name) => Core.Application.GetSystemVariable(name);
-        public static void SetSystemVariable(string name, object value) => Core.Application.SetSystemVariable(name, value);
-        public static void ShowAlertDialog(string message) => DocumentManager.MdiActiveDocument?.Editor.WriteMessage("\n** " + message + " **");
 
         // Loads the partial menu file: its menu group (named after the file) joins the application's menu groups.
         public static string LoadPartialMenu(string fileName)
         {
             if (!File.Exists(fileName)) throw new Runtime.Exception("eFileNotFound");
-            if (DocumentManager.IsApplicationContext == false) throw new Runtime.Exception("eNotApplicable");
+            if (Core.Application.DocumentManager.IsApplicationContext == false) throw new Runtime.Exception("eNotApplicable");
             var name = Path.GetFileNameWithoutExtension(fileName);
             ((Interop.AcadApplicationObject)AcadApplication).Groups.Add(name);
             return name;

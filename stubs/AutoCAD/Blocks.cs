@@ -35,15 +35,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d Origin { get; set; }
         public UnitsValue Units { get; set; }
-        public string Comments { get; set; } = string.Empty;
         public string PathName { get; set; } = string.Empty;
         public ObjectId LayoutId { get; set; }
         public bool IsLayout => !LayoutId.IsNull;
         public bool IsAnonymous => Name != null && Name.StartsWith("*") && !IsLayout;
         public bool IsFromExternalReference => !string.IsNullOrEmpty(PathName);
-        public bool IsUnloaded => IsFromExternalReference && XrefDatabase == null;
         public override bool IsResolved => !IsFromExternalReference || XrefDatabase != null;
-        public bool HasAttributeDefinitions => Entities().OfType<AttributeDefinition>().Any();
 
         internal IEnumerable<Entity> Entities() =>
             Db == null ? Enumerable.Empty<Entity>() : EntityHandles.Select(h => Db.Get<Entity>(h)).Where(e => e != null && !e.IsErased);
@@ -111,20 +108,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal ObjectId BlockId;
         internal List<ObjectId> Bottom = new List<ObjectId>();
 
-        public ObjectIdCollection GetFullDrawOrder(byte honorSortentsMask)
-        {
-            var btr = (BlockTableRecord)BlockId.Target;
-            var ids = btr.Entities().Select(e => e.ObjectId).ToList();
-            return new ObjectIdCollection(Bottom.Where(ids.Contains).Concat(ids.Where(i => !Bottom.Contains(i))).ToArray());
-        }
-
         public void MoveToBottom(ObjectIdCollection objectIds)
         {
             Bottom.RemoveAll(objectIds.Contains);
             Bottom.InsertRange(0, objectIds);
         }
-
-        public void MoveToTop(ObjectIdCollection objectIds) => Bottom.RemoveAll(objectIds.Contains);
     }
 
     public class AttributeCollection : RXObject, IEnumerable
@@ -161,8 +149,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId BlockTableRecord { get => _btr; set => _btr = value; }
         internal BlockTableRecord Definition => _btr.Target as BlockTableRecord;
         public string Name => Definition?.Name ?? string.Empty;
-        public bool IsDynamicBlock => false;
-        public ObjectId DynamicBlockTableRecord => _btr;
         public AttributeCollection AttributeCollection => new AttributeCollection(this);
 
         internal IEnumerable<AttributeReference> Live() =>
@@ -270,19 +256,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Tag { get; set; } = string.Empty;
         public string Prompt { get; set; } = string.Empty;
         public bool Constant { get; set; }
-        public bool Invisible { get; set; }
     }
 
     public class AttributeReference : DBText
     {
         public string Tag { get; set; } = string.Empty;
-        public bool Invisible { get; set; }
 
         public void SetAttributeFromBlock(AttributeDefinition attDef, Matrix3d blockTransform)
         {
             Tag = attDef.Tag;
             TextString = attDef.TextString;
-            Invisible = attDef.Invisible;
             Height = attDef.Height; Rotation = attDef.Rotation; WidthFactor = attDef.WidthFactor;
             Position = attDef.Position; AlignmentPoint = attDef.AlignmentPoint; Normal = attDef.Normal;
             TextStyleId = attDef.TextStyleId;
@@ -389,7 +372,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public object Value { get; set; }
         public string Style { get; set; } = string.Empty;
-        public string TextString { get => Value?.ToString() ?? string.Empty; set => Value = value; }
         public ObjectId BlockTableRecordId { get; set; }
         public CellContentsCollection Contents { get; } = new CellContentsCollection();
     }
@@ -432,14 +414,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int NumColumns => ColumnList.Items.Count;
         public double Width => ColumnList.Items.Sum(c => c.Width);
         public double Height => RowHeights.Sum();
-
-        public void SetSize(int rows, int columns)
-        {
-            while (NumRows > rows) { RowHeights.RemoveAt(NumRows - 1); CellGrid.RemoveAt(CellGrid.Count - 1); }
-            while (NumColumns > columns) { ColumnList.Items.RemoveAt(NumColumns - 1); foreach (var r in CellGrid) r.RemoveAt(r.Count - 1); }
-            if (rows > NumRows) InsertRows(NumRows, RowHeights.Last(), rows - NumRows);
-            if (columns > NumColumns) InsertColumns(NumColumns, ColumnList.Items.Last().Width, columns - NumColumns);
-        }
 
         public void InsertRows(int row, double height, int rows)
         {

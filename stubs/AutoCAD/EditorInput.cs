@@ -54,8 +54,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public sealed class PromptSelectionOptions
     {
         public string MessageForAdding { get; set; }
-        public string MessageForRemoval { get; set; }
-        public bool SingleOnly { get; set; }
     }
 
     public class PromptResult
@@ -126,8 +124,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public SelectionFilter(TypedValue[] value) { Value = value; }
         internal TypedValue[] Value { get; }
-
-        public TypedValue[] GetFilter() => (TypedValue[])Value.Clone();
 
         // Evaluates the DXF filter list: -4 operators "<and", "<or", "<not" ... ">", 0 object type (wildcards, comma lists), 8 layer, 1001 application data.
         internal bool Matches(Entity e)
@@ -217,8 +213,6 @@ namespace Autodesk.AutoCAD.EditorInput
         protected internal abstract bool Update();
     }
 
-    public abstract class DrawJig : Jig { }
-
     // ---- point monitor ----
     public sealed class FullSubentityPath
     {
@@ -265,7 +259,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
 
         public void WriteMessage(string message) => CommandLine?.Invoke(message);
-        public void WriteMessage(string message, params object[] parameter) => WriteMessage(string.Format(message, parameter));
 
         private object Next(string prompt)
         {
@@ -282,8 +275,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return a is Point3d p ? new PromptPointResult(PromptStatus.OK, p) : new PromptPointResult(StatusOf(a), default);
         }
 
-        public PromptPointResult GetPoint(string message) => GetPoint(new PromptPointOptions(message));
-
         public PromptEntityResult GetEntity(PromptEntityOptions options)
         {
             var a = Next(options.Message);
@@ -295,8 +286,6 @@ namespace Autodesk.AutoCAD.EditorInput
         private static PromptEntityResult Picked(ObjectId id, Point3d p) =>
             id.Target is Entity e && !e.IsErased && e.OwnerId.Target is BlockTableRecord
                 ? new PromptEntityResult(PromptStatus.OK, id, p) : new PromptEntityResult(PromptStatus.Error, ObjectId.Null, p);
-
-        public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
 
         // Entities of the current space whose extents hold the point, topmost (last drawn) first.
         private IEnumerable<Entity> HitsAt(Point3d p, IEnumerable<Entity> entities) =>
@@ -343,8 +332,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return new PromptSelectionResult(StatusOf(a), null);
         }
 
-        public PromptSelectionResult GetSelection() => GetSelection(new PromptSelectionOptions());
-
         // All entities in model and paper space that pass the filter; Error when none do.
         public PromptSelectionResult SelectAll(SelectionFilter filter)
         {
@@ -353,8 +340,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 .SelectMany(b => b.Entities()).Where(e => filter == null || filter.Matches(e)).Select(e => e.ObjectId).ToArray();
             return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new IdSelectionSet(ids));
         }
-
-        public PromptSelectionResult SelectAll() => SelectAll(null);
 
         public PromptSelectionResult SelectImplied()
         {
@@ -379,25 +364,14 @@ namespace Autodesk.AutoCAD.EditorInput
             _view = new ViewTableRecord { CenterPoint = value.CenterPoint, Width = value.Width, Height = value.Height };
         }
 
-        public void Regen() { }
-        public void UpdateScreen() { }
-
         // One answer from the queue ends the drag: the sampler takes it, the jig updates, the drag returns its status.
         public PromptResult Drag(Jig jig)
         {
             var prompts = new QueuePrompts(this);
             var sampled = jig.Sampler(prompts);
             if (sampled == SamplerStatus.Cancel || prompts.Status == PromptStatus.Cancel) return new PromptResult(PromptStatus.Cancel);
-            if (jig is EntityJig entityJig) entityJig.Update();
+            if (sampled == SamplerStatus.OK && jig is EntityJig entityJig) entityJig.Update();
             return new PromptResult(prompts.Status);
-        }
-
-        // Raises PointMonitor as if the cursor rested on the point.
-        public void MovePointer(Point3d point)
-        {
-            var db = _document.Database;
-            var hits = HitsAt(point, db.Get<BlockTableRecord>(db.CurrentSpaceId).Entities()).Select(e => new FullSubentityPath(new[] { e.ObjectId })).ToArray();
-            PointMonitor?.Invoke(this, new PointMonitorEventArgs(new InputPointContext(point, hits)));
         }
 
         private sealed class QueuePrompts : JigPrompts

@@ -21,21 +21,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public Transparency(byte alpha) { Alpha = alpha; }
         public byte Alpha { get; }
-        public bool IsByLayer => false;
     }
 
     public class HyperLink : DisposableWrapper
     {
         public string Name { get; set; }
         public string Description { get; set; }
-        public string SubLocation { get; set; }
     }
 
     public class HyperLinkCollection : DisposableWrapper, IEnumerable
     {
         internal List<HyperLink> Items = new List<HyperLink>();
         public int Count => Items.Count;
-        public HyperLink this[int index] => Items[index];
         public void Add(HyperLink item) => Items.Add(item);
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
@@ -89,9 +86,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double LinetypeScale { get; set; } = 1;
         public LineWeight LineWeight { get; set; } = LineWeight.ByLayer;
         public Transparency Transparency { get; set; }
-        public bool Visible { get; set; } = true;
         public HyperLinkCollection Hyperlinks => _hyperlinks ??= new HyperLinkCollection();
-        public ObjectId BlockId => OwnerId;
         public string BlockName => (OwnerId.Target as BlockTableRecord)?.Name ?? string.Empty;
 
         public void SetDatabaseDefaults() => SetDatabaseDefaults(HostApplicationServices.WorkingDatabase);
@@ -107,7 +102,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void Highlight() { }
-        public void Unhighlight() { }
 
         // Geometry in world coordinates; null when the entity has none.
         internal virtual IEnumerable<Point3d> ExtentPoints() => null;
@@ -298,8 +292,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double GetDistanceAtParameter(double value) => DistAtParam(value);
 
-        public double GetParameterAtDistance(double dist) => ParamAtDist(dist);
-
         public Point3d GetPointAtDist(double value)
         {
             if (value < -1e-9 || value > TotalLength + 1e-9) throw new Runtime.Exception("eInvalidInput");
@@ -310,8 +302,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             return EndPoint;
         }
-
-        public Point3d GetPointAtParameter(double value) => GetPointAtDist(DistAtParam(value));
 
         public double GetParameterAtPoint(Point3d point)
         {
@@ -339,8 +329,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new Runtime.Exception("eInvalidInput");
         }
 
-        public Vector3d GetFirstDerivative(Point3d point) => GetFirstDerivative(GetParameterAtPoint(point));
-
         public virtual double Area => Segment.AreaOf(Segments().ToList(), PlaneNormal);
     }
 
@@ -354,7 +342,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public Vector3d Delta => _end - _start;
         public double Length => Delta.Length;
-        public double Angle => new Vector3d(Delta.X, Delta.Y, 0).AngleOnPlane(new Plane());
         public override double EndParam => Length;
         internal override double DistAtParam(double param) => param;
         internal override double ParamAtDist(double dist) => dist;
@@ -395,7 +382,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Arc : Curve
     {
         public Arc() { }
-        public Arc(Point3d center, double radius, double startAngle, double endAngle) : this(center, Vector3d.ZAxis, radius, startAngle, endAngle) { }
         public Arc(Point3d center, Vector3d normal, double radius, double startAngle, double endAngle)
         {
             Center = center; Normal = normal; Radius = radius; StartAngle = startAngle; EndAngle = endAngle;
@@ -434,12 +420,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private bool _closed;
 
         public Polyline() { }
-        public Polyline(int vertices) { }
 
         public override bool Closed { get => _closed; set => _closed = value; }
         public double Elevation { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
-        public double ConstantWidth { get; set; }
         public int NumberOfVertices => Vertices.Count;
         public double Length => TotalLength;
         internal override Vector3d PlaneNormal => Normal;
@@ -451,16 +435,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Vertices.Insert(index, pt); Bulges.Insert(index, bulge); StartWidths.Insert(index, startWidth); EndWidths.Insert(index, endWidth);
         }
 
-        public void RemoveVertexAt(int index)
-        {
-            Vertices.RemoveAt(index); Bulges.RemoveAt(index); StartWidths.RemoveAt(index); EndWidths.RemoveAt(index);
-        }
-
         public Point2d GetPoint2dAt(int index) => index >= 0 && index < Vertices.Count ? Vertices[index] : throw new Runtime.Exception("eInvalidIndex");
-        public Point3d GetPoint3dAt(int index) => ToWorld(GetPoint2dAt(index));
         public double GetBulgeAt(int index) => index >= 0 && index < Bulges.Count ? Bulges[index] : throw new Runtime.Exception("eInvalidIndex");
-        public void SetBulgeAt(int index, double bulge) => Bulges[index] = bulge;
-        public void SetPointAt(int index, Point2d point) => Vertices[index] = point;
 
         private Matrix3d Ecs => Matrix3d.AlignCoordinateSystem(new CoordinateSystem3d(Point3d.Origin + Normal * Elevation, new Plane(Point3d.Origin, Normal).XAxis, new Plane(Point3d.Origin, Normal).YAxis));
         private Point3d ToWorld(Point2d p) => new Point3d(p.X, p.Y, 0).TransformBy(Ecs);
@@ -541,14 +517,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Polyline3d : Curve
     {
-        internal List<PolylineVertex3d> VertexList = new List<PolylineVertex3d>();
+        internal List<Point3d> VertexList = new List<Point3d>();
         private bool _closed;
         public override bool Closed { get => _closed; set => _closed = value; }
         public double Length => TotalLength;
 
         public ObjectId AppendVertex(PolylineVertex3d vertexToAppend)
         {
-            VertexList.Add(vertexToAppend);
+            VertexList.Add(vertexToAppend.Position);
             return Db == null ? ObjectId.Null : Db.Register(vertexToAppend, ObjectId);
         }
 
@@ -556,7 +532,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             var n = VertexList.Count;
             var count = _closed ? n : n - 1;
-            for (int i = 0; i < count; i++) yield return Segment.Line(VertexList[i].Position, VertexList[(i + 1) % n].Position);
+            for (int i = 0; i < count; i++) yield return Segment.Line(VertexList[i], VertexList[(i + 1) % n]);
         }
 
         internal override Vector3d PlaneNormal
@@ -567,7 +543,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 double x = 0, y = 0, z = 0;
                 for (int i = 0; i < VertexList.Count; i++)
                 {
-                    var a = VertexList[i].Position; var b = VertexList[(i + 1) % VertexList.Count].Position;
+                    var a = VertexList[i]; var b = VertexList[(i + 1) % VertexList.Count];
                     x += (a.Y - b.Y) * (a.Z + b.Z); y += (a.Z - b.Z) * (a.X + b.X); z += (a.X - b.X) * (a.Y + b.Y);
                 }
                 var n = new Vector3d(x, y, z);
@@ -575,15 +551,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public override void TransformBy(Matrix3d m) { foreach (var v in VertexList) v.TransformBy(m); }
+        public override void TransformBy(Matrix3d m) => VertexList = VertexList.Select(p => p.TransformBy(m)).ToList();
     }
 
     public class Leader : Curve
     {
         internal List<Point3d> Points = new List<Point3d>();
         public string DimensionStyleName { get; set; } = "Standard";
-        public ObjectId DimensionStyle { get; set; }
-        public int NumVertices => Points.Count;
         public bool AppendVertex(Point3d point) { Points.Add(point); return true; }
         internal override IEnumerable<Segment> Segments()
         {

@@ -6,8 +6,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public static Point2d Origin => new Point2d(0, 0);
-        public double GetDistanceTo(Point2d p) => (p - this).Length;
         public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
         public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static bool operator ==(Point2d a, Point2d b) => a.Equals(b);
@@ -25,7 +23,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public double Length => Math.Sqrt(X * X + Y * Y);
         public static Vector2d operator /(Vector2d v, double d) => new Vector2d(v.X / d, v.Y / d);
-        public static Vector2d operator *(Vector2d v, double d) => new Vector2d(v.X * d, v.Y * d);
     }
 
     public struct Point3d : IEquatable<Point3d>

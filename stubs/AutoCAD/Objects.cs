@@ -39,16 +39,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal long ExtDictHandle;
         internal bool WriteEnabled = true;
         private List<TypedValue> _xdata;
+        internal override bool AutoDelete => Db == null;
 
         public Database Database => Db ?? HostApplicationServices.WorkingDatabase;
         public ObjectId ObjectId => Db == null ? ObjectId.Null : new ObjectId(Db, HandleValue);
         public ObjectId Id => ObjectId;
         public Handle Handle => new Handle(HandleValue);
-        public ObjectId OwnerObjectId => OwnerId;
         internal DBObject Owner => OwnerId.Target;
         public bool IsErased { get; internal set; }
         public bool IsWriteEnabled => WriteEnabled || Db == null;
-        public bool IsNewObject => Db == null;
         public bool IsAProxy => false;
         public virtual AnnotativeStates Annotative { get; set; } = AnnotativeStates.False;
         public ObjectId ExtensionDictionary => Db == null || ExtDictHandle == 0 ? ObjectId.Null : new ObjectId(Db, ExtDictHandle);
@@ -84,8 +83,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (Db != null) Db.TransactionManager.TopTransaction?.Remember(this);
             WriteEnabled = true;
         }
-
-        public void DowngradeOpen() => WriteEnabled = false;
 
         public void Erase() => Erase(true);
 
@@ -201,8 +198,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool Has(string name) => Find(name) != null;
 
-        public bool Has(ObjectId id) => id.Database == Db && Records().Any(r => r.HandleValue == id.HandleValue);
-
         public ObjectId Add(SymbolTableRecord value)
         {
             if (Db == null) throw new Runtime.Exception("eNotInDatabase");
@@ -247,11 +242,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
         public Colors.EntityColor EntityColor => new Colors.EntityColor(Color.ColorIndex);
         public bool IsLocked { get; set; }
-        public bool IsFrozen { get; set; }
-        public bool IsOff { get; set; }
         public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
         public ObjectId LinetypeObjectId { get; set; }
-        public string Description { get; set; }
     }
 
     public class TextStyleTableRecord : SymbolTableRecord
@@ -270,9 +262,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d CenterPoint { get; set; }
         public double Height { get; set; }
         public double Width { get; set; }
-        public Point3d Target { get; set; }
-        public Vector3d ViewDirection { get; set; } = Vector3d.ZAxis;
-        public double ViewTwist { get; set; }
         public CoordinateSystem3d Ucs { get; set; } = new CoordinateSystem3d(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
     }
 
@@ -317,8 +306,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var i = IndexOf(key);
             return i >= 0 && Db.Get<DBObject>(Values[i]) is DBObject o && !o.IsErased;
         }
-
-        public bool Contains(ObjectId id) => id.Database == Db && Values.Contains(id.HandleValue);
 
         public ObjectId GetAt(string key) => Contains(key) ? Db.Id(Values[IndexOf(key)]) : throw new Runtime.Exception("eKeyNotFound");
 
@@ -368,8 +355,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal AnnotationScale(string name, double drawingUnits) { Name = name; DrawingUnits = drawingUnits; }
         public string Name { get; }
         public double DrawingUnits { get; }
-        public double PaperUnits => 1;
-        public double Scale => PaperUnits / DrawingUnits;
     }
 
     public partial class Database

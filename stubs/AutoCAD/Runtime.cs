@@ -1,13 +1,17 @@
 // Stand-in for AutoCAD (Autodesk.AutoCAD.Runtime): base classes, the command attribute and the extension-application contract.
 namespace Autodesk.AutoCAD.Runtime
 {
-    public class DisposableWrapper : MarshalByRefObject, IDisposable
+    public class DisposableWrapper : IDisposable
     {
         public bool IsDisposed { get; private set; }
 
+        // False where the object lives on in AutoCAD after its managed wrapper is disposed
+        // (open documents and their databases, objects in a database).
+        internal virtual bool AutoDelete => true;
+
         public void Dispose()
         {
-            if (IsDisposed) return;
+            if (IsDisposed || !AutoDelete) return;
             IsDisposed = true;
             OnDispose();
         }

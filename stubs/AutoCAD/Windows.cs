@@ -24,9 +24,7 @@ namespace Autodesk.AutoCAD.Windows
         private bool _visible;
         public virtual bool Visible { get => _visible; set => _visible = value; }
         public System.Drawing.Size Size { get; set; }
-        public System.Drawing.Point Location { get; set; }
         public System.Drawing.Icon Icon { get; set; }
-        public string Text { get; set; }
         public System.Windows.Size DeviceIndependentSize => new System.Windows.Size(Size.Width, Size.Height);
     }
 
@@ -56,7 +54,6 @@ namespace Autodesk.AutoCAD.Windows
         public string Name { get; set; }
         public Guid Id { get; }
         public DockSides DockEnabled { get; set; }
-        public DockSides Dock { get; set; }
         public PaletteSetStyles Style { get; set; }
         public System.Drawing.Size MinimumSize { get; set; }
         public bool KeepFocus { get; set; }
@@ -64,8 +61,6 @@ namespace Autodesk.AutoCAD.Windows
         public System.Drawing.Icon LightThemedIcon { get; set; }
         public System.Drawing.Icon LargeDarkThemedIcon { get; set; }
         public System.Drawing.Icon LargeLightThemedIcon { get; set; }
-        public int Count => _palettes.Count;
-        public Palette this[int index] => _palettes[index];
 
         public event PaletteActivatedEventHandler PaletteActivated;
 
@@ -99,8 +94,6 @@ namespace Autodesk.AutoCAD.Windows
     public class StatusBarItem : DisposableWrapper
     {
         public string ToolTipText { get; set; }
-        public bool Visible { get; set; } = true;
-        public System.Drawing.Icon Icon { get; set; }
     }
 
     public sealed class TrayItemBubbleWindow : DisposableWrapper
@@ -108,8 +101,6 @@ namespace Autodesk.AutoCAD.Windows
         public string Title { get; set; }
         public string Text { get; set; }
         public IconType IconType { get; set; }
-        public string HyperText { get; set; }
-        public string HyperLink { get; set; }
     }
 
     public class TrayItem : StatusBarItem
@@ -133,7 +124,6 @@ namespace Autodesk.AutoCAD.Windows
         public enum ColorTabs { ACITab = 1, TrueColorTab = 2, ColorBookTab = 4 }
 
         public Colors.Color Color { get; set; }
-        public bool IncludeByBlockByLayer { get; set; }
         internal ColorTabs Tabs = ColorTabs.ACITab | ColorTabs.TrueColorTab | ColorTabs.ColorBookTab;
 
         public void SetDialogTabs(ColorTabs value) => Tabs = value;
@@ -169,7 +159,6 @@ namespace Autodesk.Windows
         public bool ShowImage { get; set; }
         public RibbonItemSize Size { get; set; }
         public System.Windows.Media.ImageSource LargeImage { get; set; }
-        public System.Windows.Media.ImageSource Image { get; set; }
         public event PropertyChangedEventHandler PropertyChanged;
     }
 
@@ -194,7 +183,6 @@ namespace Autodesk.Windows
     public class RibbonPanel : INotifyPropertyChanged
     {
         public RibbonPanelSource Source { get; set; }
-        public RibbonTab Tab { get; internal set; }
         public event PropertyChangedEventHandler PropertyChanged;
 
         public RibbonItem FindItem(string id, bool searchInSlideOutPanel) =>

@@ -45,7 +45,7 @@ public class GMapControl : ItemsControl
 {
     public MouseButton DragButton = MouseButton.Right;
 
-    private double _zoom;
+    private double _zoom = 2;
 
     public int MinZoom { get; set; } = 2;
     public int MaxZoom { get; set; } = 17;

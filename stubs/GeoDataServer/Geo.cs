@@ -186,7 +186,7 @@ public static class Geo
         var tiles = new List<Tile>();
         for (int c = c0; c <= c1; c++)
             for (int row = r0; row <= r1; row++)
-                tiles.Add(new Tile { Column = c, Row = row, BottomLeftX = OriginX + c * size, BottomLeftY = OriginY - (row + 1) * size, TopRightX = OriginX + (c + 1) * size, TopRightY = OriginY - row * size });
+                tiles.Add(new Tile(c, row, OriginX + c * size, OriginY - (row + 1) * size, OriginX + (c + 1) * size, OriginY - row * size));
         return tiles;
     }
 

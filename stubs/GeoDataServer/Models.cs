@@ -49,74 +49,22 @@ public record DrawingModel(Dictionary<string, List<DE>> DrawingItemsPerGroup, Di
 
 public record Ovr(int Id, EC? FillColor, EC? LineColor, string? LineType, double LineWeight, string? Theme);
 
-public class Tile
-{
-    public int Column { get; set; }
-    public int Row { get; set; }
-    public double BottomLeftX { get; set; }
-    public double BottomLeftY { get; set; }
-    public double TopRightX { get; set; }
-    public double TopRightY { get; set; }
-    public string? FilePath { get; set; }
-}
+public record Tile(int Column, int Row, double BottomLeftX, double BottomLeftY, double TopRightX, double TopRightY, string? FilePath = null);
 
 // One body type for every PDOK job and the tile request; each job reads the members its request has.
-public class PdokReq
-{
-    public List<C>? BoundaryPoints { get; set; }
-    public List<C>? BoundaryCoordinates { get; set; }
-    public List<string>? BgtThemes { get; set; }
-    public List<string>? BrkThemes { get; set; }
-    public List<string>? GwswThemes { get; set; }
-    public bool FillPattern { get; set; }
-    public List<Ovr>? Overrides { get; set; }
-    public string? TextHeightBuildingNumber { get; set; }
-    public string? TextHeightStreetnames { get; set; }
-    public string? TextHeightAnnotations { get; set; }
-    public bool AddNumbersToParcels { get; set; }
-    public bool AddTownshipToParcels { get; set; }
-    public bool AddAreaToParcels { get; set; }
-    public uint DeltaX { get; set; }
-    public uint DeltaY { get; set; }
-    public string? TextCode { get; set; }
-    public bool UseGroundLevel { get; set; }
-    public List<Tile>? Tiles { get; set; }
-    public int TileMatrixValue { get; set; }
-    public int MapType { get; set; }
-    public int Year { get; set; }
-}
+public record PdokReq(List<C>? BoundaryPoints, List<C>? BoundaryCoordinates, List<string>? BgtThemes, List<string>? BrkThemes, List<string>? GwswThemes,
+    bool FillPattern, List<Ovr>? Overrides, string? TextHeightBuildingNumber, string? TextHeightStreetnames, string? TextHeightAnnotations,
+    bool AddNumbersToParcels, bool AddTownshipToParcels, bool AddAreaToParcels, uint DeltaX, uint DeltaY, string? TextCode, bool UseGroundLevel,
+    List<Tile>? Tiles, int TileMatrixValue, int MapType, int Year);
 
 public record KlicMap(string? Code, EC? Color, string? Key, string? LineType, double LineWeight, string? AdministratorName);
 
-public class KlicReq
-{
-    public string? KlicFolderPath { get; set; }
-    public List<KlicMap>? Mappings { get; set; }
-    public bool IncludeGeometry { get; set; }
-    public bool IncludeDimensions { get; set; }
-    public bool IncludeAnnotations { get; set; }
-    public bool IncludeAdministratorInLayerName { get; set; }
-    public bool IncludeNumberInLayerName { get; set; }
-    public EC? AnnotationColor { get; set; }
-    public double? AnnotationLineWeight { get; set; }
-    public EC? DimensionColor { get; set; }
-    public double? DimensionLineWeight { get; set; }
-    public EC? EVZoneColor { get; set; }
-    public double? EVZoneLineWeight { get; set; }
-    public string? FilePath { get; set; }
-}
+public record KlicReq(List<KlicMap>? Mappings, bool IncludeGeometry, bool IncludeDimensions, bool IncludeAnnotations, bool IncludeAdministratorInLayerName,
+    bool IncludeNumberInLayerName, EC? AnnotationColor, double? AnnotationLineWeight, EC? DimensionColor, double? DimensionLineWeight,
+    EC? EVZoneColor, double? EVZoneLineWeight, string? FilePath);
 
 // The custom-library object the NLCS calls post (only the members the answers use).
-public class CustomObj
-{
-    public string? MainGroup { get; set; }
-    public string? ObjectName { get; set; }
-    public string? SubObject01 { get; set; }
-    public string? SubObject02 { get; set; }
-    public string? SubObject03 { get; set; }
-    public string? LayerName { get; set; }
-    public Attr? Attributes_New { get; set; }
-}
+public record CustomObj(string? MainGroup, string? ObjectName, string? SubObject01, string? SubObject02, string? SubObject03, Attr? Attributes_New);
 
 public record Attr(EC? Color, string? LineType, double LineWeight);
 
@@ -143,12 +91,7 @@ public static class Json
         o.NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowReadingFromString;
     }
 
-    public static readonly JsonSerializerOptions Options = Make();
+    public static readonly JsonSerializerOptions Options = new();
 
-    static JsonSerializerOptions Make()
-    {
-        var o = new JsonSerializerOptions();
-        Configure(o);
-        return o;
-    }
+    static Json() => Configure(Options);
 }

@@ -282,8 +282,7 @@ public class Nlcs(NlcsData d)
         {
             TextFont = font, StyleType = s.Type, IsValidFont = fontOk, IsValidStyleName = nameOk, Color = EC.ByLayer, DisplayName = s.Name,
             ErrorMessages = faults, EntityType = entityType, IsNlcsStandard = nameOk, IsValid = faults.Count == 0, IsValidColor = true,
-            IsValidLineType = true, IsValidLineWeight = true, CanBeFixed = false, FixColor = (EC?)null, FixLineType = (string?)null, FixLineWeight = 0.0,
-            IsExternal = false, LayerName = (string?)null, LineType = (string?)null, LineWeight = 0.0, Source = (string?)null
+            IsValidLineType = true, IsValidLineWeight = true, CanBeFixed = false
         };
     }
 }

@@ -160,7 +160,7 @@ LayerName? Changed(HttpRequest r)
 }
 api.MapGet("Layer/change-settings", (HttpRequest r) => Changed(r) is { } n ? LayerOf(lib.Obj(n.MainGroup, n.Object), n.MainGroup, n.Status, n.Discipline, n.Element) : Results.BadRequest());
 api.MapPost("Layer/change-settings", (HttpRequest r, CustomObj c) =>
-    Changed(r) is { } n && Custom(new CustomObj { MainGroup = n.MainGroup, ObjectName = n.Object, Attributes_New = c.Attributes_New }, n.Status, n.Discipline, n.Element) is { } lp
+    Changed(r) is { } n && Custom(new CustomObj(n.MainGroup, n.Object, null, null, null, c.Attributes_New), n.Status, n.Discipline, n.Element) is { } lp
         ? Results.Json(lp) : Results.BadRequest());
 foreach (var route in new[] { "Symbols/customsymbolname", "Hatchings/customhatchingname" })
     api.MapGet(route, (HttpRequest r) =>
@@ -224,4 +224,5 @@ app.MapGet("/version/download/{env}/{product}/{year}", (string env, string produ
         ? Results.Bytes(Encoding.UTF8.GetBytes($"{product.ToUpperInvariant()} {latest} for AutoCAD {year} ({env}) - local stand-in installer\n"), "application/octet-stream", Installer(product, year, latest))
         : Results.NotFound());
 
+app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine($"GeoDataServer stand-in listening on {string.Join(", ", app.Urls)}"));
 app.Run();

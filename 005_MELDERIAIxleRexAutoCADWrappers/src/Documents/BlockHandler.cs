@@ -60,9 +60,9 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             Logger.LogAction(LogLevel.LogError, $"Symbol file {filePath} could not be found");
             MessageHandler.Instance?.ShowMessage(new List<IMessageOption>
             {
-                new MessageOption (Logger.OpenLogFile, SymbolNotFoundOption.Log),
+                new MessageOption (Logger.OpenLogFile, SymbolNotFoundOption.OpenLog),
                 new MessageOption (() => ProcessHandler.StartFromUri(Links.WebsiteFAQ), SymbolNotFoundOption.Help),
-                new MessageOption(() => _processHandler.CloseApplication(true), SymbolNotFoundOption.Close, true)},
+                new MessageOption(() => _processHandler.CloseApplication(true), SymbolNotFoundOption.Restart, true)},
                 "BlockHandler_FileNotFound");
             return null;
         }

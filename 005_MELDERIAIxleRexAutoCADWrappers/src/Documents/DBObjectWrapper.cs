@@ -1,6 +1,7 @@
 using System;
 using Autodesk.AutoCAD.DatabaseServices;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
+using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
 using MELDERIA.IxleRex.AutoCADWrappers.Utils;
 
 namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
@@ -23,6 +24,20 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         public void UpgradeOpen()
         {
             _dbObject.UpgradeOpen();
+        }
+
+        /// <summary>
+        /// Opens the wrapped object again through the given transaction. An object that is not
+        /// yet in a database has no handle to open it by, so it is given back as it is.
+        /// </summary>
+        public T Unwrap<T>(ITransaction transaction)
+        {
+            if (_dbObject.ObjectId.IsNull)
+            {
+                return _dbObject is T nativeObject ? nativeObject : default(T);
+            }
+
+            return transaction.GetNativeObjectByHandle<T>(_dbObject.Handle.Value, DBObjectOpenMode.ForRead);
         }
 
         protected virtual void Dispose(bool disposing)

@@ -753,11 +753,11 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
 
             // The arrow size follows the arrow name, ignoring case: PIJL gives 2.5, BOL gives 1.0,
             // and any other name gives 0. A null ArrowName throws here.
-            if (multiLeaderStyle.ArrowName.Equals(NlcsMultileaderArrow.PIJL.ToString(), StringComparison.CurrentCultureIgnoreCase))
+            if (multiLeaderStyle.ArrowName.Equals(NlcsMultileaderArrow.Pijl.ToString(), StringComparison.CurrentCultureIgnoreCase))
             {
                 tableRecord.ArrowSize = 2.5;
             }
-            else if (multiLeaderStyle.ArrowName.Equals(NlcsMultileaderArrow.BOL.ToString(), StringComparison.CurrentCultureIgnoreCase))
+            else if (multiLeaderStyle.ArrowName.Equals(NlcsMultileaderArrow.Bol.ToString(), StringComparison.CurrentCultureIgnoreCase))
             {
                 tableRecord.ArrowSize = 1.0;
             }

@@ -147,8 +147,8 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             // close.
             SendCommand("-bedit", true, blockName);
             SendCommand(AutoCADCommands.ColorCyan);
-            SendCommand(AutoCADCommands.HatchesToBack);
-            SendCommand(AutoCADCommands.Done);
+            SendCommand(AutoCADCommands.HatchToBack);
+            SendCommand(AutoCADCommands.BClose);
         }
 
         public void RefreshExternalReferences(string filePath)
@@ -224,7 +224,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         {
             await LoadTextStyle(fontName, scale, textHeight, italic, annotative);
 
-            SendCommand(AutoCADCommands.Text);
+            SendCommand(AutoCADCommands.TEXT);
         }
 
         public async Task<long?> LoadTextStyle(string fontName, int scale, string textHeight, bool italic, bool annotative)
@@ -242,14 +242,14 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             // not fed into it as input.
             ClearCommands();
             await SetDimensionStyle(dimensionStyle);
-            SendCommand(AutoCADCommands.Dimension);
+            SendCommand(AutoCADCommands.DIM);
         }
 
         public async Task InsertMultileader(IMultileaderStyle multileaderStyle)
         {
             ClearCommands();
             await SetMultileaderStyle(multileaderStyle);
-            SendCommand(AutoCADCommands.Multileader);
+            SendCommand(AutoCADCommands.MLEADER);
         }
 
         public async Task<long?> SetTextStyle(ITextStyle textStyle)

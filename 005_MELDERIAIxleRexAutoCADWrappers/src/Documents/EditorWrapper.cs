@@ -367,18 +367,18 @@ public class EditorWrapper(CadEditor editor) : IEditor
     public void ToggleTooltipMode(TooltipMode mode)
     {
         // The handler is always removed first, so repeated calls never attach it twice, and any
-        // mode other than Network leaves it off.
+        // mode other than Custom leaves it off.
         editor.PointMonitor -= _customTooltipsHandler;
 
         switch (mode)
         {
-            case TooltipMode.None:
+            case TooltipMode.Off:
                 SystemVariables.RolloverTips = 0;
                 break;
-            case TooltipMode.Autodesk:
+            case TooltipMode.Default:
                 SystemVariables.RolloverTips = 1;
                 break;
-            case TooltipMode.Network:
+            case TooltipMode.Custom:
                 SystemVariables.RolloverTips = 0;
                 editor.PointMonitor += _customTooltipsHandler;
                 break;

@@ -5,22 +5,13 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using MELDERIA.Desktop.Common.Utils;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
 using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
-using MELDERIA.IxleRex.AutoCADInterface.Model;
-using MELDERIA.IxleRex.AutoCADInterface.Model.Hatch;
-using MELDERIA.IxleRex.AutoCADInterface.Statements;
-using MELDERIA.IxleRex.AutoCADWrappers.Geometry;
-using MELDERIA.IxleRex.AutoCADWrappers.Style;
 using MELDERIA.IxleRex.AutoCADWrappers.Utils;
-using MELDERIA.IxleRex.Data.Entity.Control;
 using System;
 using System.Linq;
 using static Autodesk.AutoCAD.DatabaseServices.SectionType;
 using Color = Autodesk.AutoCAD.Colors.Color;
-using IPoint2d = MELDERIA.IxleRex.Interfaces.Geometry.IPoint2d;
 using Point2d = Autodesk.AutoCAD.Geometry.Point2d;
 using Point3d = Autodesk.AutoCAD.Geometry.Point3d;
-using TextHorizontalMode = MELDERIA.IxleRex.AutoCADInterface.Enumerations.TextHorizontalMode;
-using TextVerticalMode = MELDERIA.IxleRex.AutoCADInterface.Enumerations.TextVerticalMode;
 using Vector3d = Autodesk.AutoCAD.Geometry.Vector3d;
 
 namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
@@ -115,7 +106,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             {
                 ObjectId objectId = (ObjectId)(_database.ConvertToObjectId(objectHandle));
 
-                IDBObject dbObject = EntityWrapperFactory.CreateEntityWrapper(_transaction.GetObject(objectId, openMode));
+                IDBObject dbObject = EntityWrapperFactory.CreateEntityWrapper(_transaction.GetObject(objectId, (OpenMode)openMode));
 
                 if (dbObject is T variable)
                 {
@@ -123,6 +114,31 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                 }
 
                 throw new ArgumentException($"Object with handle {objectHandle} of type {typeof(T)} does not exist.");
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException(ex, "Object could not be loaded. Is has possibly been removed from the database.");
+                return default(T);
+            }
+        }
+
+        /// <summary>
+        /// Opens the native object under this transaction. Like GetObjectByHandle, any failure
+        /// (unknown handle, erased object without openErased, another type) is logged and gives
+        /// default(T).
+        /// </summary>
+        public T GetNativeObjectByHandle<T>(long objectHandle, DBObjectOpenMode openMode, bool openErased = false)
+        {
+            try
+            {
+                ObjectId objectId = (ObjectId)(_database.ConvertToObjectId(objectHandle));
+
+                if (_transaction.GetObject(objectId, (OpenMode)openMode, openErased) is T nativeObject)
+                {
+                    return nativeObject;
+                }
+
+                throw new ArgumentException($"Object with handle {objectHandle} is not of type {typeof(T)}.");
             }
             catch (Exception ex)
             {

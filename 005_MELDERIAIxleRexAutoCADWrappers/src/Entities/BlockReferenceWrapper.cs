@@ -108,12 +108,12 @@ public class BlockReferenceWrapper : EntityWrapper, IBlockReference
     public override IModelItem CreateModelItem(ITransaction transaction)
     {
         var blockReference = Unwrap<global::Autodesk.AutoCAD.DatabaseServices.BlockReference>(transaction);
-        return new ModelItem(ModelItemType.Block, Layer, 0, blockReference.Name);
+        return new ModelItem(ModelItemType.Symbol, Layer, 0, blockReference.Name);
     }
 
     public override IObjectItem CreateObjectItem(string source, bool isExternal)
     {
-        return new ObjectItem(NLCSEntityType.BlockReference, Handle, EntityColor.ByIndex((short)_blockReference.ColorIndex),
+        return new ObjectItem(NLCSEntityType.Block, Handle, EntityColor.ByIndex((short)_blockReference.ColorIndex),
             $"{_blockReference.ObjectId.ObjectClass.DxfName} [{_blockReference.Name}]", _blockReference.Layer, _blockReference.Linetype,
             (int)_blockReference.LineWeight / 100.0, source, isExternal);
     }

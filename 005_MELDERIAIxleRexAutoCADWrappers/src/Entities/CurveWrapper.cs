@@ -110,7 +110,7 @@ public class CurveWrapper : EntityWrapper, ICurve
         // hatches use.
         var type = Area.HasValue ? 2 : 1;
 
-        return new ModelItem(AutoCADInterface.Enumerations.ModelItemType.Curve,
+        return new ModelItem(AutoCADInterface.Enumerations.ModelItemType.Polyline,
                              Layer,
                              type,
                              null,
@@ -187,7 +187,7 @@ public class CurveWrapper : EntityWrapper, ICurve
                 return point.ConvertToICoordinate();
             }
         }
-        catch (Exception ex)
+        catch (System.Exception ex)
         {
             Logger.LogException(ex, "Unexpected error while creating talud lines: {0}");
             // The exception is rethrown after logging, so callers still see the failure.

@@ -80,7 +80,7 @@ public class EntityWrapper : DBObjectWrapper, IEntity
     /// <inheritdoc />
     public virtual IObjectItem CreateObjectItem(string source, bool isExternal)
     {
-        return new ObjectItem(NLCSEntityType.PlotRect,
+        return new ObjectItem(NLCSEntityType.Geometry,
                               Handle,
                               EntityColor.ByIndex((short)_entity.ColorIndex),
                               _entity.ObjectId.ObjectClass.DxfName,

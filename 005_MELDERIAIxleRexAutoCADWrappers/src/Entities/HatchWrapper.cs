@@ -65,7 +65,7 @@ public class HatchWrapper : EntityWrapper, IHatch
         {
             Logger.LogException(ex, $"Area for hatch with handle {nativeHatch.Handle} could not be resolved.");
         }
-        return new ModelItem(ModelItemType.Hatch,
+        return new ModelItem(ModelItemType.Hatching,
                              Layer,
                              2,
                              Name,
@@ -79,11 +79,11 @@ public class HatchWrapper : EntityWrapper, IHatch
     /// <inheritdoc />
     public override IObjectItem CreateObjectItem(string source, bool isExternal)
     {
-        var nlcsEntityType = Interfaces.Enumerations.NLCSEntityType.Hatch;
+        var nlcsEntityType = Interfaces.Enumerations.NLCSEntityType.Hatching;
         // Solid-filled hatches are reported as surfaces, not as hatches.
         if (_hatch.PatternName == "SOLID")
         {
-            nlcsEntityType = Interfaces.Enumerations.NLCSEntityType.Surface;
+            nlcsEntityType = Interfaces.Enumerations.NLCSEntityType.Tesselation;
         }
         return new ObjectItem(nlcsEntityType,
                               Handle,

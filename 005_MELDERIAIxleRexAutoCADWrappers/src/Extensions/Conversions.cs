@@ -168,14 +168,14 @@ public static class Conversions
     /// <summary>
     /// RGB components are cast to byte, so values outside 0..255 wrap.
     /// </summary>
-    public static Color ConvertToAutoCADColor(IEntityColor color)
+    public static Color ConvertToAutoCADColor(this IEntityColor color)
     {
         if (color.IsRGB)
             return Color.FromRgb((byte)color.R, (byte)color.G, (byte)color.B);
         return Color.FromColorIndex(ColorMethod.ByAci, color.IndexAci);
     }
     
-    public static IEntityColor ConvertToEntityColor(Color color)
+    public static IEntityColor ConvertToEntityColor(this Color color)
     {
         // Index is supported
         if (color.ColorMethod == ColorMethod.ByAci)

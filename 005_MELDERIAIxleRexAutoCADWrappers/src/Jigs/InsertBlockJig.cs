@@ -31,7 +31,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Jigs
             _blockReference.TransformBy(Matrix3d.Rotation(_rotation, vector, _blockReference.Position));
         }
 
-        public static bool Run(ITransaction transaction, IEditor editor, BlockReference blockReference, IDictionary<long, long> attributeDictionary)
+        public static bool Run(ITransaction transaction, IEditor editor, BlockReference blockReference, IDictionary<long, long> attributeDictionary = null)
         {
             // A null transaction is not checked here, and it fails once attributes are updated.
             if (editor == null || blockReference == null)

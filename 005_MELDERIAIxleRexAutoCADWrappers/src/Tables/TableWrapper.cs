@@ -81,7 +81,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Tables
             var cell = _table.Cells[_nextIndex, 0];
             cell.Value = header;
             cell.Style = TableCellStyle.Header.ToString();
-            cell.Alignment = headerAlignment;
+            cell.Alignment = (CellAlignment)headerAlignment;
 
             GenerateTable(data);
         }
@@ -93,7 +93,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Tables
             var cell = _table.Cells[0, 0];
             cell.Value = title;
             cell.Style = TableCellStyle.Title.ToString();
-            cell.Alignment = cellAlignment;
+            cell.Alignment = (CellAlignment)cellAlignment;
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Tables
                 }
 
                 cell.Style = cellStyle.ToString();
-                cell.Alignment = alignment;
+                cell.Alignment = (CellAlignment)alignment;
                 if (color != null)
                     cell.ContentColor = color.ConvertToAutoCADColor();
 

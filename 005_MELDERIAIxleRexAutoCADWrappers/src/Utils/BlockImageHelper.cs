@@ -3,7 +3,6 @@ using Autodesk.AutoCAD.Geometry;
 using MELDERIA.Desktop.Common.Utils;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
 using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
-using MELDERIA.IxleRex.AutoCADInterface.Geometry;
 using MELDERIA.IxleRex.AutoCADInterface.Models;
 using MELDERIA.IxleRex.AutoCADWrappers.Documents;
 using Hatch = Autodesk.AutoCAD.DatabaseServices.Hatch;
@@ -26,13 +25,13 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
             // no preview.
             switch (modelItemGroup.Type)
             {
-                case ModelItemType.Item:
+                case ModelItemType.Polyline:
                     return CreateImageBlockPolyline(transaction, blockTable, modelItemGroup, columnWidth, rowHeight, scaleFactor);
 
-                case ModelItemType.Block:
+                case ModelItemType.Symbol:
                     return GetBlockDefinitionSymbol(transaction, blockTable, modelItemGroup.InsertName, modelItemGroup.LayerName);
 
-                case ModelItemType.ScheduleCustomHatch:
+                case ModelItemType.Hatching:
                     return CreateImageBlockHatch(transaction, blockTable, modelItemGroup, columnWidth);
 
                 default:

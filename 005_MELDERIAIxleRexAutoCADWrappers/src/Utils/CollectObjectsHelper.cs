@@ -359,7 +359,7 @@ public static class CollectObjectsHelper
             var textStyleRecord = transaction.GetNativeObjectByHandle<TextStyleTableRecord>(mLeaderStyle.TextStyleId.Handle.Value);
 
             // Add to the result.
-            result.Add(new StyleItem(GetFontName(textStyleRecord), styleName, NlcsStyleType.MultiLeader));
+            result.Add(new StyleItem(GetFontName(textStyleRecord), styleName, NlcsStyleType.MLeader));
         }
 
         return result;

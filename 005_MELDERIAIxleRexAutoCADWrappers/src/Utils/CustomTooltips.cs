@@ -83,7 +83,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
                                 // Starts as the picked handle and is replaced by the nested handle
                                 // for references on the reference layer.
                                 long? handle = objectId.Handle.Value;
-                                var entity = transaction.GetNativeObjectByHandle<Entity>(objectId.Handle.Value, DBObjectOpenMode.OpenForRead);
+                                var entity = transaction.GetNativeObjectByHandle<Entity>(objectId.Handle.Value, DBObjectOpenMode.ForRead);
                                 // Only block references on a layer whose name contains this text
                                 // are searched for nested entities.
                                 if (entity is BlockReference br && entity.Layer.Contains("X-XX-AL-REFERENTIE-G"))
@@ -92,7 +92,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
 
                                     if (handle.HasValue)
                                     {
-                                        var bl = transaction.GetNativeObjectByHandle<BlockTableRecord>(br.BlockTableRecord.Handle.Value, DBObjectOpenMode.OpenForRead);
+                                        var bl = transaction.GetNativeObjectByHandle<BlockTableRecord>(br.BlockTableRecord.Handle.Value, DBObjectOpenMode.ForRead);
                                         if (bl.IsFromExternalReference)
                                         {
                                             // The external drawing is read into a separate
@@ -162,7 +162,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
             {
                 try
                 {
-                    var entity = transaction.GetNativeObjectByHandle<Entity>(handle, DBObjectOpenMode.OpenForRead);
+                    var entity = transaction.GetNativeObjectByHandle<Entity>(handle, DBObjectOpenMode.ForRead);
                     if (entity is Hatch)
                     {
                         continue;
@@ -210,7 +210,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
                 MinWidth = 100
             };
 
-            var entity = transaction.GetNativeObjectByHandle<Entity>(handle, DBObjectOpenMode.OpenForRead);
+            var entity = transaction.GetNativeObjectByHandle<Entity>(handle, DBObjectOpenMode.ForRead);
             var info = CreateEntityTooltip(transaction, entity);
             if (info != null)
             {
@@ -259,7 +259,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
             var color = entity.Color;
             if (color.ColorMethod == ColorMethod.ByLayer)
             {
-                var layer = transaction.GetNativeObjectByHandle<LayerTableRecord>(entity.LayerId.Handle.Value, DBObjectOpenMode.OpenForRead);
+                var layer = transaction.GetNativeObjectByHandle<LayerTableRecord>(entity.LayerId.Handle.Value, DBObjectOpenMode.ForRead);
                 color = layer.Color;
             }
 

@@ -6,6 +6,7 @@ using MELDERIA.Desktop.Common.Enumerations;
 using MELDERIA.Desktop.Common.Utils;
 using MELDERIA.IxleRex.AutoCADInterface;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
+using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
 using MELDERIA.IxleRex.AutoCADInterface.Utils;
 using System;
 using System.Drawing;
@@ -91,7 +92,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
         {
             using var transaction = _documentManager.ActiveDocument.StartTransaction(true);
             var database = _documentManager.ActiveDocument.Database;
-            var table = transaction.GetObjectByHandle<IBlockTable>(database.BlockTableHandle, DBObjectOpenMode.OpenForWrite);
+            var table = transaction.GetObjectByHandle<IBlockTable>(database.BlockTableHandle, DBObjectOpenMode.ForWrite);
 
             var realId = BlockImageHelper.CreateImageBlockHatch(transaction, table, patternName, width, height);
 

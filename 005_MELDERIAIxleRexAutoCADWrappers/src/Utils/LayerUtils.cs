@@ -18,31 +18,31 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
         /// </summary>
         public bool CheckLayerLock(ITransaction transaction, IDatabase database, IMessageHandler messageHandler, string layerName, ref RepairLockOptions lockOption)
         {
-            var layerTable = transaction.GetNativeObjectByHandle<LayerTable>(database.LayerTableHandle, DBObjectOpenMode.OpenForRead);
+            var layerTable = transaction.GetNativeObjectByHandle<LayerTable>(database.LayerTableHandle, DBObjectOpenMode.ForRead);
             var layerId = layerTable[layerName];
 
             if (layerId != ObjectId.Null)
             {
                 // Opened for write here so that it can be unlocked later in the same transaction.
-                var layer = transaction.GetNativeObjectByHandle<LayerTableRecord>(layerId.Handle.Value, DBObjectOpenMode.OpenForWrite);
+                var layer = transaction.GetNativeObjectByHandle<LayerTableRecord>(layerId.Handle.Value, DBObjectOpenMode.ForWrite);
                 if (layer.IsLocked)
                 {
                     // The choice is passed back by ref, so the user is asked once and the answer
                     // applies to the following layers.
-                    if (lockOption == RepairLockOptions.NotSet)
+                    if (lockOption == RepairLockOptions.None)
                     {
                         var messageOptions = new List<IMessageOption>
                         {
                             new MessageOption(() => { }, RepairLockOptions.Cancel, false, true),
-                            new MessageOption(() => { }, RepairLockOptions.Ignore),
-                            new MessageOption(() => { }, RepairLockOptions.UnlockLayer, true),
+                            new MessageOption(() => { }, RepairLockOptions.Skip),
+                            new MessageOption(() => { }, RepairLockOptions.All, true),
                         };
 
                         var choice = messageHandler.ShowMessage(messageOptions, "Checker_Repair_LockedLayer");
                         lockOption = (RepairLockOptions)choice.Option;
                     }
 
-                    if (lockOption == RepairLockOptions.UnlockLayer)
+                    if (lockOption == RepairLockOptions.All)
                     {
                         // The change takes effect only if the caller commits the transaction.
                         layer.IsLocked = false;

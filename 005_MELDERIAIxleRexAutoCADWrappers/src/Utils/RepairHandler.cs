@@ -7,6 +7,7 @@ using MELDERIA.IxleRex.Core.Enumerations;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Interfaces.Models.Nlcs;
 using System;
+using LineWeight = Autodesk.AutoCAD.DatabaseServices.LineWeight;
 
 namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
 {
@@ -35,7 +36,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
                 var layerId = ((SymbolTable)transaction.GetNativeObjectByHandle<LayerTable>(database.LayerTableHandle))[layerItem.LayerName];
                 if (layerId != ObjectId.Null)
                 {
-                    var layer = transaction.GetNativeObjectByHandle<LayerTableRecord>(layerId.Handle.Value, DBObjectOpenMode.OpenForWrite, false);
+                    var layer = transaction.GetNativeObjectByHandle<LayerTableRecord>(layerId.Handle.Value, DBObjectOpenMode.ForWrite, false);
                     if (fixColor && !layerItem.IsValidColor && layerItem.FixColor != null)
                         layer.Color = layerItem.FixColor.ConvertToAutoCADColor();
 

@@ -62,6 +62,18 @@ namespace MELDERIA.IxleRex.UI.Nlcs
         }
 
         /// <summary>
+        /// Each folder list passes the item the user picks to the view model; a list is never
+        /// bound to the shared selection, so lists that lack the item leave it alone.
+        /// </summary>
+        private void ListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.AddedItems.Count > 0 && e.AddedItems[0] is INlcsItemViewModel item)
+            {
+                ((INlcsBrowserViewModel)DataContext).SelectedListItem = item;
+            }
+        }
+
+        /// <summary>
         /// Marking right-button presses handled stops them from reaching the list view, so a right
         /// click does not change the selection.
         /// </summary>

@@ -23,6 +23,7 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
         IBuildings3DViewModel Buildings3DViewModel { get; }
         IAnalysisViewModel AnalysisViewModel { get; }
         GeneralSettings GeneralSettings { get; }
+        ICommand CommandOpenInfo { get; }
 
         /// <summary>
         /// Contains all view models and logic for the pdok integration.

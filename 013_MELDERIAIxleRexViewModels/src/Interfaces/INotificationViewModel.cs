@@ -8,5 +8,8 @@ namespace MELDERIA.IxleRex.ViewModels.Interfaces
   public interface INotificationViewModel
   {
     MultiThreadObservableCollection<ICloudJob> CloudJobs { get; set; }
+    System.Windows.Input.ICommand CommandDownload { get; }
+    System.Windows.Input.ICommand CommandCancel { get; }
+    System.Windows.Input.ICommand CommandRemove { get; }
   }
 }

@@ -3,6 +3,7 @@ using MELDERIA.IxleRex.Core.Enumerations;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Models;
 using MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs;
+using MELDERIA.IxleRex.Interfaces.Models;
 using MELDERIA.IxleRex.Interfaces.Models.Nlcs;
 using MELDERIA.IxleRex.Nlcs.Data.Models;
 using MELDERIA.IxleRex.ViewModels.Enumerations;

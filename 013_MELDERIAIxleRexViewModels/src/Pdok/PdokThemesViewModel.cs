@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MELDERIA.IxleRex.Interfaces.Models;
 using MELDERIA.IxleRex.ViewModels.Common;
 using MELDERIA.IxleRex.ViewModels.Interfaces;
-using MELDERIA.IxleRex.ViewModels.XamlDictionaries;
 
 namespace MELDERIA.IxleRex.ViewModels.Pdok
 {

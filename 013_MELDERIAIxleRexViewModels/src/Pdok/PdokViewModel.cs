@@ -754,7 +754,7 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 		}
 		// The dialog receives copies sorted by name. The loaded list is replaced only if the
 		// dialog is confirmed.
-		IList<SelectableItem<IPdokTheme>> sortedList = themesCollection.Select((SelectableItem<IPdokTheme> x) => x.Cast<IPdokTheme>()).OrderBy((SelectableItem<IPdokTheme> x) => x.Item.DisplayName).ToList();
+		List<SelectableItem<IPdokTheme>> sortedList = themesCollection.Select((SelectableItem<IPdokTheme> x) => new SelectableItem<IPdokTheme>(x.Item, x.IsSelected)).OrderBy((SelectableItem<IPdokTheme> x) => x.Item.DisplayName).ToList();
 		IPdokThemesViewModel pdokCheckboxTreeViewModel = _viewModelFactory.CreatePdokThemesViewModel(sortedList);
 		if (!_dialogManager.OpenDialog_ChoosePdokThemes(pdokCheckboxTreeViewModel).GetValueOrDefault())
 		{

@@ -309,16 +309,16 @@ public class CheckReportDetailsViewModel : ViewModelBase, ICheckReportDetailsVie
 
 			Task.Run(() =>
 			{
-				FileInfo createdFile = _checkerService.ExportToPDF(
+				IPdfDocument createdFile = _checkerService.ExportToPDF(
 						checkReport: _checkReport,
 						saveFilePath: saveFilePath,
-						addLayers: Export_IncludeLayers,
-						addObject: Export_IncludeObjects,
-						addStyle: Export_IncludeStyles,
-						addDefaults: (bool)_checkerSettings.IncludeDefaults,
-						addReferences: (bool)_checkerSettings.IncludeExternalReferences,
-						addCorrectOk: Export_IncludeCorrectItems,
-						screenshotFile: screenshotFile);
+						includeLayers: Export_IncludeLayers,
+						includeObjects: Export_IncludeObjects,
+						includeStyles: Export_IncludeStyles,
+						includeDefaults: (bool)_checkerSettings.IncludeDefaults,
+						includeExternalReferences: (bool)_checkerSettings.IncludeExternalReferences,
+						includeCorrectItems: Export_IncludeCorrectItems,
+						screenshotPath: screenshotFile);
 
 				// Opens the created file when the service returns one; a null result skips this.
 				createdFile?.Open();
