@@ -50,7 +50,6 @@ public class ViewModelFactory : IViewModelFactory
     private readonly ITelemetryClient _telemetryClient;
     private readonly AppEnvironment _environment;
     private static IMessageHandler MessageHandlerInstance => MessageHandler.Instance;
-    private readonly IImageHelper _imageHelper = new ImageHelper(new WebClient());
     private INlcsSettingsViewModel _nlcsSettingsViewModel;
 
     public ViewModelFactory(IDocumentManager documentManager, IxleRexSettings settings, IServiceFactory serviceFactory,
@@ -175,7 +174,7 @@ public class ViewModelFactory : IViewModelFactory
         bool isCustomLayer, bool isCustomInsert, INlcsInsert insert = null)
     {
         return new SelectableNlcsItem(NlcsService, CustomLibraryService, NlcsSettingsViewModel, nlcsId, layer, mainGroup, type,
-            isCustomLayer, isCustomInsert, _imageHelper, insert);
+            isCustomLayer, isCustomInsert, new ImageHelper(new WebClient()), insert);
     }
 
     public IStyleSettingsViewModel CreateNlcsTextSettingsViewModel() =>

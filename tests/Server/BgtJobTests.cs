@@ -31,6 +31,7 @@ public class BgtJobTests
 
         var jobId = await client.PostJobRequest(request, "bgt", "2AF", 687);
         var finished = await Task.WhenAny(completed.Task, Task.Delay(TimeSpan.FromSeconds(30)));
+        await factory.GetCreateSignalRClient().StopConnection();
         var drawing = await client.GetJobResult<DrawingModel>(jobId, "bgt", true, "2.0");
 
         Assert.Same(completed.Task, finished);

@@ -523,8 +523,8 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         private void ShowBubbleMessage_ThreadSafe(string caption, string message, bool isError)
         {
             // Dispatcher.Invoke blocks the caller until the bubble code has run. It runs on the
-            // thread that owns _syncControl, which is the thread that first initialised this type.
-            _syncControl.Dispatcher.Invoke(() =>
+            // thread that owns _syncDispatcher, which is the thread that first initialised this type.
+            _syncDispatcher.Invoke(() =>
             {
                 try
                 {
@@ -552,9 +552,9 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         }
 
         /// <summary>
-        /// Created once per process and used only for its Dispatcher.
+        /// The dispatcher of the thread that first initialised this type, taken once per process.
         /// </summary>
-        private static readonly Control _syncControl = new Control();
+        private static readonly Dispatcher _syncDispatcher = Dispatcher.CurrentDispatcher;
 
         public double GetCurrentAnnotaiveScaleFactor(ITransaction transaction)
         {

@@ -1,0 +1,17 @@
+using MELDERIA.IxleRex.Core.Interfaces;
+
+namespace MELDERIA.IxleRex.Tests.Support;
+
+/// <summary>
+/// Takes the place of the WPF LanguageResourceManager (010), which can't load under Mono: each text is its key, so tests
+/// can see which text the program asked for.
+/// </summary>
+public sealed class TestTexts : ILanguageResourceManager
+{
+    public string ConvertBooleanToYesNo(bool value) => value ? "Yes" : "No";
+    public string ConvertCheckerFeedback(IEnumerable<string> checkerFeedback) => string.Join("; ", checkerFeedback);
+    public string ConvertLineWeightToString(double value) => value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+    public string GetTranslatedTextValue(string mainGroup, string topic, params string[] subTopics) =>
+        string.Join("_", new[] { mainGroup, topic }.Concat(subTopics));
+    public string GetTranslatedValueByKey(string key) => key;
+}
