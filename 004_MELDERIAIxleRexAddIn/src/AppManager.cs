@@ -33,8 +33,7 @@ namespace MELDERIA.IxleRex.AddIn
     public static class AppManager
     {
         /// <summary>
-        /// Never set to true in this class, so the guards in Initialize and InitializeTelemetry
-        /// pass on every call as the code stands.
+        /// Set at the end of Initialize, so the object graph and the telemetry client are built once.
         /// </summary>
         private static bool _isInitialized;
         public static ServiceContainer ServiceContainer { get; private set; }
@@ -177,6 +176,7 @@ namespace MELDERIA.IxleRex.AddIn
                 // Static hook for a helper that is not built through the factories.
                 CollectObjectsHelper.ServiceContainer = ServiceContainer;
                 #endregion
+                _isInitialized = true;
             }
         }
 

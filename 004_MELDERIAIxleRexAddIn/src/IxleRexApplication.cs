@@ -206,10 +206,9 @@ namespace MELDERIA.IxleRex.AddIn
 
         private void AddSupportFolder()
         {
-            // Opens the resource download dialog when resources are missing or the support folder
-            // is empty; if the resource folder exists but the support folder does not,
-            // EnumerateFileSystemEntries throws.
-            if (!Directory.Exists(ApplicationFolders.ResourceFolder) || !Directory.EnumerateFileSystemEntries(ApplicationFolders.SupportFolder).Any())
+            // Opens the resource download dialog when the support folder (inside the resource
+            // folder) is missing or empty.
+            if (!Directory.Exists(ApplicationFolders.SupportFolder) || !Directory.EnumerateFileSystemEntries(ApplicationFolders.SupportFolder).Any())
             {
                 AppManager.DialogManager
                           .OpenDialog_SoftwareUpdates(new SoftwareUpdatesViewModel(AppManager.ResourceUpdateHelper, AppManager.DocumentManager, new ProcessHandler(), IxleRexSettings.LoadedSettings.GeneralSettings, false), true);

@@ -156,14 +156,14 @@ public class ViewModelFactory : IViewModelFactory
     public IPdokThemesViewModel CreatePdokThemesViewModel(List<SelectableItem<IPdokTheme>> themes) => new PdokThemesViewModel(themes);
 
     /// <summary>
-    /// Only the layer browser exists; symbols and hatchings are chosen through their selectors' pick
-    /// and recent lists.
+    /// The layer browser, or the insert browser for symbols or hatchings.
     /// </summary>
     public async Task<INlcsBrowserViewModel> GetCreateNlcsBrowserViewModel(NlcsObjectBrowserType browserType)
     {
         if (browserType != NlcsObjectBrowserType.Layer)
         {
-            throw new NotSupportedException($"There is no NLCS browser for {browserType}.");
+            return await NlcsInsertBrowserViewModel.Create(NlcsService, CustomLibraryService, _dialogManager, this, NlcsSettingsViewModel,
+                browserType, MessageHandlerInstance, _languageResourceManager);
         }
 
         return await NlcsObjectBrowserViewModel.Create(NlcsService, CustomLibraryService, _dialogManager, this, NlcsSettingsViewModel,

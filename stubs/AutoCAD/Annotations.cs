@@ -314,8 +314,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Load()
         {
-            if (!File.Exists(SourceFileName)) throw new Runtime.Exception("eFileNotFound");
-            Size = ReadPixelSize(SourceFileName);
+            // A relative path is found from the folder of the drawing that holds the definition.
+            var path = Path.IsPathRooted(SourceFileName) || string.IsNullOrEmpty(Database?.Filename) ? SourceFileName : Path.Combine(Path.GetDirectoryName(Database.Filename), SourceFileName);
+            if (!File.Exists(path)) throw new Runtime.Exception("eFileNotFound");
+            Size = ReadPixelSize(path);
             IsLoaded = true;
         }
 

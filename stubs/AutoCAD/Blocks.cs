@@ -49,6 +49,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (Db == null) throw new Runtime.Exception("eNoDatabase");
             if (entity.HandleValue != 0) throw new Runtime.Exception("eAlreadyInDb");
+            // An entity whose layer was never set goes to the current layer, as in AutoCAD.
+            if (!entity._layerSet) { entity._layer = Db.Get<LayerTableRecord>(Db.Store.Clayer)?.Name ?? "0"; entity._layerSet = true; }
             Db.TransactionManager.TopTransaction?.Remember(this);
             var id = Db.Register(entity, ObjectId);
             EntityHandles.Add(id.HandleValue);
@@ -269,7 +271,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Height = attDef.Height; Rotation = attDef.Rotation; WidthFactor = attDef.WidthFactor;
             Position = attDef.Position; AlignmentPoint = attDef.AlignmentPoint; Normal = attDef.Normal;
             TextStyleId = attDef.TextStyleId;
-            Color = attDef.Color; LineWeight = attDef.LineWeight; _layer = attDef._layer; _linetype = attDef._linetype;
+            Color = attDef.Color; LineWeight = attDef.LineWeight; _layer = attDef._layer; _layerSet = true; _linetype = attDef._linetype;
             TransformBy(blockTransform);
         }
     }

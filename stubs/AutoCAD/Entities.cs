@@ -40,6 +40,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Entity : DBObject
     {
         internal string _layer = "0";
+        internal bool _layerSet;
         internal string _linetype = "ByLayer";
         private HyperLinkCollection _hyperlinks;
 
@@ -57,14 +58,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set
             {
                 if (Database is Database db && !db.Get<LayerTable>(db.Store.LayerTable).Has(value)) throw new Runtime.Exception("eKeyNotFound");
-                _layer = value;
+                _layer = value; _layerSet = true;
             }
         }
 
         public ObjectId LayerId
         {
             get => Database is Database db && db.Get<LayerTable>(db.Store.LayerTable) is LayerTable t && t.Has(_layer) ? t[_layer] : ObjectId.Null;
-            set => _layer = ((LayerTableRecord)value.Target ?? throw new Runtime.Exception("eInvalidInput")).Name;
+            set { _layer = ((LayerTableRecord)value.Target ?? throw new Runtime.Exception("eInvalidInput")).Name; _layerSet = true; }
         }
 
         public string Linetype
@@ -94,7 +95,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual void SetDatabaseDefaults(Database db)
         {
             if (db == null) return;
-            _layer = db.Get<LayerTableRecord>(db.Store.Clayer)?.Name ?? "0";
+            _layer = db.Get<LayerTableRecord>(db.Store.Clayer)?.Name ?? "0"; _layerSet = true;
             _linetype = "ByLayer";
             Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
             LineWeight = LineWeight.ByLayer;
@@ -501,7 +502,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             to.Color = from.Color; to.LineWeight = from.LineWeight; to.LinetypeScale = from.LinetypeScale;
             to.Db = null;
-            to._layer = from._layer; to._linetype = from._linetype;
+            to._layer = from._layer; to._layerSet = true; to._linetype = from._linetype;
         }
     }
 

@@ -59,7 +59,7 @@ public static class Geo
     // BGT, BRK and GWSW: features of the chosen themes placed on a grid inside the polygon, on the themes' NLCS layers.
     public static (object, int) Vector(Nlcs lib, string dataset, PdokReq r)
     {
-        var poly = Boundary(r.BoundaryPoints, 4e6);
+        var poly = Boundary(r.BoundaryPoints, 1e7);
         var keys = dataset switch { "Bgt" => r.BgtThemes, "Brk" => r.BrkThemes, _ => r.GwswThemes } ?? [];
         if (keys.Count == 0) throw new JobRejected($"No {dataset} themes were chosen.");
         var themes = keys.Select(k => lib.D.Themes[dataset].FirstOrDefault(t => t.Key.Equals(k, IC)) ?? throw new JobRejected($"Unknown {dataset} theme '{k}'.")).ToList();
@@ -148,10 +148,10 @@ public static class Geo
     // 3D BAG: block buildings on the grid inside the polygon, each with floor, walls and roof.
     public static (object, int) Bag3d(Nlcs lib, PdokReq r)
     {
-        var poly = Boundary(r.BoundaryPoints, 1e6);
+        var poly = Boundary(r.BoundaryPoints, 1e7); // the add-in sends areas of up to 10 km²
         double step = Math.Clamp(Math.Sqrt(Area(poly) / 20), 8, 100), h = step * 0.3;
         string Layer(string name) => lib.Layer(lib.Obj("BW", name)!, "B", "XX", "G").LayerName;
-        var buildings = new List<object>();
+        var buildings = new Dictionary<string, object>();
         foreach (var (x, y, i, j) in Cells(poly, step))
         {
             if (!Square(x, y, h).All(c => Inside(poly, c.X, c.Y))) continue;
@@ -162,14 +162,15 @@ public static class Geo
             for (int k = 0; k < 4; k++)
                 surfaces.Add(Surface([floor[k], floor[k + 1], floor[k + 1] with { Z = z1 }, floor[k] with { Z = z1 }, floor[k]], "WallSurface"));
             string id = $"NL.IMBAG.Pand.{(int)x:D6}{(int)y:D6}";
-            buildings.Add(new
+            buildings[id] = new
             {
                 BoundarySurfaceGroups = Array.Empty<object>(),
                 Children = new[] { new { BoundarySurfaceGroups = new[] { new { Surfaces = surfaces, Semantics = new Dictionary<string, object> { ["type"] = "Building" } } }, Children = Array.Empty<object>(), Id = id + "-0", MetaData = (Meta?)null, LayerName = Layer("PAND") } },
                 Id = id, MetaData = MetaOf(("Identificatie", id), ("Hoogte", $"{z1 - z0:0.0} m")), LayerName = Layer("PAND")
-            });
+            };
         }
-        return (buildings, Math.Max(1, buildings.Count / 10));
+        // The add-in reads the result as an object whose Buildings are keyed by their id.
+        return (new { Buildings = buildings }, Math.Max(1, buildings.Count / 10));
     }
 
     public static double TileSize(int zoom) => 256 * Res0 / Math.Pow(2, zoom);

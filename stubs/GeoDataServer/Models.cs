@@ -64,7 +64,7 @@ public record KlicReq(List<KlicMap>? Mappings, bool IncludeGeometry, bool Includ
     EC? EVZoneColor, double? EVZoneLineWeight, string? FilePath);
 
 // The custom-library object the NLCS calls post (only the members the answers use).
-public record CustomObj(string? MainGroup, string? ObjectName, string? SubObject01, string? SubObject02, string? SubObject03, Attr? Attributes_New);
+public record CustomObj(string? MainGroup, string? ObjectName, string? SubObject01, string? SubObject02, string? SubObject03, Attr? Attributes_New, int Id = 0);
 
 public record Attr(EC? Color, string? LineType, double LineWeight);
 

@@ -166,8 +166,9 @@ public class Nlcs(NlcsData d)
     public static StyleKey? MakeKey(int type, string? font, string? textHeight, int scale, bool italic, bool annotative, string? arrow = null, int decLin = 2, int decAng = 0, bool leader = false)
     {
         var a = Clean(arrow);
-        if (!TextHeightRx.IsMatch(textHeight ?? "") || scale <= 0 || Clean(font).Length == 0 || (type > 0 && !Arrows.Contains(a)) || decLin < 0 || decAng < 0) return null;
-        return new StyleKey(type, Clean(font), textHeight!.ToUpperInvariant(), scale, italic, annotative, type > 0 ? a : "PIJL", decLin, decAng, leader);
+        var f = Clean(font).Length > 0 ? Clean(font) : "ISO"; // no font chosen yet: the default NLCS font
+        if (!TextHeightRx.IsMatch(textHeight ?? "") || scale <= 0 || (type > 0 && !Arrows.Contains(a)) || decLin < 0 || decAng < 0) return null;
+        return new StyleKey(type, f, textHeight!.ToUpperInvariant(), scale, italic, annotative, type > 0 ? a : "PIJL", decLin, decAng, leader);
     }
 
     public static object Style(StyleKey k, string units)

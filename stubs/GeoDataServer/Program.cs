@@ -78,7 +78,7 @@ api.MapPost("klic/file", async (HttpRequest r) =>
     var id = $"{Guid.NewGuid():N}_{Path.GetFileName(file.FileName)}";
     store.Uploads[id] = (file.FileName, ms.ToArray());
     return Results.Text(id);
-});
+}).WithMetadata(new Microsoft.AspNetCore.Mvc.DisableRequestSizeLimitAttribute()); // Kestrel's 30 MB default would refuse files below the maximum
 api.MapPost("klic/process", (HttpContext ctx, KlicReq body) => store.Start(ctx, "klic", "KLIC", _ => Klic.Process(lib, store, body)));
 api.MapGet("klic/download", (HttpContext ctx) => store.Result(ctx, "klic", Q(ctx.Request, "jobId")));
 api.MapGet("{topic}/{jobId}", (HttpContext ctx, string topic, string jobId) => store.Result(ctx, topic, jobId));
@@ -93,8 +93,10 @@ api.MapGet("Objects/mainGroups", (HttpRequest r) =>
     return lib.D.MainGroups.Where(g => !(o || s || h) || (o && lib.Library.Any(x => x.MainGroup == g.Key))
         || (s && lib.D.Symbols.Any(x => x.MainGroup == g.Key)) || (h && lib.D.Hatchings.Any(x => x.MainGroup == g.Key))).ToDictionary();
 });
+// With a symbol or hatching filter an object is listed when it or one of its descendants holds one.
+bool Holds(NObj o, Func<NObj, bool> f) => f(o) || lib.Library.Any(c => c.ParentId == o.Id && Holds(c, f));
 IEnumerable<object?> Records(string mg, int parent, HttpRequest r) => lib.Library
-    .Where(o => o.MainGroup.Equals(mg, IC) && o.ParentId == parent && (!B(r, "searchSymbols") || o.Symbol != null) && (!B(r, "searchHatchings") || o.Hatching != null))
+    .Where(o => o.MainGroup.Equals(mg, IC) && o.ParentId == parent && (!B(r, "searchSymbols") || Holds(o, x => x.Symbol != null)) && (!B(r, "searchHatchings") || Holds(o, x => x.Hatching != null)))
     .Select(lib.Record);
 api.MapGet("Objects/{mg}", (string mg, HttpRequest r) => Records(mg, 0, r));
 api.MapGet("Objects/children/{mg}/{parentId:int}", (string mg, int parentId, HttpRequest r) => Records(mg, parentId, r));
@@ -138,7 +140,7 @@ LP? Custom(CustomObj c, string s, string d, string e)
     var n = new LayerName(s.ToUpperInvariant(), d.ToUpperInvariant(), mg, name, e.ToUpperInvariant());
     if (name.Length == 0 || lib.NameFaults(n).Count > 0) return null;
     var a = c.Attributes_New;
-    return new LP(0, mg, n.ToString(), a?.Color ?? EC.Aci(7), a?.LineType ?? "CONTINUOUS", a?.LineWeight ?? 0.18);
+    return new LP(c.Id, mg, n.ToString(), a?.Color ?? EC.Aci(7), a?.LineType ?? "CONTINUOUS", a?.LineWeight ?? 0.18);
 }
 api.MapPost("layer/create", (HttpRequest r, CustomObj c) => Parts(r) is var (s, d, e) && Custom(c, s, d, e) is { } lp ? Results.Json(lp) : Results.BadRequest());
 api.MapGet("layer/find/{name}", (string name) => lib.Find(name));
@@ -160,7 +162,7 @@ LayerName? Changed(HttpRequest r)
 }
 api.MapGet("Layer/change-settings", (HttpRequest r) => Changed(r) is { } n ? LayerOf(lib.Obj(n.MainGroup, n.Object), n.MainGroup, n.Status, n.Discipline, n.Element) : Results.BadRequest());
 api.MapPost("Layer/change-settings", (HttpRequest r, CustomObj c) =>
-    Changed(r) is { } n && Custom(new CustomObj(n.MainGroup, n.Object, null, null, null, c.Attributes_New), n.Status, n.Discipline, n.Element) is { } lp
+    Changed(r) is { } n && Custom(new CustomObj(n.MainGroup, n.Object, null, null, null, c.Attributes_New, c.Id), n.Status, n.Discipline, n.Element) is { } lp
         ? Results.Json(lp) : Results.BadRequest());
 foreach (var route in new[] { "Symbols/customsymbolname", "Hatchings/customhatchingname" })
     api.MapGet(route, (HttpRequest r) =>
@@ -206,7 +208,7 @@ api.MapPost("checker", (CheckerReq req) => lib.Check(req));
 string[] envs = ["production", "staging", "development"];
 Version? Parse(string v) => Version.TryParse(v, out var p) ? p : null;
 string Installer(string product, string year, string version) => $"{product.ToUpperInvariant()}{(year.All(char.IsDigit) ? "_" + year : "")}_{version}.msi";
-app.MapGet("/version/version/{env}/{product}/{year}/{installed}", (string env, string product, string year, string installed) =>
+app.MapGet("/version/{env}/{product}/{year}/{installed}", (string env, string product, string year, string installed) =>
 {
     if (!envs.Contains(env.ToLowerInvariant()) || !lib.D.Releases.TryGetValue(product, out var latest)) return Results.NotFound();
     var mine = Parse(installed);

@@ -1,4 +1,7 @@
+using System.Globalization;
 using System.IO;
+using System.Threading;
+using MELDERIA.Desktop.Common.Utils;
 using MELDERIA.IxleRex.Core.Enumerations;
 using MELDERIA.IxleRex.Core.Settings;
 using Newtonsoft.Json.Linq;
@@ -10,9 +13,14 @@ public class IxleRexSettingsTests : IDisposable
 {
     private readonly string _folder = Path.Combine(Path.GetTempPath(), "ixlerex-settings-" + Guid.NewGuid().ToString("N"));
     private string SettingsFile => Path.Combine(_folder, "settings.json");
+    // Loading settings sets the process language and the thread's UI culture; other tests keep theirs.
+    private readonly MELDERIA.Desktop.Common.Models.Language _language = Resource.CurrentLanguage;
+    private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
 
     public void Dispose()
     {
+        Resource.CurrentLanguage = _language;
+        Thread.CurrentThread.CurrentUICulture = _uiCulture;
         if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
     }
 

@@ -14,21 +14,15 @@ public class PdfReportTests
     public void CreatePdf_WritesAReadableReportWhoseTableRunsOverPages()
     {
         var file = Path.Combine(Path.GetTempPath(), "ixlerex-report-" + Guid.NewGuid().ToString("N") + ".pdf");
-        var factory = new DocumentFactory();
+        // The report registers the code-page provider for the whole process. Its .NET Framework
+        // build calls into Windows, so under Mono Encoding.GetEncoding(0), and with it the
+        // HttpListener other tests use, would fail afterwards: the report is written in its own domain.
+        var domain = AppDomain.CreateDomain("pdf-report", null, AppDomain.CurrentDomain.SetupInformation);
         try
         {
-            var pdf = factory.CreatePdf(null, file, "Check report", true, true);
-            pdf.AddTitle("Report");
-            pdf.AddText("Checked", newLine: true, bold: true);
-            pdf.AddText("Layers");
-            pdf.AddText("Yes", 120, true);
-            var columns = new[]
-            {
-                factory.CreatePdfTableColumn<int>("Layer", 250, i => $"N-WE-LAYER_{i}-G"),
-                factory.CreatePdfTableColumn<int>("Color", 50, i => new EntityColor(0, 255, i, 0, true), i => i % 2 == 0, true),
-            };
-            pdf.AddTable(columns, Enumerable.Range(0, 150), 5);
-            pdf.SaveDocument();
+            domain.SetData("file", file);
+            domain.DoCallBack(WriteReport);
+            AppDomain.Unload(domain);
 
             using var read = PdfReader.Open(file, PdfDocumentOpenMode.Import);
             Assert.Equal("Check report", read.Info.Title);
@@ -42,5 +36,22 @@ public class PdfReportTests
         {
             File.Delete(file);
         }
+    }
+
+    private static void WriteReport()
+    {
+        var factory = new DocumentFactory();
+        var pdf = factory.CreatePdf(null, (string)AppDomain.CurrentDomain.GetData("file"), "Check report", true, true);
+        pdf.AddTitle("Report");
+        pdf.AddText("Checked", newLine: true, bold: true);
+        pdf.AddText("Layers");
+        pdf.AddText("Yes", 120, true);
+        var columns = new[]
+        {
+            factory.CreatePdfTableColumn<int>("Layer", 250, i => $"N-WE-LAYER_{i}-G"),
+            factory.CreatePdfTableColumn<int>("Color", 50, i => new EntityColor(0, 255, i, 0, true), i => i % 2 == 0, true),
+        };
+        pdf.AddTable(columns, Enumerable.Range(0, 150), 5);
+        pdf.SaveDocument();
     }
 }

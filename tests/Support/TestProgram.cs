@@ -6,6 +6,7 @@ using MELDERIA.IxleRex.AutoCADWrappers;
 using MELDERIA.IxleRex.AutoCADWrappers.Documents;
 using MELDERIA.IxleRex.AutoCADWrappers.Utils;
 using MELDERIA.IxleRex.Core;
+using MELDERIA.IxleRex.Core.Constants;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Services;
 using MELDERIA.IxleRex.Core.Settings;
@@ -43,6 +44,8 @@ public sealed class TestProgram : IDisposable
     {
         server?.Use();
         Directory.CreateDirectory(Folder);
+        // The NLCS resource package is installed (J3): SetCurrentLayer reads the line type files of its support folder.
+        Directory.CreateDirectory(ApplicationFolders.SupportFolder);
         Settings = IxleRexSettings.LoadFromFile(Path.Combine(Folder, "User settings - IXLEREX.json"));
 
         var processHandler = new ProcessHandler();

@@ -7,9 +7,6 @@ namespace MELDERIA.IxleRex.AutoCADInterface.Enumerations
         /// </summary>
         Polyline,
         Symbol,
-        Hatching,
-        Layer,
-        Insert,
-        XRef
+        Hatching
     }
 }

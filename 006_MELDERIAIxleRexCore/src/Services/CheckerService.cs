@@ -125,10 +125,8 @@ namespace MELDERIA.IxleRex.Core.Services
                                                "Repair_Objects",
                                                () => lockOption == RepairLockOptions.Cancel);
 
-                    // The transaction is committed only when FixObject changed lockOption away
-                    // from None; a run that repairs layers alone, with lockOption still None, ends
-                    // the transaction uncommitted.
-                    if (lockOption != RepairLockOptions.None)
+                    // The transaction is committed unless the user cancelled at a locked layer.
+                    if (lockOption != RepairLockOptions.Cancel)
                         transaction.Commit();
                 }
             }

@@ -71,10 +71,10 @@ public class TaludService : ITaludService
                         if (bottomLine != null)
                         {
                             // The setting is taken as meters and turned into millimetres when the
-                            // drawing units are meters, so 0.5 becomes 500.
+                            // drawing units are millimetres, so 0.5 becomes 500.
                             double drawDistance = (double) _taludSettings.DrawDistance.Value;
 
-                            if (_documentManager.ActiveDocument.Units == Units.Meters)
+                            if (_documentManager.ActiveDocument.Units == Units.Millimeters)
                             {
                                 drawDistance *= 1000;
                             }

@@ -33,8 +33,8 @@ namespace MELDERIA.IxleRex.Core.Utils
         private readonly PdokSettings _pdokSettings;
         private bool _containsHatches;
         /// <summary>
-        /// Static, so once one symbol fails to load, symbols, points and labels are skipped for
-        /// every later drawing in this process, not just this handler.
+        /// Static, so once one symbol fails to load, symbols are skipped for every later drawing
+        /// in this process, not just this handler.
         /// </summary>
         private static bool _symbolFilesMissing;
 
@@ -232,7 +232,7 @@ namespace MELDERIA.IxleRex.Core.Utils
                 case DrawableEntityTypes.Point:
                 case DrawableEntityTypes.Label:
                     {
-                        if (!_symbolFilesMissing)
+                        if (!_symbolFilesMissing || drawableEntity.EntityType != DrawableEntityTypes.Symbol)
                         {
                             AddEntity(transaction, document, drawableEntity);
                         }
@@ -391,8 +391,8 @@ namespace MELDERIA.IxleRex.Core.Utils
                         var blockReference = _entityFactory.CreateSymbol(document, transaction, GetSymbolFolder(entity), entity.SymbolName + ".dwg", isScalable ? scaling : 1d, entity.MetaData, entity.Coordinates.First(), entity.AngleRadians);
                         if (blockReference is null)
                         {
-                            // Any missing symbol disables all later symbol, point and label
-                            // drawing for the process.
+                            // Any missing symbol disables all later symbol drawing for the
+                            // process.
                             _symbolFilesMissing = blockReference is null; // Do not try again
                             Logger.LogAction(LogLevel.LogWarning, "Symbol files are missing, symbols will be skipped from drawing.");
                         }

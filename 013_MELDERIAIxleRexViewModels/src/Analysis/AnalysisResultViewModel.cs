@@ -37,9 +37,9 @@ public class AnalysisResultViewModel : ViewModelBase, IAnalysisResultViewModel
 
         // Any other item type leaves the description null, so Description falls back to the raw
         // key.
-        if (type == ModelItemType.Layer)
+        if (type == ModelItemType.Polyline)
             _description = GetDescriptionFromLayer();
-        else if (type == ModelItemType.Insert || type == ModelItemType.XRef)
+        else if (type == ModelItemType.Hatching || type == ModelItemType.Symbol)
             _description = GetDescriptionFromInsert();
     }
 

@@ -262,9 +262,9 @@ public class AnalysisViewModel : ViewModelBase, IAnalysisViewModel
         }
         else
         {
-            var layers = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Layer)).OrderBy(x => x.Key);
-            var inserts = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Insert)).OrderBy(x => x.Key);
-            var xrefs = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.XRef)).OrderBy(x => x.Key);
+            var layers = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Polyline)).OrderBy(x => x.Key);
+            var inserts = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Hatching)).OrderBy(x => x.Key);
+            var xrefs = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Symbol)).OrderBy(x => x.Key);
 
             QuantitiesResults = null;
             Legend = _viewModelFactory!.CreateLegendViewModel(layers, inserts, xrefs);

@@ -178,14 +178,14 @@ public class Buildings3DViewModel : ViewModelBase, IBuildings3DViewModel
     }
 
     /// <summary>
-    /// Rejects only areas larger than 10 in metres; a missing document or area passes and sets an
+    /// Rejects only areas larger than 10 km²; a missing document or area passes and sets an
     /// empty message.
     /// </summary>
     private bool CheckAreaSelection()
     {
         if (_documentManager.ActiveDocument != null
             && SelectedArea != null
-            && SelectedArea.GetAreaIn(_documentManager.ActiveDocument, Desktop.Common.Enumerations.Units.Meters) > 10)
+            && SelectedArea.GetAreaIn(_documentManager.ActiveDocument, Desktop.Common.Enumerations.Units.Kilometers) > 10)
         {
             // The limit of 10 is passed in as the format argument and must match the comparison
             // above.

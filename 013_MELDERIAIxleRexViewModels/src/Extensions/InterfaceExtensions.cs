@@ -28,13 +28,12 @@ public static class InterfaceExtensions
     {
         if (polyline != null)
         {
-            var area = polyline.GetAreaIn(document, Units.Meters);
+            var area = polyline.GetAreaIn(document, Units.Kilometers);
 
-            // Below 0.01 the value is recomputed in centimetres; the unit suffixes appended here
-            // are kept as they stand.
+            // Below 0.01 km² the value is recomputed in square metres.
             if (area < 0.01)
             {
-                return $"{polyline.GetAreaIn(document, Units.Centimeters).ToString(CultureInfo.InvariantCulture)} " + "m²";
+                return $"{polyline.GetAreaIn(document, Units.Meters).ToString(CultureInfo.InvariantCulture)} " + "m²";
             }
             else
             {

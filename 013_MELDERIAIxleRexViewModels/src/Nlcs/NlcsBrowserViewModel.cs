@@ -59,14 +59,14 @@ public abstract class NlcsBrowserViewModel : ViewModelBase, INlcsBrowserViewMode
 
         CommandSearch = new RelayCommand(async _ => await Search(), _ => EnableSearch, "NLCS browser - Zoeken");
         CommandClear = new RelayCommand(_ => ClearSearch(), _ => EnableClearSearch, "NLCS browser - Zoeken wissen");
-        CommandCreateChild = new RelayCommand(async x => await RunOnItem(x, CreateChildObject), x => GetItem(x)?.CanAddLayer == true, "NLCS browser - Nieuw onderliggend");
+        CommandCreateChild = new RelayCommand(async x => await RunOnItem(x, CreateChildObject), x => CanAddChild(GetItem(x)), "NLCS browser - Nieuw onderliggend");
         CommandDuplicate = new RelayCommand(async x => await RunOnItem(x, Duplicate), x => GetItem(x)?.CanDuplicate == true, "NLCS browser - Dupliceren");
         CommandView = new RelayCommand(async x => await RunOnItem(x, View), x => GetItem(x) != null, "NLCS browser - Bekijken");
         CommandEdit = new RelayCommand(async x => await RunOnItem(x, Edit), x => GetItem(x) != null, "NLCS browser - Bewerken");
         CommandRemove = new RelayCommand(async x => await Remove(GetItem(x)), x => GetItem(x)?.CanBeRemoved == true, "NLCS browser - Verwijderen");
         CommandCopy = new RelayCommand(async x => await RunOnItem(x, Copy), x => GetItem(x) != null, "NLCS browser - Kopiëren");
         CommandCut = new RelayCommand(x => { var item = GetItem(x); if (item != null) Cut(item); }, x => GetItem(x)?.IsCustom == true, "NLCS browser - Knippen");
-        CommandCreateNew = new RelayCommand(async x => await CreateNew(x), x => (x as INlcsItemGroupViewModel)?.CanAddNewItem ?? SelectedListItem?.CanAddLayer == true, "NLCS browser - Nieuw");
+        CommandCreateNew = new RelayCommand(async x => await CreateNew(x), x => (x as INlcsItemGroupViewModel)?.CanAddNewItem ?? CanAddChild(SelectedListItem), "NLCS browser - Nieuw");
         CommandPaste = new RelayCommand(async x => await PasteInto(x), x => (x as INlcsItemGroupViewModel)?.CanPaste ?? CanAddNew, "NLCS browser - Plakken");
     }
 
@@ -319,7 +319,16 @@ public abstract class NlcsBrowserViewModel : ViewModelBase, INlcsBrowserViewMode
         SelectedItem = item.Type == Type ? await CreateSelectableItem(item) : null;
     }
 
-    private async Task<ISelectableNlcsItem> CreateSelectableItem(INlcsItemViewModel item)
+    protected virtual async Task<ISelectableNlcsItem> CreateSelectableItem(INlcsItemViewModel item)
+    {
+        var layer = await GetItemLayer(item.Id, item.MainGroupKey, item.IsCustom);
+        return layer == null ? null : _viewModelFactory.CreateSelectableNlcsItem(item.Id, layer, item.MainGroupKey, _browserType, item.IsCustom, false);
+    }
+
+    /// <summary>
+    /// The layer of a standard or custom object for the current status, discipline and aspect.
+    /// </summary>
+    protected async Task<ILayerProperties> GetItemLayer(int id, string mainGroup, bool isCustom)
     {
         var element = _browserType == NlcsObjectBrowserType.Symbol ? "S" : _browserType == NlcsObjectBrowserType.Hatching ? "A" : "G";
         if (NlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Profile)
@@ -333,19 +342,16 @@ public abstract class NlcsBrowserViewModel : ViewModelBase, INlcsBrowserViewMode
 
         var status = NlcsSettingsViewModel.StatusLastSelected.ToString();
         var discipline = NlcsSettingsViewModel.DisciplineLastSelected.ToString();
-        ILayerProperties layer;
-        if (item.IsCustom)
+        if (isCustom)
         {
-            var custom = _customLibraryService.GetById(item.Id);
-            layer = custom == null ? null : await _nlcsService.CreateCustomLayer(custom, item.MainGroupKey, status, discipline, element);
-        }
-        else
-        {
-            layer = await _nlcsService.GetLayer(item.MainGroupKey, item.Id, status, discipline, element);
+            var custom = _customLibraryService.GetById(id);
+            return custom == null ? null : await _nlcsService.CreateCustomLayer(custom, mainGroup, status, discipline, element);
         }
 
-        return layer == null ? null : _viewModelFactory.CreateSelectableNlcsItem(item.Id, layer, item.MainGroupKey, _browserType, item.IsCustom, false);
+        return await _nlcsService.GetLayer(mainGroup, id, status, discipline, element);
     }
+
+    protected virtual void RemoveFromLibrary(INlcsItemViewModel item) => _customLibraryService.Remove(item.Id);
 
     private async Task Search()
     {
@@ -384,7 +390,7 @@ public abstract class NlcsBrowserViewModel : ViewModelBase, INlcsBrowserViewMode
         }
 
         var index = IndexOfGroupWith(item);
-        _customLibraryService.Remove(item.Id);
+        RemoveFromLibrary(item);
         if (index >= 0)
         {
             var group = ItemGroups[index];
@@ -448,6 +454,13 @@ public abstract class NlcsBrowserViewModel : ViewModelBase, INlcsBrowserViewMode
         return ItemGroups.FirstOrDefault(x => x.Parent != null && NlcsItemGroupViewModel.IsSameItem(x.Parent, item))
             ?? await _viewModelFactory.CreateNlcsItemGroupViewModel(_customLibraryService, _nlcsService, item, _browserType, false);
     }
+
+    private bool CanAddChild(INlcsItemViewModel item) => item != null && _browserType switch
+    {
+        NlcsObjectBrowserType.Symbol => item.CanAddSymbol,
+        NlcsObjectBrowserType.Hatching => item.CanAddHatching,
+        _ => item.CanAddLayer,
+    };
 
     private INlcsItemViewModel GetItem(object parameter) => parameter as INlcsItemViewModel ?? SelectedListItem;
 

@@ -1,6 +1,6 @@
 using MELDERIA.Desktop.Common.Models;
 using MELDERIA.IxleRex.Core.Interfaces;
-using MELDERIA.IxleRex.Interfaces.Models;
+using MELDERIA.IxleRex.Interfaces.Enumerations.Nlcs;
 using MELDERIA.IxleRex.Interfaces.Models.Nlcs;
 using MELDERIA.IxleRex.ViewModels.Enumerations;
 using MELDERIA.IxleRex.ViewModels.Interfaces;
@@ -18,7 +18,7 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs;
 public class NlcsItemGroupViewModel : NotifyChangeBase, INlcsItemGroupViewModel
 {
     private static readonly List<WeakReference<NlcsItemGroupViewModel>> _instances = new();
-    private static INlcsObject _clipBoard;
+    private static object _clipBoard;
 
     private readonly ICustomLibraryService _customLibraryService;
     private readonly INlcsService _nlcsService;
@@ -91,9 +91,9 @@ public class NlcsItemGroupViewModel : NotifyChangeBase, INlcsItemGroupViewModel
     public string CannotCreateNew_ReasonPhrase { get; set; }
 
     /// <summary>
-    /// Keeps the copied or cut object, which every group checks in CanPaste.
+    /// Keeps the copied or cut object or insert, which every group checks in CanPaste.
     /// </summary>
-    public static void UpdateClipBoard(INlcsObject nlcsObject)
+    public static void UpdateClipBoard(object nlcsObject)
     {
         _clipBoard = nlcsObject;
         List<NlcsItemGroupViewModel> live;
@@ -133,6 +133,14 @@ public class NlcsItemGroupViewModel : NotifyChangeBase, INlcsItemGroupViewModel
         else if (!Parent.IsCustom)
         {
             records = await _nlcsService.GetChildren(mainGroup, Parent.Id, searchSymbols, searchHatchings);
+
+            // An object's standard inserts, named by its symbol or hatching info, follow its child objects.
+            var info = searchSymbols ? Parent.SymbolInfo : searchHatchings ? Parent.HatchingInfo : null;
+            if (Parent.Type == NlcsRecordType.Object && !string.IsNullOrEmpty(info))
+            {
+                var inserts = searchSymbols ? await _nlcsService.GetSymbols(info) : await _nlcsService.GetHatchings(info);
+                records = (records ?? Enumerable.Empty<INlcsRecord>()).Concat(inserts ?? Enumerable.Empty<INlcsRecord>());
+            }
         }
 
         foreach (var record in records ?? Enumerable.Empty<INlcsRecord>())
@@ -154,6 +162,16 @@ public class NlcsItemGroupViewModel : NotifyChangeBase, INlcsItemGroupViewModel
             });
         }
 
+        foreach (var insert in _isTopGroup ? Enumerable.Empty<ICustomInsert>() : CustomInserts(_customLibraryService, Parent.Id, _browserType))
+        {
+            items.Add(new NlcsItemViewModel(insert.Id, mainGroup, insert.DisplayName, false, searchSymbols ? NlcsRecordType.Symbol : NlcsRecordType.Hatching,
+                false, false, false, true, isCustom: true)
+            {
+                ParentId = insert.ParentId,
+                ParentMainGroup = mainGroup
+            });
+        }
+
         if (openFolderId != null)
         {
             items.FirstOrDefault(x => x.Id == openFolderId && x.HasChildren)?.ToggleOpen(true);
@@ -170,8 +188,10 @@ public class NlcsItemGroupViewModel : NotifyChangeBase, INlcsItemGroupViewModel
         INlcsRecord record, NlcsObjectBrowserType browserType)
     {
         var options = await NlcsItemOptions.GenerateOptions(nlcsService, record, browserType);
+        var info = browserType == NlcsObjectBrowserType.Symbol ? record.SymbolInfo : browserType == NlcsObjectBrowserType.Hatching ? record.HatchingInfo : null;
         var hasChildren = record.HasChildren || customLibraryService.LoadChildren(record.MainGroup, record.Id,
-            browserType == NlcsObjectBrowserType.Symbol, browserType == NlcsObjectBrowserType.Hatching).Any();
+            browserType == NlcsObjectBrowserType.Symbol, browserType == NlcsObjectBrowserType.Hatching).Any()
+            || (record.Type == NlcsRecordType.Object && (!string.IsNullOrEmpty(info) || CustomInserts(customLibraryService, record.Id, browserType).Any()));
         return new NlcsItemViewModel(record.Id, record.MainGroup, record.Name, hasChildren, record.Type,
             options.CanAddLayer, options.CanAddSymbol, options.CanAddHatching, options.CanDuplicate,
             record.SymbolInfo, record.HatchingInfo)
@@ -180,6 +200,14 @@ public class NlcsItemGroupViewModel : NotifyChangeBase, INlcsItemGroupViewModel
             ParentMainGroup = record.ParentMainGroup
         };
     }
+
+    private static IEnumerable<ICustomInsert> CustomInserts(ICustomLibraryService customLibraryService, int parentId, NlcsObjectBrowserType browserType) =>
+        browserType switch
+        {
+            NlcsObjectBrowserType.Symbol => customLibraryService.LoadSymbols(parentId),
+            NlcsObjectBrowserType.Hatching => customLibraryService.LoadHatchings(parentId),
+            _ => Enumerable.Empty<ICustomInsert>(),
+        };
 
     internal static bool IsSameItem(INlcsItemViewModel a, INlcsItemViewModel b)
     {

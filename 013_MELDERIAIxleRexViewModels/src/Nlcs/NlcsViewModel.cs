@@ -449,13 +449,11 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
                                         {
                                             // Annotative styles multiply the scaled size by the
                                             // style scale and others use ScaledTextSize alone. The
-                                            // result is in meters and is converted to drawing
-                                            // units on the next line, so with a size of 0.0025 and
-                                            // a scale of 100 an annotative text gets 0.25 m, which
-                                            // is 250 in a millimeter drawing.
+                                            // result is in millimeters, as the text style's size,
+                                            // and is converted to drawing units on the next line.
                                             var lWeight = textStyle.Annotative ? textStyle.ScaledTextSize * textStyle.Scale : textStyle.ScaledTextSize;
 
-                                            var scaledTextsize = lWeight * UnitHelper.GetConversionFactor(Units.Meters, activeDocument.Units);
+                                            var scaledTextsize = lWeight * UnitHelper.GetConversionFactor(Units.Millimeters, activeDocument.Units);
                                             text.UpdateStyle(activeDocument.Database, transaction, (long)textStyleTableRecordId, scaledTextsize, textStyle.Annotative);
                                         }
                                     }

@@ -203,8 +203,8 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
                 try
                 {
                     var startPoint = _documentManager.ActiveDocument.Editor.TranslatePointToWcs(point);
-                    // Only the converted point is in meters; the request uses the WCS start point.
-                    point = point.ConvertToMeters(_documentManager.ActiveDocument.Units);
+                    // The request and the returned label are in meters.
+                    startPoint = startPoint.ConvertToMeters(_documentManager.ActiveDocument.Units);
 
                     // Inverted setting is passed on; a null setting stays null.
                     var rotation = -_documentManager.ActiveDocument.Editor.GetUcsRotation(_generalSettings.InsertToLocalUcs == null ? null : !_generalSettings.InsertToLocalUcs);

@@ -1,0 +1,101 @@
+using MELDERIA.IxleRex.AddIn;
+using MELDERIA.IxleRex.Core.Settings;
+using MELDERIA.IxleRex.Data.DataModels.GeoData;
+using MELDERIA.IxleRex.Tests.Start;
+using MELDERIA.IxleRex.Tests.Support;
+using MELDERIA.IxleRex.ViewModels.Settings;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MELDERIA.IxleRex.Tests.Settings;
+
+// GWWCADSETTINGS from its command (IxleRexCommands -> RibbonCommandHandler -> ViewModelFactory); the settings window
+// is WPF, so TestDialogs stands in for it and acts on the view model as the user would.
+[Collection("IXLEREX_SERVER")]
+public class SettingsTests
+{
+    private readonly LocalServer _server;
+
+    public SettingsTests(LocalServer server) => _server = server;
+
+    private static async Task<JObject> OpenSettings(TestProgram program, Action<SettingsViewModel> edit, bool save)
+    {
+        program.Dialogs.Reset();
+        var closed = false;
+        program.Dialogs.OnOpen = o =>
+        {
+            var settings = (SettingsViewModel)o;
+            edit(settings);
+            if (save) settings.SaveAndClose();
+            else settings.BeforeClose(null);
+            closed = true;
+        };
+        StartTests.SetAppManager(nameof(AppManager.DialogManager), program.Dialogs);
+        StartTests.SetAppManager(nameof(AppManager.ViewModelFactory), program.ViewModelFactory);
+        try
+        {
+            IxleRexCommands.IxleRexSettings();
+            await StartTests.Until(() => closed);
+        }
+        finally
+        {
+            StartTests.SetAppManager(nameof(AppManager.DialogManager), null);
+        }
+        return JObject.Parse(File.ReadAllText(IxleRexSettings.SettingsFilePath));
+    }
+
+    // J38: OK saves the edited settings to the file; Cancel reverts them.
+    [Fact]
+    public async Task EditSettings_OkSaves_CancelReverts()
+    {
+        using var program = new TestProgram(_server);
+
+        var saved = await OpenSettings(program, s => s.GeneralSettingsViewModel.GeneralSettings.InsertToLocalUcs = true, true);
+        Assert.True((bool)saved["GeneralSettings"]["InsertToLocalUcs"]);
+
+        saved = await OpenSettings(program, s => s.GeneralSettingsViewModel.GeneralSettings.InsertToLocalUcs = false, false);
+        Assert.True(program.Settings.GeneralSettings.InsertToLocalUcs);
+        Assert.True((bool)saved["GeneralSettings"]["InsertToLocalUcs"]);
+    }
+
+    // J39: a KLIC colour and a BRK line type become overrides in the file; reset and remove take them out again.
+    [Fact]
+    public async Task MappingOverrides_AreSaved_AndReset()
+    {
+        using var program = new TestProgram(_server);
+        string key = null;
+        short defaultColor = 0;
+        int brkId = 0;
+
+        var saved = await OpenSettings(program, s =>
+        {
+            var klic = s.KlicSettingsViewModel.MappingsViewModel.Mappings.First();
+            key = klic.Description;
+            defaultColor = klic.Color.IndexAci;
+            klic.Color = new EntityColor(250, 51, 51, 51, false);
+            var pdok = s.PdokSettingsViewModel.PdokMappingsViewModel;
+            pdok.IsBrkSelected = true;
+            SpinWait.SpinUntil(() => pdok.BrkMappings != null, 30000);
+            var brk = pdok.BrkMappings.First();
+            brkId = brk.MappingId;
+            brk.LineTypeOverride = "DASHED";
+        }, true);
+
+        Assert.Equal(250, (int)saved["KlicSettings"]["LayerMappings"].Single(m => (string)m["Key"] == key)["Color"]["IndexAci"]);
+        Assert.Equal("DASHED", (string)saved["PdokSettings"]["BrkOverrides"].Single(o => (int)o["Id"] == brkId)["LineType"]);
+
+        saved = await OpenSettings(program, s =>
+        {
+            var klic = s.KlicSettingsViewModel.MappingsViewModel;
+            Assert.True(klic.Mappings.Single(m => m.Description == key).IsModified);
+            klic.CommandReset.Execute(klic.Mappings.Single(m => m.Description == key));
+            var pdok = s.PdokSettingsViewModel.PdokMappingsViewModel;
+            var brk = pdok.BrkMappings.Single(m => m.MappingId == brkId);
+            Assert.True(brk.IsModified);
+            pdok.CommandRemoveOverride.Execute(brk);
+        }, true);
+
+        Assert.Equal(defaultColor, (short)saved["KlicSettings"]["LayerMappings"].Single(m => (string)m["Key"] == key)["Color"]["IndexAci"]);
+        Assert.DoesNotContain(saved["PdokSettings"]["BrkOverrides"], o => (int)o["Id"] == brkId);
+    }
+}
