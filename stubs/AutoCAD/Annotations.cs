@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.Runtime;
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     [Flags]
-    public enum HatchLoopTypes { Default = 0, External = 1, Polyline = 2, Derived = 4, Textbox = 8, Outermost = 16, NotClosed = 32, SelfIntersecting = 64 }
+    public enum HatchLoopTypes { Default = 0, External = 1 }
     public enum HatchPatternType { UserDefined = 0, PreDefined = 1, CustomDefined = 2 }
 
     public class Hatch : Entity
@@ -82,7 +82,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public abstract class Dimension : Entity
     {
         private ObjectId _style;
-        public ObjectId DimensionStyle { get => _style; set => _style = value; }
         public string DimensionStyleName
         {
             get => (_style.Target as DimStyleTableRecord)?.Name ?? string.Empty;
@@ -94,7 +93,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
         public string DimensionText { get; set; } = string.Empty;
-        public abstract double Measurement { get; }
 
         public override void SetDatabaseDefaults(Database db)
         {
@@ -103,34 +101,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public class RotatedDimension : Dimension
-    {
-        public RotatedDimension(double rotation, Point3d line1Point, Point3d line2Point, Point3d dimensionLinePoint, string dimensionText, ObjectId dimensionStyle)
-        {
-            Rotation = rotation; XLine1Point = line1Point; XLine2Point = line2Point; DimLinePoint = dimensionLinePoint;
-            DimensionText = dimensionText; DimensionStyle = dimensionStyle;
-        }
-        public double Rotation { get; set; }
-        public Point3d XLine1Point { get; set; }
-        public Point3d XLine2Point { get; set; }
-        public Point3d DimLinePoint { get; set; }
-        public override double Measurement => Math.Abs((XLine2Point - XLine1Point).DotProduct(new Vector3d(Math.Cos(Rotation), Math.Sin(Rotation), 0)));
-        internal override IEnumerable<Point3d> ExtentPoints() => new[] { XLine1Point, XLine2Point, DimLinePoint };
-        public override void TransformBy(Matrix3d m)
-        {
-            XLine1Point = XLine1Point.TransformBy(m); XLine2Point = XLine2Point.TransformBy(m); DimLinePoint = DimLinePoint.TransformBy(m);
-        }
-    }
-
-    public enum ContentType { NoneContent = 0, BlockContent = 1, MTextContent = 2, ToleranceContent = 3 }
-    public enum DrawMLeaderOrderType { DrawContentFirst = 0, DrawLeaderFirst = 1 }
-    public enum LeaderDirectionType { UnknownLeader = 0, LeftLeader = 1, RightLeader = 2, TopLeader = 3, BottomLeader = 4 }
-    public enum LeaderType { InVisibleLeader = 0, StraightLeader = 1, SplineLeader = 2 }
-    public enum AngleConstraint { DegreesAny = 0, Degrees015 = 1, Degrees030 = 2, Degrees045 = 3, Degrees060 = 4, Degrees090 = 6, DegreesHorz = 12 }
+    public enum ContentType { MTextContent = 2 }
+    public enum DrawMLeaderOrderType { DrawLeaderFirst = 1 }
+    public enum LeaderDirectionType { LeftLeader = 1 }
+    public enum LeaderType { StraightLeader = 1 }
+    public enum AngleConstraint { Degrees060 = 4 }
     public enum TextAttachmentType
     {
-        AttachmentTopOfTop = 0, AttachmentMiddleOfTop = 1, AttachmentMiddle = 2, AttachmentMiddleOfBottom = 3,
-        AttachmentBottomOfBottom = 4, AttachmentBottomLine = 5, AttachmentBottomOfTopLine = 6, AttachmentBottomOfTop = 7, AttachmentAllLine = 8
+        AttachmentMiddle = 2, AttachmentBottomLine = 5
     }
 
     public class MLeader : Entity
@@ -138,9 +116,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<Point3d> LeaderPoints = new List<Point3d>();
         public ObjectId MLeaderStyle { get; set; }
         public MText MText { get; set; }
-        public ContentType ContentType { get; set; } = ContentType.MTextContent;
-
-        public int AddLeaderLine(Point3d point) { LeaderPoints.Add(point); return LeaderPoints.Count - 1; }
 
         public override void SetDatabaseDefaults(Database db)
         {
@@ -229,7 +204,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Dictionary<int, ObjectId> TextStyles = new Dictionary<int, ObjectId>();
         internal Dictionary<int, double> TextHeights = new Dictionary<int, double>();
         internal Dictionary<int, Color> Colors = new Dictionary<int, Color>();
-        public string Name { get; set; } = string.Empty;
         public double HorizontalCellMargin { get; set; } = 1.5;
         public double VerticalCellMargin { get; set; } = 1.5;
 
@@ -240,17 +214,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SetColor(Color color, int rowTypes) => Each(rowTypes, t => Colors[t] = color);
     }
 
-    public class PlotSettings : DBObject { }
-
-    public class Layout : PlotSettings
+    public class Layout : DBObject
     {
         public string LayoutName { get; set; } = string.Empty;
         public int TabOrder { get; set; }
         public ObjectId BlockTableRecordId { get; set; }
-        public bool ModelType => LayoutName == "Model";
     }
 
-    public enum ClipBoundaryType { Invalid = 0, Rectangle = 1, Poly = 2 }
+    public enum ClipBoundaryType { Poly = 2 }
 
     public class Image : Entity { }
 
@@ -263,12 +234,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Rotation { get; set; }
         public bool ImageTransparency { get; set; }
         public bool IsClipped => Clip != null;
-        public ClipBoundaryType ClipBoundaryType { get; private set; }
 
         public void SetClipBoundary(ClipBoundaryType type, Point2dCollection value)
         {
             if (value == null || value.Count < 2) throw new Runtime.Exception("eInvalidInput");
-            ClipBoundaryType = type;
             Clip = new Point2dCollection(value);
         }
 
@@ -309,7 +278,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class RasterImageDef : DBObject
     {
         public string SourceFileName { get; set; } = string.Empty;
-        public bool IsLoaded { get; private set; }
         public Vector2d Size { get; private set; } = new Vector2d(1, 1);
 
         public void Load()
@@ -318,7 +286,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var path = Path.IsPathRooted(SourceFileName) || string.IsNullOrEmpty(Database?.Filename) ? SourceFileName : Path.Combine(Path.GetDirectoryName(Database.Filename), SourceFileName);
             if (!File.Exists(path)) throw new Runtime.Exception("eFileNotFound");
             Size = ReadPixelSize(path);
-            IsLoaded = true;
         }
 
         // Width and height from the file header (PNG, JPEG, BMP, GIF).
@@ -356,9 +323,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 
     // ---- surfaces and meshes ----
-    public class SubentityRef : Runtime.DisposableWrapper { }
-
-    public class EdgeRef : SubentityRef
+    public class EdgeRef : Runtime.DisposableWrapper
     {
         internal readonly List<Point3d> Points;
         public EdgeRef(Curve curve)
@@ -396,8 +361,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public double FaceterMaxEdgeLength { get; set; }
         public int FaceterMeshType { get; set; }
-        public double FaceterDevSurface { get; set; }
-        public double FaceterDevNormal { get; set; }
     }
 
     public sealed class MeshDataCollection
@@ -464,14 +427,7 @@ namespace Autodesk.AutoCAD.DatabaseServices.Filters
     {
         public SpatialFilterDefinition(Geometry.Point2dCollection points, Geometry.Vector3d normal, double elevation, double frontClip, double backClip, bool enabled)
         {
-            Points = new Geometry.Point2dCollection(points); Normal = normal; Elevation = elevation; FrontClip = frontClip; BackClip = backClip; Enabled = enabled;
         }
-        public Geometry.Point2dCollection Points { get; }
-        public Geometry.Vector3d Normal { get; }
-        public double Elevation { get; }
-        public double FrontClip { get; }
-        public double BackClip { get; }
-        public bool Enabled { get; }
     }
 
     public class SpatialFilter : Filter

@@ -8,9 +8,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 {
     public sealed class SystemVariableChangedEventArgs : EventArgs
     {
-        internal SystemVariableChangedEventArgs(string name, bool changed) { Name = name; Changed = changed; }
+        internal SystemVariableChangedEventArgs(string name) { Name = name; }
         public string Name { get; }
-        public bool Changed { get; }
     }
 
     public delegate void SystemVariableChangedEventHandler(object sender, SystemVariableChangedEventArgs e);
@@ -25,8 +24,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public sealed class DocumentBeginCloseEventArgs : EventArgs
     {
-        public void Veto() => Vetoed = true;
-        internal bool Vetoed;
     }
 
     public delegate void DocumentBeginCloseEventHandler(object sender, DocumentBeginCloseEventArgs e);
@@ -57,9 +54,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Database Database { get; private set; }
         public EditorInput.Editor Editor { get; }
         public string Name { get; internal set; }
-        public bool IsReadOnly { get; internal set; }
         public Windows.Window Window { get; } = new Windows.Window { Size = new System.Drawing.Size(1600, 900) };
-        public TransactionManager TransactionManager => Database.TransactionManager;
 
         // Strings sent to the command line, waiting for the current command to end (the host runs them).
         public Queue<string> PendingCommands { get; } = new Queue<string>();
@@ -77,12 +72,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         internal void RaiseImpliedSelectionChanged() => ImpliedSelectionChanged?.Invoke(this, EventArgs.Empty);
 
-        internal bool RaiseBeginClose()
-        {
-            var args = new DocumentBeginCloseEventArgs();
-            BeginDocumentClose?.Invoke(this, args);
-            return !args.Vetoed;
-        }
+        internal void RaiseBeginClose() => BeginDocumentClose?.Invoke(this, new DocumentBeginCloseEventArgs());
 
         protected override void OnDispose()
         {
@@ -99,9 +89,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public event DocumentCollectionEventHandler DocumentBecameCurrent;
         public event DocumentCollectionEventHandler DocumentCreated;
-        public event DocumentCollectionEventHandler DocumentDestroyed;
 
-        public int Count => Documents.Count;
         public bool IsApplicationContext { get; internal set; } = true;
 
         public Document MdiActiveDocument
@@ -127,10 +115,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         internal void Close(Document doc)
         {
-            if (!doc.RaiseBeginClose()) return;
+            doc.RaiseBeginClose();
             Documents.Remove(doc);
             if (_active == doc) { _active = null; MdiActiveDocument = Documents.LastOrDefault(); }
-            DocumentDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc));
             doc.Closed = true;
             doc.Dispose();
         }
@@ -158,7 +145,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             db.ReadDwgFile(fileName, FileOpenMode.OpenForReadAndAllShare, true, "");
             db.ResolveXrefs(false, false);
             var doc = docCol.AddDocument(db, Path.GetFullPath(fileName), true);
-            doc.IsReadOnly = forReadOnly;
             return doc;
         }
     }
@@ -179,7 +165,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public sealed class TrayItemCollection : IEnumerable
     {
         internal readonly List<Windows.TrayItem> Items = new List<Windows.TrayItem>();
-        public int Count => Items.Count;
         public int Add(Windows.TrayItem value) { Items.Add(value); return Items.Count - 1; }
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
@@ -222,17 +207,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["ROLLOVERTIPS"] = (short)1,
             ["HPSCALE"] = 1.0,
             ["HPNAME"] = "ANSI31",
-            ["HPANG"] = 0.0,
             ["CMDNAMES"] = "",
-            ["WSCURRENT"] = "Drafting & Annotation",
-            ["FILEDIA"] = (short)1,
-            ["CMDECHO"] = (short)1,
-            ["OSMODE"] = (short)4133,
-            ["LWDISPLAY"] = 0,
         };
-
-        // Read-only variables that the stand-in itself keeps current.
-        private static readonly HashSet<string> ReadOnly = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "CMDNAMES", "DWGTITLED", "DWGNAME", "DWGPREFIX" };
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
         public static Version Version { get; } = new Version(24, 3, 0, 0);
@@ -248,12 +224,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             switch (name.ToUpperInvariant())
             {
                 case "DWGTITLED": return (short)(Active?.Titled == true ? 1 : 0);
-                case "DWGNAME": return Path.GetFileName(Active?.Name ?? "");
-                case "DWGPREFIX": return Active?.Titled == true ? Path.GetDirectoryName(Active.Name) + Path.DirectorySeparatorChar : "";
                 case "TEXTSTYLE": return db?.Get<TextStyleTableRecord>(db.Textstyle)?.Name ?? "Standard";
-                case "CLAYER": return db?.Get<LayerTableRecord>(db.Clayer)?.Name ?? "0";
-                case "INSUNITS": return (short)(db?.Insunits ?? UnitsValue.Millimeters);
-                case "DIMBLK": return db?.DimensionArrow ?? "";
             }
             lock (Variables)
                 return Variables.TryGetValue(name, out var value) ? value : throw new Runtime.Exception("eInvalidInput");
@@ -261,20 +232,12 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static void SetSystemVariable(string name, object value)
         {
-            if (ReadOnly.Contains(name)) throw new Runtime.Exception("eInvalidInput");
             var db = Active?.Database;
             switch (name.ToUpperInvariant())
             {
                 case "TEXTSTYLE":
                     var styles = db.Get<TextStyleTable>(db.TextStyleTableId);
                     db.Textstyle = styles.Has((string)value) ? styles[(string)value] : throw new Runtime.Exception("eInvalidInput");
-                    break;
-                case "CLAYER":
-                    var layers = db.Get<LayerTable>(db.LayerTableId);
-                    db.Clayer = layers.Has((string)value) ? layers[(string)value] : throw new Runtime.Exception("eInvalidInput");
-                    break;
-                case "INSUNITS":
-                    db.Insunits = (UnitsValue)Convert.ToInt32(value);
                     break;
                 case "DIMBLK":
                     db.SetDimensionArrow((string)value);
@@ -288,7 +251,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                     }
                     break;
             }
-            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, true));
+            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name));
         }
 
         // Kept by the host: the running command's name.
@@ -308,12 +271,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public partial class Database
     {
-        internal string DimensionArrow = "";
-
         // Setting DIMBLK to an arrowhead name makes sure its block exists, as AutoCAD does.
         internal void SetDimensionArrow(string name)
         {
-            DimensionArrow = name ?? "";
             if (string.IsNullOrEmpty(name) || name == ".") return;
             var blocks = Get<BlockTable>(Store.BlockTable);
             if (blocks.Has(name)) return;

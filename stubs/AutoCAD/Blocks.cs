@@ -8,8 +8,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum AttachmentPoint
     {
-        TopLeft = 1, TopCenter = 2, TopRight = 3, MiddleLeft = 4, MiddleCenter = 5, MiddleRight = 6,
-        BottomLeft = 7, BottomCenter = 8, BottomRight = 9
+        TopLeft = 1, MiddleCenter = 5
     }
 
     public sealed class BlockTableRecordEnumerator : IEnumerator, IDisposable
@@ -121,8 +120,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly BlockReference _owner;
         internal AttributeCollection(BlockReference owner) { _owner = owner; }
-        public int Count => _owner.Live().Count();
-        public ObjectId this[int index] => _owner.Live().ElementAt(index).ObjectId;
 
         public ObjectId AppendAttribute(AttributeReference attributeToAdd)
         {
@@ -262,11 +259,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class AttributeReference : DBText
     {
-        public string Tag { get; set; } = string.Empty;
-
         public void SetAttributeFromBlock(AttributeDefinition attDef, Matrix3d blockTransform)
         {
-            Tag = attDef.Tag;
             TextString = attDef.TextString;
             Height = attDef.Height; Rotation = attDef.Rotation; WidthFactor = attDef.WidthFactor;
             Position = attDef.Position; AlignmentPoint = attDef.AlignmentPoint; Normal = attDef.Normal;
@@ -357,7 +351,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal List<CellContent> Items = new List<CellContent> { new CellContent() };
         public CellContent this[int index] => Items[index];
-        public int Count => Items.Count;
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 

@@ -6,8 +6,7 @@ namespace Autodesk.AutoCAD.Colors
         ByLayer = 192,
         ByBlock = 193,
         ByColor = 194,
-        ByAci = 195,
-        None = 200
+        ByAci = 195
     }
 
     public sealed class Color : Runtime.RXObject
@@ -23,7 +22,6 @@ namespace Autodesk.AutoCAD.Colors
         public byte Green { get; }
         public byte Blue { get; }
         public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
-        public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
         public System.Drawing.Color ColorValue => System.Drawing.Color.FromArgb(Red, Green, Blue);
 
         public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex)

@@ -8,12 +8,12 @@ namespace Autodesk.AutoCAD.EditorInput
 {
     public enum PromptStatus { Cancel = -5002, None = 5000, Error = -5001, Keyword = -5005, OK = 5100, Modeless = 5027, Other = 5028 }
     public enum SamplerStatus { OK = 0, NoChange = 1, Cancel = 2 }
-    public enum CursorType { Invisible = -1, NoSpecialCursor = 0, Crosshair = 1, RectangularCursor = 2, RubberBand = 3 }
+    public enum CursorType { RubberBand = 3 }
 
     [Flags]
     public enum UserInputControls
     {
-        NullResponseAccepted = 0x20, DoNotEchoCancelForCtrlC = 0x40, NoZeroResponseAccepted = 0x80, NoNegativeResponseAccepted = 0x100
+        NullResponseAccepted = 0x20, NoZeroResponseAccepted = 0x80
     }
 
     public class PromptOptions
@@ -30,8 +30,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptCornerOptions : PromptEditorOptions
     {
         protected PromptCornerOptions(string message) : base(message) { }
-        public Point3d BasePoint { get; set; }
-        public bool UseBasePoint { get; set; }
     }
 
     public class PromptPointOptions : PromptCornerOptions
@@ -58,9 +56,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptResult
     {
-        internal PromptResult(PromptStatus status, string stringResult = null) { Status = status; StringResult = stringResult; }
+        internal PromptResult(PromptStatus status) { Status = status; }
         public PromptStatus Status { get; }
-        public string StringResult { get; }
     }
 
     public sealed class PromptPointResult : PromptResult
@@ -77,9 +74,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public sealed class PromptEntityResult : PromptResult
     {
-        internal PromptEntityResult(PromptStatus status, ObjectId id, Point3d picked) : base(status) { ObjectId = id; PickedPoint = picked; }
+        internal PromptEntityResult(PromptStatus status, ObjectId id) : base(status) { ObjectId = id; }
         public ObjectId ObjectId { get; }
-        public Point3d PickedPoint { get; }
     }
 
     public sealed class PromptNestedEntityResult : PromptResult
@@ -106,7 +102,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public abstract ObjectId[] GetObjectIds();
         public int Count => GetObjectIds().Length;
-        public SelectedObject this[int index] => new SelectedObject(GetObjectIds()[index]);
         public IEnumerator GetEnumerator() => GetObjectIds().Select(id => new SelectedObject(id)).GetEnumerator();
         public bool IsSynchronized => false;
         public object SyncRoot => this;
@@ -125,7 +120,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionFilter(TypedValue[] value) { Value = value; }
         internal TypedValue[] Value { get; }
 
-        // Evaluates the DXF filter list: -4 operators "<and", "<or", "<not" ... ">", 0 object type (wildcards, comma lists), 8 layer, 1001 application data.
+        // Evaluates the DXF filter list: -4 operators "<and", "<or" ... ">", 0 object type (wildcards, comma lists), 1001 application data.
         internal bool Matches(Entity e)
         {
             int i = 0;
@@ -148,15 +143,12 @@ namespace Autodesk.AutoCAD.EditorInput
                 {
                     case "<and": return parts.All(b => b);
                     case "<or": return parts.Any(b => b);
-                    case "<not": return !parts.All(b => b);
-                    case "<xor": return parts.Count(b => b) == 1;
                     default: throw new Runtime.Exception("eInvalidInput");
                 }
             }
             switch (tv.TypeCode)
             {
                 case (short)DxfCode.Start: return Wild((string)tv.Value, e.ObjectId.ObjectClass?.DxfName ?? "");
-                case (short)DxfCode.LayerName: return Wild((string)tv.Value, e.Layer);
                 case (short)DxfCode.ExtendedDataRegAppName: return e.GetXDataForApplication((string)tv.Value) != null;
                 default: return true;
             }
@@ -224,9 +216,8 @@ namespace Autodesk.AutoCAD.EditorInput
     public sealed class InputPointContext : DisposableWrapper
     {
         private readonly FullSubentityPath[] _picked;
-        internal InputPointContext(Point3d point, FullSubentityPath[] picked) { ComputedPoint = point; RawPoint = point; _picked = picked; }
+        internal InputPointContext(Point3d point, FullSubentityPath[] picked) { ComputedPoint = point; _picked = picked; }
         public Point3d ComputedPoint { get; }
-        public Point3d RawPoint { get; }
         public FullSubentityPath[] GetPickedEntities() => (FullSubentityPath[])_picked.Clone();
     }
 
@@ -278,14 +269,14 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptEntityResult GetEntity(PromptEntityOptions options)
         {
             var a = Next(options.Message);
-            if (a is ObjectId id) return Picked(id, default);
-            if (a is Point3d p) return HitTest(p) is Entity e ? Picked(e.ObjectId, p) : new PromptEntityResult(PromptStatus.Error, ObjectId.Null, p);
-            return new PromptEntityResult(StatusOf(a), ObjectId.Null, default);
+            if (a is ObjectId id) return Picked(id);
+            if (a is Point3d p) return HitTest(p) is Entity e ? Picked(e.ObjectId) : new PromptEntityResult(PromptStatus.Error, ObjectId.Null);
+            return new PromptEntityResult(StatusOf(a), ObjectId.Null);
         }
 
-        private static PromptEntityResult Picked(ObjectId id, Point3d p) =>
+        private static PromptEntityResult Picked(ObjectId id) =>
             id.Target is Entity e && !e.IsErased && e.OwnerId.Target is BlockTableRecord
-                ? new PromptEntityResult(PromptStatus.OK, id, p) : new PromptEntityResult(PromptStatus.Error, ObjectId.Null, p);
+                ? new PromptEntityResult(PromptStatus.OK, id) : new PromptEntityResult(PromptStatus.Error, ObjectId.Null);
 
         // Entities of the current space whose extents hold the point, topmost (last drawn) first.
         private IEnumerable<Entity> HitsAt(Point3d p, IEnumerable<Entity> entities) =>

@@ -15,7 +15,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         LineWeight106 = 106, LineWeight120 = 120, LineWeight140 = 140, LineWeight158 = 158, LineWeight200 = 200, LineWeight211 = 211
     }
 
-    public enum Intersect { OnBothOperands = 0, ExtendThis = 1, ExtendArgument = 2, ExtendBoth = 3 }
+    public enum Intersect { OnBothOperands = 0 }
 
     public struct Transparency
     {
@@ -32,7 +32,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class HyperLinkCollection : DisposableWrapper, IEnumerable
     {
         internal List<HyperLink> Items = new List<HyperLink>();
-        public int Count => Items.Count;
         public void Add(HyperLink item) => Items.Add(item);
         public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
@@ -363,13 +362,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Circle : Curve
     {
-        public Circle() { }
         public Circle(Point3d center, Vector3d normal, double radius) { Center = center; Normal = normal; Radius = radius; }
         public Point3d Center { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public double Radius { get; set; }
         public double Circumference => 2 * Math.PI * Radius;
-        public double Diameter => 2 * Radius;
         public override bool Closed => true;
         public override double EndParam => 2 * Math.PI;
         internal override double DistAtParam(double param) => param * Radius;
@@ -382,7 +379,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Arc : Curve
     {
-        public Arc() { }
         public Arc(Point3d center, Vector3d normal, double radius, double startAngle, double endAngle)
         {
             Center = center; Normal = normal; Radius = radius; StartAngle = startAngle; EndAngle = endAngle;
@@ -506,11 +502,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public class Vertex : Entity { }
-
-    public class PolylineVertex3d : Vertex
+    public class PolylineVertex3d : Entity
     {
-        public PolylineVertex3d() { }
         public PolylineVertex3d(Point3d point) { Position = point; }
         public Point3d Position { get; set; }
         public override void TransformBy(Matrix3d m) => Position = Position.TransformBy(m);
@@ -521,7 +514,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<Point3d> VertexList = new List<Point3d>();
         private bool _closed;
         public override bool Closed { get => _closed; set => _closed = value; }
-        public double Length => TotalLength;
 
         public ObjectId AppendVertex(PolylineVertex3d vertexToAppend)
         {
@@ -559,7 +551,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal List<Point3d> Points = new List<Point3d>();
         public string DimensionStyleName { get; set; } = "Standard";
-        public bool AppendVertex(Point3d point) { Points.Add(point); return true; }
         internal override IEnumerable<Segment> Segments()
         {
             for (int i = 0; i + 1 < Points.Count; i++) yield return Segment.Line(Points[i], Points[i + 1]);

@@ -116,9 +116,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Matrix3d Displacement(Vector3d v) =>
             new Matrix3d(new double[] { 1, 0, 0, v.X, 0, 1, 0, v.Y, 0, 0, 1, v.Z, 0, 0, 0, 1 });
 
-        public static Matrix3d Scaling(double f, Point3d center) =>
-            new Matrix3d(new double[] { f, 0, 0, center.X * (1 - f), 0, f, 0, center.Y * (1 - f), 0, 0, f, center.Z * (1 - f), 0, 0, 0, 1 });
-
         internal static Matrix3d Scaling(Scale3d s) =>
             new Matrix3d(new double[] { s.X, 0, 0, 0, 0, s.Y, 0, 0, 0, 0, s.Z, 0, 0, 0, 0, 1 });
 

@@ -5,33 +5,27 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.GraphicsInterface
 {
-    public abstract class Drawable : RXObject { }
-
     public struct FontDescriptor
     {
         public FontDescriptor(string typeFace, bool bold, bool italic, int characterSet, int pitchAndFamily)
         {
-            TypeFace = typeFace; Bold = bold; Italic = italic; CharacterSet = characterSet; PitchAndFamily = pitchAndFamily;
+            TypeFace = typeFace;
         }
         public string TypeFace { get; }
-        public bool Bold { get; }
-        public bool Italic { get; }
-        public int CharacterSet { get; }
-        public int PitchAndFamily { get; }
     }
 }
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum AnnotativeStates { NotApplicable = 0, True = 1, False = 2 }
+    public enum AnnotativeStates { True = 1, False = 2 }
 
     public enum DxfCode
     {
-        Operator = -4, Start = 0, Text = 1, LayerName = 8,
+        Operator = -4, Start = 0,
         ExtendedDataAsciiString = 1000, ExtendedDataRegAppName = 1001
     }
 
-    public class DBObject : GraphicsInterface.Drawable
+    public class DBObject : RXObject
     {
         internal Database Db;
         internal long HandleValue;
@@ -64,15 +58,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         "Polyline" => "LWPOLYLINE", "Polyline3d" => "POLYLINE", "PolylineVertex3d" => "VERTEX",
                         "DBText" => "TEXT", "AttributeReference" => "ATTRIB", "AttributeDefinition" => "ATTDEF",
                         "BlockReference" => "INSERT", "Table" => "ACAD_TABLE", "MLeader" => "MULTILEADER",
-                        "Dimension" or "AlignedDimension" or "RotatedDimension" => "DIMENSION", "RasterImage" => "IMAGE",
-                        "DBDictionary" => "DICTIONARY", "LayerTableRecord" => "LAYER", "BlockTableRecord" => "BLOCK_RECORD",
-                        "LinetypeTableRecord" => "LTYPE", "TextStyleTableRecord" => "STYLE", "DimStyleTableRecord" => "DIMSTYLE",
-                        "RegAppTableRecord" => "APPID", "SubDMesh" => "MESH", "Surface" => "PLANESURFACE", "Xline" => "XLINE",
-                        "DrawOrderTable" => "SORTENTSTABLE", "RasterImageDef" => "IMAGEDEF", "SpatialFilter" => "SPATIAL_FILTER",
-                        "MLeaderStyle" => "MLEADERSTYLE", "TableStyle" => "TABLESTYLE",
+                        "RasterImage" => "IMAGE", "SubDMesh" => "MESH", "Surface" => "PLANESURFACE",
                         _ => t.Name.ToUpperInvariant()
                     };
-                    Classes[t] = c = new RXClass("AcDb" + t.Name, dxf);
+                    Classes[t] = c = new RXClass(dxf);
                 }
                 return c;
             }
@@ -143,7 +132,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public struct TypedValue
     {
         public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
-        public TypedValue(int typeCode) : this(typeCode, null) { }
         public short TypeCode { get; }
         public object Value { get; }
         public override string ToString() => $"({TypeCode},{Value})";
@@ -232,7 +220,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class LinetypeTableRecord : SymbolTableRecord
     {
-        public string AsciiDescription { get; set; } = string.Empty;
     }
 
     public class RegAppTableRecord : SymbolTableRecord { }
@@ -299,7 +286,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private IEnumerable<int> Live() => Enumerable.Range(0, Keys.Count).Where(i => Db.Get<DBObject>(Values[i]) is DBObject o && !o.IsErased);
 
-        public int Count => Db == null ? 0 : Live().Count();
 
         public bool Contains(string key)
         {

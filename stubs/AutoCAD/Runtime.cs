@@ -23,8 +23,7 @@ namespace Autodesk.AutoCAD.Runtime
 
     public class RXClass : RXObject
     {
-        internal RXClass(string name, string dxfName) { Name = name; DxfName = dxfName; }
-        public string Name { get; }
+        internal RXClass(string dxfName) { DxfName = dxfName; }
         public string DxfName { get; }
     }
 

@@ -1,23 +1,21 @@
 // Stand-in for AutoCAD (Autodesk.AutoCAD.Windows, Autodesk.Windows ribbon, Autodesk.Internal.Windows, Interop, Internal): plain objects, nothing is shown.
 using System.Collections;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.Windows
 {
     [Flags]
-    public enum DockSides { None = 0, Top = 0x1000, Bottom = 0x4000, Left = 0x1000 << 1, Right = 0x8000 }
+    public enum DockSides { None = 0, Left = 0x1000 << 1, Right = 0x8000 }
 
     [Flags]
     public enum PaletteSetStyles
     {
-        ShowPropertiesMenu = 0x2, ShowAutoHideButton = 0x4, ShowCloseButton = 0x8, NameEditable = 0x10,
-        ShowTabForSingle = 0x40, UsePaletteNameAsTitleForSingle = 0x80, Snappable = 0x20, NoTitleBar = 0x8000
+        ShowPropertiesMenu = 0x2, ShowAutoHideButton = 0x4, ShowCloseButton = 0x8, Snappable = 0x20, NoTitleBar = 0x8000
     }
 
-    public enum IconType { None = 0, Information = 1, Warning = 2, Critical = 3 }
+    public enum IconType { None = 0, Information = 1, Critical = 3 }
 
     public class Window : DisposableWrapper
     {
@@ -37,9 +35,8 @@ namespace Autodesk.AutoCAD.Windows
 
     public class PaletteActivatedEventArgs : EventArgs
     {
-        internal PaletteActivatedEventArgs(Palette activated, Palette deactivated) { Activated = activated; Deactivated = deactivated; }
+        internal PaletteActivatedEventArgs(Palette activated) { Activated = activated; }
         public Palette Activated { get; }
-        public Palette Deactivated { get; }
     }
 
     public delegate void PaletteActivatedEventHandler(object sender, PaletteActivatedEventArgs e);
@@ -49,10 +46,8 @@ namespace Autodesk.AutoCAD.Windows
         private readonly List<Palette> _palettes = new List<Palette>();
         private int _active = -1;
 
-        public PaletteSet(string name, Guid toolId) { Name = name; Id = toolId; }
+        public PaletteSet(string name, Guid toolId) { }
 
-        public string Name { get; set; }
-        public Guid Id { get; }
         public DockSides DockEnabled { get; set; }
         public PaletteSetStyles Style { get; set; }
         public System.Drawing.Size MinimumSize { get; set; }
@@ -73,9 +68,8 @@ namespace Autodesk.AutoCAD.Windows
 
         public void Activate(int index)
         {
-            var old = _active >= 0 ? _palettes[_active] : null;
             _active = index;
-            PaletteActivated?.Invoke(this, new PaletteActivatedEventArgs(_palettes[index], old));
+            PaletteActivated?.Invoke(this, new PaletteActivatedEventArgs(_palettes[index]));
         }
 
         // Showing the set activates its current palette, as AutoCAD does.
@@ -149,7 +143,7 @@ namespace Autodesk.Windows
 {
     public enum RibbonItemSize { Standard = 0, Large = 1 }
 
-    public class RibbonItem : INotifyPropertyChanged
+    public class RibbonItem
     {
         public string Id { get; set; }
         public string Text { get; set; }
@@ -159,7 +153,6 @@ namespace Autodesk.Windows
         public bool ShowImage { get; set; }
         public RibbonItemSize Size { get; set; }
         public System.Windows.Media.ImageSource LargeImage { get; set; }
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 
     public class RibbonCommandItem : RibbonItem
@@ -180,10 +173,9 @@ namespace Autodesk.Windows
         public RibbonItemCollection Items { get; } = new RibbonItemCollection();
     }
 
-    public class RibbonPanel : INotifyPropertyChanged
+    public class RibbonPanel
     {
         public RibbonPanelSource Source { get; set; }
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public RibbonItem FindItem(string id, bool searchInSlideOutPanel) =>
             Source?.Items.FirstOrDefault(i => i.Id == id);
@@ -191,12 +183,11 @@ namespace Autodesk.Windows
 
     public class RibbonPanelCollection : Collection<RibbonPanel> { }
 
-    public class RibbonTab : INotifyPropertyChanged
+    public class RibbonTab
     {
         public string Id { get; set; }
         public string Title { get; set; }
         public RibbonPanelCollection Panels { get; } = new RibbonPanelCollection();
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 
     public class RibbonTabCollection : Collection<RibbonTab> { }
@@ -211,8 +202,6 @@ namespace Autodesk.Windows
 
     public class RibbonItemEventArgs : EventArgs
     {
-        public RibbonItemEventArgs(RibbonItem item) { Item = item; }
-        public RibbonItem Item { get; }
     }
 
     public static class ComponentManager
@@ -258,7 +247,6 @@ namespace Autodesk.AutoCAD.Interop
 
     public interface IAcadMenuGroups : IEnumerable
     {
-        int Count { get; }
     }
 
     public interface AcadMenuGroups : IAcadMenuGroups { }

@@ -3,16 +3,12 @@ namespace GMap.NET;
 
 public enum AccessMode
 {
-    ServerOnly,
-    ServerAndCache,
-    CacheOnly
+    ServerAndCache
 }
 
 public enum MouseWheelZoomType
 {
-    MousePositionAndCenter,
-    MousePositionWithoutCenter,
-    ViewCenter
+    MousePositionAndCenter
 }
 
 public struct PointLatLng
@@ -32,17 +28,8 @@ public struct PointLatLng
     public double Lng { get; }
     public bool IsEmpty => !_notEmpty;
 
-    public static bool operator ==(PointLatLng a, PointLatLng b) =>
-        a._notEmpty == b._notEmpty && a.Lat == b.Lat && a.Lng == b.Lng;
-
-    public static bool operator !=(PointLatLng a, PointLatLng b) => !(a == b);
-
     public static PointLatLng operator -(PointLatLng point, SizeLatLng size) =>
         new(point.Lat - size.HeightLat, point.Lng - size.WidthLng);
-
-    public override bool Equals(object obj) => obj is PointLatLng other && this == other;
-    public override int GetHashCode() => Lat.GetHashCode() ^ (Lng.GetHashCode() * 397);
-    public override string ToString() => $"{{Lat={Lat}, Lng={Lng}}}";
 }
 
 public struct SizeLatLng
@@ -79,8 +66,8 @@ public struct GPoint
         Y = y;
     }
 
-    public long X { get; set; }
-    public long Y { get; set; }
+    public long X { get; }
+    public long Y { get; }
 }
 
 /// <summary>Web Mercator (256-pixel tiles): lat/lng to world pixels at a zoom level and back.</summary>

@@ -4,13 +4,10 @@ namespace GMap.NET.MapProviders
     public abstract class GMapProvider
     {
         public static string UserAgent = "GMap.NET stand-in";
-
-        public abstract string Name { get; }
     }
 
     public class OpenStreetMapProvider : GMapProvider
     {
-        public override string Name => "OpenStreetMap";
     }
 
     public static class GMapProviders
@@ -24,7 +21,6 @@ namespace GMap.NET.Entity
     /// <summary>One result of an OpenStreetMap (Nominatim) search, as it comes in the JSON.</summary>
     public class OpenStreetMapGeocodeEntity
     {
-        public string display_name { get; set; }
         public double lat { get; set; }
         public double lon { get; set; }
     }

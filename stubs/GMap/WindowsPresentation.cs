@@ -1,6 +1,5 @@
 // Stand-in for GMap.NET.WindowsPresentation: a plain WPF map control holding position, zoom and markers (no tiles drawn).
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -11,24 +10,12 @@ namespace GMap.NET.WindowsPresentation;
 
 public interface IShapable
 {
-    List<PointLatLng> Points { get; set; }
+    List<PointLatLng> Points { get; }
 }
 
-public class GMapMarker : INotifyPropertyChanged
+public class GMapMarker
 {
-    private UIElement _shape;
-
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    public UIElement Shape
-    {
-        get => _shape;
-        set
-        {
-            _shape = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Shape)));
-        }
-    }
+    public UIElement Shape { get; set; }
 }
 
 public class GMapPolygon : GMapMarker, IShapable

@@ -14,13 +14,11 @@ public record EC(short IndexAci, int R = 0, int G = 0, int B = 0, bool IsRGB = f
     public override string ToString() => IsRGB ? $"{R},{G},{B}" : IndexAci.ToString(CultureInfo.InvariantCulture);
 }
 
-public record LP(int NlcsId, string MainGroup, string LayerName, EC Color, string LineType, double LineWeight, string? PreviewImageUrl = null);
+public record LP(int NlcsId, string MainGroup, string LayerName, EC Color, string LineType, double LineWeight);
 
-public record MetaEntry(string Name, string Value, bool UseAsHeader = false, EC? DisplayColor = null);
+public record MetaEntry(string Name, string Value, bool UseAsHeader);
 
 public record Meta(List<MetaEntry> Data);
-
-public record HyperLink(string Name, string Url, string? Description = null);
 
 // DrawableEntityTypes on the wire: Polyline 0, Arc 1, Hatch 2, Label 3, Symbol 4, Aggregate 5, LineString 7, Point 8.
 public class DE
@@ -31,7 +29,6 @@ public class DE
     public EC? OverrideColor { get; set; }
     public double? OverrideLineWeight { get; set; }
     public string? OverrideLineType { get; set; }
-    public HyperLink? HyperLink { get; set; }
     public Meta? MetaData { get; set; }
     public string? SymbolName { get; set; }
     public string? TextCode { get; set; }
@@ -42,7 +39,6 @@ public class DE
     public List<DE> Elements { get; set; } = new();
     public List<DE>? OuterProfile { get; set; }
     public List<DE>? InnerProfile { get; set; }
-    public double AngleRadians { get; set; }
 }
 
 public record DrawingModel(Dictionary<string, List<DE>> DrawingItemsPerGroup, Dictionary<string, int> NumberOfDrawingItemsPerGroup);
@@ -55,7 +51,7 @@ public record Tile(int Column, int Row, double BottomLeftX, double BottomLeftY, 
 public record PdokReq(List<C>? BoundaryPoints, List<C>? BoundaryCoordinates, List<string>? BgtThemes, List<string>? BrkThemes, List<string>? GwswThemes,
     bool FillPattern, List<Ovr>? Overrides, string? TextHeightBuildingNumber, string? TextHeightStreetnames, string? TextHeightAnnotations,
     bool AddNumbersToParcels, bool AddTownshipToParcels, bool AddAreaToParcels, uint DeltaX, uint DeltaY, string? TextCode, bool UseGroundLevel,
-    List<Tile>? Tiles, int TileMatrixValue, int MapType, int Year);
+    List<Tile>? Tiles, int TileMatrixValue, int Year);
 
 public record KlicMap(string? Code, EC? Color, string? Key, string? LineType, double LineWeight, string? AdministratorName);
 
@@ -70,7 +66,7 @@ public record Attr(EC? Color, string? LineType, double LineWeight);
 
 public record LayerIn(string? Name, EC? Color, string? LineType, double LineWeight, string? Source);
 
-public record ObjectIn(EC? Color, string? DimensionStyleName, string? DisplayName, long EntityHandle, int EntityType, string? HatchPattern,
+public record ObjectIn(EC? Color, string? DisplayName, long EntityHandle, int EntityType, string? HatchPattern,
     string? Layer, string? LineType, double LineWeight, string? Source, double TextHeight, string? TextStyleName, bool IsExternalObject);
 
 public record StyleIn(string? FontName, string? Name, int Type);
@@ -87,7 +83,6 @@ public static class Json
         o.DictionaryKeyPolicy = null;
         o.PropertyNameCaseInsensitive = true;
         o.ReadCommentHandling = JsonCommentHandling.Skip;
-        o.AllowTrailingCommas = true;
         o.NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowReadingFromString;
     }
 

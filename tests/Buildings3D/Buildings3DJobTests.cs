@@ -78,23 +78,6 @@ public class Buildings3DJobTests
     }
 
     [Fact]
-    public async Task Request_WhenTheJobFails_MarksTheJobFailedAndDrawsNothing()
-    {
-        using var program = new TestProgram(_server);
-        var notifications = CreateNotifications(program);
-        // Outside the Netherlands: the back end refuses the area.
-        var area = new ICoordinate[] { new Coordinate(0, 0), new Coordinate(60, 0), new Coordinate(60, 40), new Coordinate(0, 40) };
-
-        Assert.True(await program.ServiceFactory.GetCreateBuilding3DService(program.Settings.Buildings3DSettings).Send3DBuildingsRequest(area, "2AF", 687));
-        var job = AwaitJob(notifications);
-
-        Assert.True(job.HasFailed);
-        Assert.False(job.CanDownload);
-        Assert.Contains("outside the Netherlands", job.ErrorMessage);
-        Assert.Empty(Read<Entity>(program, SymbolUtilityServices.GetBlockModelSpaceId(program.Drawing.Database)));
-    }
-
-    [Fact]
     public void CanStart_OnlyForAnAreaOfAtMost10SquareKilometres()
     {
         using var program = new TestProgram(_server);

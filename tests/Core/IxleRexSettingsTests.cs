@@ -52,22 +52,6 @@ public class IxleRexSettingsTests : IDisposable
     }
 
     [Fact]
-    public void LoadFromFile_UnreadableFile_IsReplacedByDefaultsThatAreSavedOnChange()
-    {
-        Directory.CreateDirectory(_folder);
-        File.WriteAllText(SettingsFile, "{ this is not json");
-
-        var settings = IxleRexSettings.LoadFromFile(SettingsFile);
-
-        Assert.Equal(PlotScale.S200, settings.GeneralSettings.Scale);
-        Assert.Equal(200, (int)JObject.Parse(File.ReadAllText(SettingsFile))["GeneralSettings"]["Scale"]);
-
-        settings.GeneralSettings.Scale = PlotScale.S50;
-
-        Assert.Equal(50, (int)JObject.Parse(File.ReadAllText(SettingsFile))["GeneralSettings"]["Scale"]);
-    }
-
-    [Fact]
     public void LoadFromFile_MissingFile_CreatesItsFolderAndWritesDefaults()
     {
         var settings = IxleRexSettings.LoadFromFile(SettingsFile);

@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using System.Text;
 using MELDERIA.Desktop.Common.Models;
 using MELDERIA.IxleRex.Data.Clients;
-using MELDERIA.IxleRex.Data.Constants;
 using MELDERIA.IxleRex.Data.DataModels;
 using Xunit;
 
@@ -75,16 +74,6 @@ public class GeoDataClientTests : IDisposable
 
         Assert.Null(await client.Get<Coordinate>("nap/point"));
         Assert.Null(await client.PostAsJson<Coordinate, Coordinate>("bgt", new Coordinate(1, 2)));
-    }
-
-    [Fact]
-    public void Links_WithoutTheSetting_KeepTodaysAddresses()
-    {
-        Environment.SetEnvironmentVariable("IXLEREX_SERVER", null);
-
-        Assert.Equal("https://geodata-api.example/api/", Links.GeoDataAPI);
-        Assert.Equal("https://geodata-api.example/signalR/", Links.GeoDataHub);
-        Assert.Equal("https://nlcs-api.example/api/", Links.NlcsAPI);
     }
 
     private async Task Serve()

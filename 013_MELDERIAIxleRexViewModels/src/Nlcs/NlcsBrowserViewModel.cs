@@ -30,7 +30,7 @@ public abstract class NlcsBrowserViewModel : ViewModelBase, INlcsBrowserViewMode
     protected readonly IViewModelFactory _viewModelFactory;
     protected readonly IMessageHandler _messageHandler;
     protected readonly ILanguageResourceManager _languageResourceManager;
-    private readonly NlcsObjectBrowserType _browserType;
+    protected readonly NlcsObjectBrowserType _browserType;
 
     private MultiThreadObservableCollection<INlcsItemGroupViewModel> _itemGroups;
     private List<INlcsItemViewModel> _selectableMainGroups = new();

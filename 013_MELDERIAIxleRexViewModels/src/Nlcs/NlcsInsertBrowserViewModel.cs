@@ -20,7 +20,6 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs;
 /// </summary>
 public class NlcsInsertBrowserViewModel : NlcsBrowserViewModel
 {
-    private readonly NlcsObjectBrowserType _browserType;
     private INlcsInsert _copiedInsert;
     private ICustomInsert _cutInsert;
 
@@ -29,7 +28,6 @@ public class NlcsInsertBrowserViewModel : NlcsBrowserViewModel
         IMessageHandler messageHandler, ILanguageResourceManager languageResourceManager)
         : base(nlcsService, customLibraryService, dialogManager, viewModelFactory, nlcsSettingsViewModel, browserType, messageHandler, languageResourceManager)
     {
-        _browserType = browserType;
     }
 
     public override bool CanAddNew => (_copiedInsert != null || _cutInsert != null) && SelectedListItem != null

@@ -110,7 +110,7 @@ public class NotificationViewModel : ViewModelBase, INotificationViewModel
     /// buildings are drawn as blocks. Other topics (e.g. KLIC, which fetches its own result) are
     /// left alone.
     /// </summary>
-    public async Task Download(ICloudJob job)
+    private async Task Download(ICloudJob job)
     {
         if (job == null || !job.CanDownload)
         {
@@ -155,7 +155,7 @@ public class NotificationViewModel : ViewModelBase, INotificationViewModel
         }
     }
 
-    public async Task Cancel(ICloudJob job)
+    private async Task Cancel(ICloudJob job)
     {
         if (job != null && job.IsRunning && await _notificationService.Cancel(job.JobId, job.JobKey))
         {
@@ -164,7 +164,7 @@ public class NotificationViewModel : ViewModelBase, INotificationViewModel
         }
     }
 
-    public async Task Remove(ICloudJob job)
+    private async Task Remove(ICloudJob job)
     {
         if (job != null)
         {

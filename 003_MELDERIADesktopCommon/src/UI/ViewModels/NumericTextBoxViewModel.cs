@@ -35,11 +35,6 @@ public abstract class NumericTextBoxViewModel<T> : NotifyChangeBase where T : st
     public abstract bool CanDecreaseValue { get; }
     public abstract bool CanIncreaseValue { get; }
 
-    /// <summary>
-    /// Handler for the text box's PreviewTextInput event.
-    /// </summary>
-    public void OnPreviewTextInput(object sender, TextCompositionEventArgs e) => HandleTextInput(e);
-
     protected abstract void HandleTextInput(TextCompositionEventArgs e);
 
     protected abstract void SetDefaultValue();

@@ -14,7 +14,7 @@ namespace MELDERIA.IxleRex.Core.Utils.PdfUtils;
 /// </summary>
 public class MachineFontResolver : IFontResolver
 {
-    private static readonly string[] FallbackFamilies = { "Arial", "Liberation Sans", "DejaVu Sans" };
+    private static readonly string[] _fallbackFamilies = { "Arial", "Liberation Sans", "DejaVu Sans" };
 
     private readonly List<string> _fontFiles;
 
@@ -28,7 +28,7 @@ public class MachineFontResolver : IFontResolver
 
     public FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic)
     {
-        foreach (var family in new[] { familyName }.Concat(FallbackFamilies))
+        foreach (var family in new[] { familyName }.Concat(_fallbackFamilies))
         {
             // The name table holds the full face name, e.g. "Arial Bold" or "DejaVu Sans Oblique".
             var faces = _fontFiles.Where(f => Path.GetFileName(f).StartsWith(family.Split(' ')[0], StringComparison.OrdinalIgnoreCase))

@@ -4,7 +4,7 @@ using System.Net.Sockets;
 using MELDERIA.IxleRex.SignalR;
 using Xunit;
 
-namespace MELDERIA.IxleRex.Tests;
+namespace MELDERIA.IxleRex.Tests.SignalR;
 
 public class SignalRConnectionTests
 {
