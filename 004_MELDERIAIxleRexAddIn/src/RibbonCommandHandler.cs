@@ -27,14 +27,14 @@ namespace MELDERIA.IxleRex.AddIn
 
         public static void OpenHelp()
         {
-            // Opens the link through the shell; a link the start could not load stays null and
-            // opens nothing.
-            if (Links.WebsiteInstructionVideos != null) Desktop.Common.Utils.ProcessHandler.StartFromUri(Links.WebsiteInstructionVideos);
+            // Opens the link through the shell; Links must have been initialized from the website
+            // list.
+            Desktop.Common.Utils.ProcessHandler.StartFromUri(Links.WebsiteInstructionVideos);
         }
 
         public static void OpenFeedback()
         {
-            if (Links.WebsiteSendFeedback != null) Desktop.Common.Utils.ProcessHandler.StartFromUri(Links.WebsiteSendFeedback);
+            Desktop.Common.Utils.ProcessHandler.StartFromUri(Links.WebsiteSendFeedback);
         }
 
     }

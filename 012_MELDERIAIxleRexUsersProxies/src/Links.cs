@@ -6,15 +6,8 @@ namespace MELDERIA.IxleRex.Users.Proxies
     /// </summary>
     internal class Links
     {
-        internal static string CustomerWebUri => Server("https://account.vendor-portal.example") + "/";
-        internal static string AuthenticationApiUri => Server("https://authentication.vendor-portal.example") + "/";
-        internal static string AuthorizationApiUri => Server("https://authorization.vendor-portal.example") + "/";
-
-        // The environment variable IXLEREX_SERVER (scheme://host[:port]) replaces the host, e.g. to reach a local server.
-        private static string Server(string defaultHost)
-        {
-            var server = System.Environment.GetEnvironmentVariable("IXLEREX_SERVER");
-            return string.IsNullOrEmpty(server) ? defaultHost : server.TrimEnd('/');
-        }
+        internal static string CustomerWebUri => "https://account.vendor-portal.example/";
+        internal static string AuthenticationApiUri => "https://authentication.vendor-portal.example/";
+        internal static string AuthorizationApiUri => "https://authorization.vendor-portal.example/";
     }
 }

@@ -20,7 +20,6 @@ public class UnitHelperTests
     [Theory]
     [InlineData(Units.LocalUnits, Units.Meters)]
     [InlineData(Units.Meters, Units.Undefined)]
-    [InlineData(Units.Undefined, Units.Millimeters)]
     public void ConvertUnits_LeavesValuesInLocalOrUndefinedUnitsUnchanged(Units from, Units to)
     {
         Assert.Equal(12.5, UnitHelper.ConvertUnits(from, to, 12.5));

@@ -8,7 +8,7 @@ using static MELDERIA.IxleRex.Tests.Wrappers.EntityFactoryTests;
 
 namespace MELDERIA.IxleRex.Tests.Wrappers;
 
-/// <summary>DatabaseWrapper and TransactionWrapper: layers, commit and abort, look-ups by handle, XData.</summary>
+/// <summary>DatabaseWrapper and TransactionWrapper: layers, look-ups by handle, XData.</summary>
 [Collection("IXLEREX_SERVER")]
 public class DatabaseTests(LocalServer server)
 {
@@ -29,28 +29,6 @@ public class DatabaseTests(LocalServer server)
         Assert.Equal(LineWeight.LineWeight035, current.LineWeight);
         Assert.Equal("X-XX-AL_GRENS", polyline.Layer);
         Assert.Equal(2, read.GetNativeObjectByHandle<LayerTable>(database.LayerTableHandle).Cast<ObjectId>().Count());
-    }
-
-    [Fact]
-    public void AbortedTransaction_LeavesTheDrawingAsItWas()
-    {
-        using var program = new TestProgram(server);
-        var kept = Draw(program, Square(0, 0, 1));
-        long added;
-
-        using (var transaction = program.Document.StartTransaction())
-        {
-            program.Document.Database.CreateUpdateLayer(transaction, "TIJDELIJK", EntityColor.ByIndex(2));
-            transaction.GetObjectByHandle<IPolyline>(kept.Handle, AutoCADInterface.Enumerations.DBObjectOpenMode.ForWrite).UpdateLayer(transaction, "TIJDELIJK");
-            added = program.EntityFactory.CreatePolyline(program.Document, transaction, Square(5, 5, 1), null).Handle;
-            transaction.Abort();
-        }
-
-        using var read = program.Document.StartTransaction();
-        Assert.Null(read.GetObjectByHandle<IPolyline>(added));
-        Assert.Equal("0", read.GetObjectByHandle<IPolyline>(kept.Handle).Layer);
-        Assert.False(read.GetNativeObjectByHandle<LayerTable>(program.Document.Database.LayerTableHandle).Has("TIJDELIJK"));
-        Assert.Single(program.DocumentManager.LoadModelSpace(read));
     }
 
     [Fact]

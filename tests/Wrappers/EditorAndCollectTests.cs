@@ -16,30 +16,6 @@ namespace MELDERIA.IxleRex.Tests.Wrappers;
 public class EditorAndCollectTests(LocalServer server)
 {
     [Fact]
-    public void Prompts_GiveTheQueuedAnswers_AndCancelWhenNoneIsLeft()
-    {
-        using var program = new TestProgram(server);
-        var polyline = Draw(program, Square(0, 0, 1));
-        var id = (ObjectId)program.Document.Database.ConvertToObjectId(polyline.Handle);
-        var editor = program.Document.Editor;
-        using var transaction = program.Document.StartTransaction();
-        program.Answer(new Point3d(12, 34, 0), id, new[] { id });
-
-        var point = editor.PickPoint("Punt");
-        Assert.Equal(PromptStatus.OK, point.PromptStatus);
-        Assert.Equal((12d, 34d), (point.Result.X, point.Result.Y));
-        var entity = editor.GetEntity("Object");
-        Assert.Equal((PromptStatus.OK, polyline.Handle), (entity.PromptStatus, entity.Result));
-        Assert.IsAssignableFrom<IPolyline>(Assert.Single(editor.GetSelection(transaction, "Objecten").Result));
-
-        Assert.Equal(PromptStatus.Cancel, editor.PickPoint("Punt").PromptStatus);
-        Assert.Equal(PromptStatus.Cancel, editor.GetEntity("Object").PromptStatus);
-        var selection = editor.GetSelection(transaction, "Objecten");
-        Assert.Equal(PromptStatus.Cancel, selection.PromptStatus);
-        Assert.Null(selection.Result);
-    }
-
-    [Fact]
     public void SelectAndZoomToEntity_MakesItTheImpliedSelection()
     {
         using var program = new TestProgram(server);

@@ -48,8 +48,8 @@ namespace MELDERIA.IxleRex.AddIn.Components
         #region FIELDS
 
         /// <summary>
-        /// Stays null until Initialize has run with a ribbon present; until then UpdateLanguages and
-        /// UpdateColorTheme have no buttons to update.
+        /// Stays null until Initialize has run with a ribbon present. UpdateLanguages and
+        /// UpdateColorTheme iterate it, so Initialize must have filled it first.
         /// </summary>
         private static Dictionary<string, Autodesk.Windows.RibbonItem> _ribbonButtons = null;
         /// <summary>
@@ -105,7 +105,6 @@ namespace MELDERIA.IxleRex.AddIn.Components
         {
             var ribbonActionTitle = "";
             var ribbonTooltipTitle = "";
-            if (_ribbonButtons == null) return;
 
             foreach (var ribbonButton in _ribbonButtons)
             {
@@ -146,7 +145,6 @@ namespace MELDERIA.IxleRex.AddIn.Components
         {
             var isDarkMode = IxleRexApplication.IsDarkMode;
             var imageSource = string.Empty;
-            if (_ribbonButtons == null) return;
 
             // Reassigning LargeImage swaps the icon for the current theme without rebuilding the
             // buttons.

@@ -157,14 +157,17 @@ public class SelectableNlcsItem : ViewModelBase, IDisposable, ISelectableNlcsIte
     }
 
     /// <summary>
-    ///     Checks if item has been removed from custom library.
+    ///     Converts the item to the NLCS item that the settings and the history keep.
     /// </summary>
-    /// <returns>True if missing.</returns>
     public Core.Settings.Models.NlcsItem ConvertToNlcsItem()
     {
         return new Core.Settings.Models.NlcsItem(NlcsId, Layer, MainGroup, Insert);
     }
 
+    /// <summary>
+    ///     Checks if item has been removed from custom library.
+    /// </summary>
+    /// <returns>True if missing.</returns>
     public bool HasBeenRemoved()
     {
         if (_isCustomLayer)
