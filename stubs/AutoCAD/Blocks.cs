@@ -50,6 +50,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (entity.HandleValue != 0) throw new Runtime.Exception("eAlreadyInDb");
             // An entity whose layer was never set goes to the current layer, as in AutoCAD.
             if (!entity._layerSet) { entity._layer = Db.Get<LayerTableRecord>(Db.Store.Clayer)?.Name ?? "0"; entity._layerSet = true; }
+            // A table references its own anonymous block, as in AutoCAD.
+            if (entity is Table table && table.BlockTableRecord.IsNull)
+                table.BlockTableRecord = Db.Get<BlockTable>(Db.Store.BlockTable).Add(new BlockTableRecord { Name = "*T" });
             Db.TransactionManager.TopTransaction?.Remember(this);
             var id = Db.Register(entity, ObjectId);
             EntityHandles.Add(id.HandleValue);

@@ -96,10 +96,22 @@ public class Nlcs(NlcsData d)
     public static object Found(int id, string? mainGroup, LP? layer, object? insert, bool found = true) =>
         new { Id = id, MainGroup = mainGroup, Layer = layer, Insert = insert, HasBeenFound = found };
 
+    // An object's inserts are those that name it and the one that it names. Its info is "mainGroup:start", the start that
+    // their names share, so that symbols/filter and hatchings/filter give all of them.
+    public string? SymbolInfo(NObj o) => Info(o, o.Symbol, D.Symbols);
+    public string? HatchingInfo(NObj o) => Info(o, o.Hatching, D.Hatchings);
+    static string? Info(NObj o, string? named, List<NInsert> inserts)
+    {
+        var names = inserts.Where(i => i.ObjectId == o.Id).Select(i => i.Name).Append(named).OfType<string>().ToList();
+        if (names.Count == 0) return null;
+        var start = names.Aggregate((a, b) => a[..Enumerable.Range(0, Math.Min(a.Length, b.Length)).TakeWhile(k => char.ToUpperInvariant(a[k]) == char.ToUpperInvariant(b[k])).Count()]);
+        return $"{o.MainGroup}:{start}";
+    }
+
     public object? Record(NObj o) => new
     {
         o.Id, o.Name, o.MainGroup, Type = 0, HasChildren = D.Objects.Any(c => c.ParentId == o.Id),
-        SymbolInfo = o.Symbol == null ? null : $"{o.MainGroup}:{o.Symbol}", HatchingInfo = o.Hatching == null ? null : $"{o.MainGroup}:{o.Hatching}",
+        SymbolInfo = SymbolInfo(o), HatchingInfo = HatchingInfo(o),
         ParentId = o.ParentId == 0 ? (int?)null : o.ParentId, ParentMainGroup = o.ParentId == 0 ? null : o.MainGroup
     };
 

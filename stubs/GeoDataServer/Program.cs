@@ -96,12 +96,12 @@ api.MapGet("Objects/mainGroups", (HttpRequest r) =>
 // With a symbol or hatching filter an object is listed when it or one of its descendants holds one.
 bool Holds(NObj o, Func<NObj, bool> f) => f(o) || lib.Library.Any(c => c.ParentId == o.Id && Holds(c, f));
 IEnumerable<object?> Records(string mg, int parent, HttpRequest r) => lib.Library
-    .Where(o => o.MainGroup.Equals(mg, IC) && o.ParentId == parent && (!B(r, "searchSymbols") || Holds(o, x => x.Symbol != null)) && (!B(r, "searchHatchings") || Holds(o, x => x.Hatching != null)))
+    .Where(o => o.MainGroup.Equals(mg, IC) && o.ParentId == parent && (!B(r, "searchSymbols") || Holds(o, x => lib.SymbolInfo(x) != null)) && (!B(r, "searchHatchings") || Holds(o, x => lib.HatchingInfo(x) != null)))
     .Select(lib.Record);
 api.MapGet("Objects/{mg}", (string mg, HttpRequest r) => Records(mg, 0, r));
 api.MapGet("Objects/children/{mg}/{parentId:int}", (string mg, int parentId, HttpRequest r) => Records(mg, parentId, r));
 api.MapGet("Objects/haschildren/{mg}/{parentId:int}", (string mg, int parentId, HttpRequest r) =>
-    lib.Library.Any(o => o.MainGroup.Equals(mg, IC) && o.ParentId == parentId && (!B(r, "includeSymbols") || o.Symbol != null) && (!B(r, "includeHatchings") || o.Hatching != null)));
+    lib.Library.Any(o => o.MainGroup.Equals(mg, IC) && o.ParentId == parentId && (!B(r, "includeSymbols") || lib.SymbolInfo(o) != null) && (!B(r, "includeHatchings") || lib.HatchingInfo(o) != null)));
 NObj? ById(HttpRequest r) => lib.Obj(I(r, "id")) is { } o && o.MainGroup.Equals(Q(r, "mainGroup"), IC) ? o : null;
 api.MapGet("Objects", (HttpRequest r) => ById(r) is { } o ? Results.Json(lib.FullObject(o)) : Results.NotFound());
 api.MapGet("Objects/canaddlayer", (HttpRequest r) => ById(r) != null);
@@ -195,7 +195,7 @@ api.MapGet("mappings/bgt/featureType", (HttpRequest r) =>
             return new
             {
                 Id = t.ObjectId * 100 + i, BgtType = t.Key, Class = c, Function = c, LayerInfo = lib.Layer(o, "B", "XX", t.Shape == "point" ? "S" : "G").LayerName,
-                NlcsObjectId = o.Id, NlcsSymbolId = lib.D.Symbols.FirstOrDefault(s => s.Name == o.Symbol)?.Id ?? 0, ObjectName = o.Description,
+                NlcsObjectId = o.Id, NlcsSymbolId = lib.D.Symbols.FirstOrDefault(s => s.Name == o.Symbol)?.Id ?? 0, ObjectName = t.Key,
                 SymbolInfo = o.Symbol == null ? null : $"{o.MainGroup}:{o.Symbol}"
             };
         }))

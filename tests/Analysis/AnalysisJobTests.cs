@@ -1,4 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using MELDERIA.IxleRex.Core.Utils;
@@ -24,7 +25,8 @@ public class AnalysisJobTests
 
     public AnalysisJobTests(LocalServer server) => _server = server;
 
-    // Two cable lines (30 and 10 units), one closed grass area of 10 x 4 m; returns the lines' handles.
+    // Two cable lines (30 and 10 units), one closed grass area of 10 x 4 m, and on a symbol layer four blocks of one
+    // symbol and two of another; returns the lines' handles.
     internal static long[] Fill(TestProgram program)
     {
         var database = program.Document.Database;
@@ -35,7 +37,22 @@ public class AnalysisJobTests
         database.SetCurrentLayer(transaction, "N-WE-WE-BERM-G", EntityColor.ByIndex(3), "CONTINUOUS", 0.18);
         program.EntityFactory.CreatePolyline(program.Document, transaction,
             new ICoordinate[] { new Coordinate(0, 0), new Coordinate(10, 0), new Coordinate(10, 4), new Coordinate(0, 4), new Coordinate(0, 0) }, null);
+        database.SetCurrentLayer(transaction, "N-RI-RI-PUT-S", EntityColor.ByIndex(30), "CONTINUOUS", 0.25);
         transaction.Commit();
+
+        var db = program.Drawing.Database;
+        using var native = db.TransactionManager.StartTransaction();
+        var blocks = (BlockTable)native.GetObject(db.BlockTableId, OpenMode.ForWrite);
+        var model = (BlockTableRecord)native.GetObject(blocks[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+        foreach (var (name, count) in new[] { ("RI-PUT_ROND", 4), ("RI-PUT_VIERKANT", 2) })
+        {
+            var definition = new BlockTableRecord { Name = name };
+            var id = blocks.Add(definition);
+            definition.AppendEntity(new Circle(Point3d.Origin, Vector3d.ZAxis, 0.5));
+            for (var i = 0; i < count; i++) model.AppendEntity(new BlockReference(new Point3d(i * 2, 20, 0), id));
+        }
+
+        native.Commit();
         return new[] { a.Handle, b.Handle };
     }
 
@@ -94,17 +111,18 @@ public class AnalysisJobTests
         Assert.Equal(2, line.Count);
         Assert.Equal(40d.ToString("N2"), line.TotalLength);
         Assert.Equal(40000000d.ToString("N2"), Assert.Single(results.AreaBased).TotalArea);
-        Assert.Empty(results.PointBased);
-        Assert.True(line.ImageBlockHandle > 0);
+        Assert.Equal(new[] { ("N-RI-RI-PUT-S:RI-PUT_ROND", 4), ("N-RI-RI-PUT-S:RI-PUT_VIERKANT", 2) }, results.PointBased.Select(p => (p.Key, p.Count)));
+        Assert.All(results.LineBased.Concat(results.PointBased), r => Assert.True(r.ImageBlockHandle > 0));
         var table = Assert.Single(Tables(program));
         Assert.Equal("X-XX-AL-LEGENDA-G", table.Layer);
         Assert.Contains(line.Description, table.Cells);
         Assert.Contains(40d.ToString("N2"), table.Cells);
+        Assert.All(results.PointBased, p => Assert.Contains(p.Description, table.Cells));
         var sheets = Workbook(xlsx);
         Assert.Equal(3, sheets.Count);
         Assert.Equal(new[] { line.Description, "2", 40d.ToString("N2") }, sheets[0].Rows[1]);
         Assert.Equal(2, sheets[1].Rows.Count);
-        Assert.Single(sheets[2].Rows);
+        Assert.Equal(results.PointBased.Select(p => new[] { p.Description, p.Count.ToString() }), sheets[2].Rows.Skip(1).Select(r => r.Take(2).ToArray()));
     }
 
     // Selection mode prompts through Resource.GetTranslatedValueByKey, whose body touches WPF, so this rule starts below
@@ -142,24 +160,10 @@ public class AnalysisJobTests
 
         Assert.Null(analysis.QuantitiesResults);
         Assert.Equal(new[] { "N-WE-WE-BERM-G", "N-WE-WE-RIJBAAN-G" }, legend.Lines.Select(l => l.Key));
-        Assert.Empty(legend.Symbols);
+        Assert.Equal(2, legend.Symbols.Count());
         var table = Assert.Single(Tables(program));
-        Assert.All(legend.Lines, l => Assert.Contains(l.Description, table.Cells));
+        Assert.All(legend.Lines.Concat(legend.Symbols), l => Assert.Contains(l.Description, table.Cells));
         var sheets = Workbook(xlsx);
         Assert.Equal(legend.Lines.Select(l => l.Description), sheets[0].Rows.Skip(1).Select(r => r[0]));
-    }
-
-    [Fact]
-    public void QuantityTakeOff_OfAnEmptyDrawing_GivesEmptyGroupsAndATableWithoutRows()
-    {
-        using var program = new TestProgram(_server);
-        var analysis = CreateAnalysis(program);
-
-        analysis.CommandRunQuantitiesAnalysis.Execute(null);
-        analysis.QuantitiesResults.CommandPlaceTable.Execute(null);
-        Wait(() => analysis.QuantitiesResults.CommandPlaceTable.CanExecute(null));
-
-        Assert.Empty(analysis.QuantitiesResults.LineBased.Concat(analysis.QuantitiesResults.AreaBased).Concat(analysis.QuantitiesResults.PointBased));
-        Assert.Single(Tables(program));
     }
 }

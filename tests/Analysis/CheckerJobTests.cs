@@ -27,8 +27,8 @@ public class CheckerJobTests
     public CheckerJobTests(LocalServer server) => _server = server;
 
     // A line on a layer that follows NLCS, a line on a layer with a wrong colour (3, NLCS says 1) and a polyline on
-    // that layer with a colour of its own (5), and a text style named outside NLCS. Returns the handles of the good line
-    // and of the polyline.
+    // that layer with a colour of its own (5), a text drawn ByLayer on an NLCS text layer, and a text style named outside
+    // NLCS. Returns the handles of the good line and of the polyline.
     private static long[] Fill(TestProgram program)
     {
         var database = program.Document.Database;
@@ -39,6 +39,8 @@ public class CheckerJobTests
             new LayerProperties(0, "WE", Bad, EntityColor.ByIndex(3), "CONTINUOUS", 0.25, null));
         var own = program.EntityFactory.CreatePolyline(program.Document, transaction,
             new ICoordinate[] { new Coordinate(0, 10), new Coordinate(10, 10) }, null, EntityColor.ByIndex(5));
+        database.SetCurrentLayer(transaction, "N-WE-WE-TEKST-T18", EntityColor.ByIndex(7), "CONTINUOUS", 0.18);
+        program.EntityFactory.CreateLabel(program.Document, transaction, new Coordinate(0, 15), "Rijbaan", 0, 1.8, false);
         transaction.Commit();
         database.GetCreateTextStyleRecord(new TextStyle("MIJN-TEKST", 1, "2.5", false, "mm", false, 0, 2.5, "isocp"), false);
         return new[] { good.Handle, own.Handle };
@@ -76,8 +78,8 @@ public class CheckerJobTests
         details.CommandOpenProperties.Execute(null);
 
         Assert.Equal("5.0", summary.NlcsVersion);
-        Assert.Equal((2, 1), (summary.NumberOfCheckedLayerItems, summary.NumberOfCorrectLayerItems));
-        Assert.Equal((3, 2), (summary.NumberOfCheckedObjectItems, summary.NumberOfCorrectObjectItems));
+        Assert.Equal((3, 2), (summary.NumberOfCheckedLayerItems, summary.NumberOfCorrectLayerItems));
+        Assert.Equal((4, 3), (summary.NumberOfCheckedObjectItems, summary.NumberOfCorrectObjectItems));
         Assert.Equal((1, 0), (summary.NumberOfCheckedStyleItems, summary.NumberOfCorrectStyleItems));
         Assert.Equal(2, details.NumberOfItemsToRepair);
         Assert.Contains("PROPERTIES\n", program.Drawing.PendingCommands);
@@ -95,8 +97,8 @@ public class CheckerJobTests
         Wait(() => Details(program).Length == 2);
 
         Assert.Equal(((short)1, (short)256), Colors(program, handles[1]));
-        Assert.Equal(2, analysis.CheckReportSummary.NumberOfCorrectLayerItems);
-        Assert.Equal(3, analysis.CheckReportSummary.NumberOfCorrectObjectItems);
+        Assert.Equal(3, analysis.CheckReportSummary.NumberOfCorrectLayerItems);
+        Assert.Equal(4, analysis.CheckReportSummary.NumberOfCorrectObjectItems);
         Assert.Equal(0, Details(program)[1].NumberOfItemsToRepair);
     }
 
@@ -165,9 +167,13 @@ public class CheckerJobTests
 
         var table = Assert.Single(Tables(program));
         Assert.Equal("X-XX-AL-LEGENDA-G", table.Layer);
-        Assert.Contains("1/2", table.Cells);
         Assert.Contains("2/3", table.Cells);
+        Assert.Contains("3/4", table.Cells);
         Assert.Contains("❌", table.Cells);
+
+        // The report table, now in model space, doesn't stop the next check.
+        var again = program.ServiceFactory.GetCreateCheckerService(MessageHandler.Instance).RunChecker(true, true, true, false, false).GetAwaiter().GetResult();
+        Assert.Equal(summary.NumberOfCheckedObjectItems + 1, again.ObjectItems.Count());
     }
 
     [Fact]

@@ -38,6 +38,7 @@ public class NlcsInsertBrowserTests
         browser.SelectedListItem = Item(browser, 41);
         browser.SelectedListItem = Item(browser, 42);
         var loof = Item(browser, 102);
+        var underBoom = browser.ItemGroups.Single(g => g.Parent.Id == 42).Items.Select(i => i.Id).ToList();
         var custom = Item(browser, bank.Id, true);
         browser.SearchMainGroup = browser.SelectedMainGroup;
         browser.SearchTerm = "naald";
@@ -53,10 +54,11 @@ public class NlcsInsertBrowserTests
         UiThread.Run(() => browser.CommandRemove.Execute(Item(browser, bank.Id, true)));
 
         Assert.Equal((NlcsRecordType.Symbol, 42), (loof.Type, loof.ParentId.Value));
+        Assert.Equal(new[] { 102, 103, bank.Id }, underBoom);
         Assert.Equal("STE-BANK", custom.DisplayName);
         Assert.Equal((103, NlcsRecordType.Symbol), (naald.Id, naald.Type));
         Assert.Equal(61, moved);
-        Assert.Equal(new[] { 104, bank.Id }, underPut);
+        Assert.Equal(new[] { 104, 105, bank.Id }, underPut);
         Assert.Empty(NlcsJobTests.LibraryFile(program, "Symbols"));
     }
 }

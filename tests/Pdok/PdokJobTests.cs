@@ -201,6 +201,9 @@ public class PdokJobTests
         Assert.NotEmpty(images);
         Assert.All(images, i => Assert.True(i.IsClipped));
         Assert.Equal(images.Count, Directory.GetFiles(program.Folder, "infraredphoto_*.bmp").Length);
+        // The drawing is in millimetres; the server places the images in metres.
+        Assert.True(images.Min(i => i.Orientation.Origin.X) <= 155000e3 && images.Max(i => (i.Orientation.Origin + i.Orientation.Xaxis).X) >= 155200e3);
+        Assert.True(images.Min(i => i.Orientation.Origin.Y) <= 463000e3 && images.Max(i => (i.Orientation.Origin + i.Orientation.Yaxis).Y) >= 463150e3);
     }
 
     [Fact]

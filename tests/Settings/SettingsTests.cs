@@ -3,6 +3,8 @@ using MELDERIA.IxleRex.Core.Settings;
 using MELDERIA.IxleRex.Data.DataModels.GeoData;
 using MELDERIA.IxleRex.Tests.Start;
 using MELDERIA.IxleRex.Tests.Support;
+using MELDERIA.IxleRex.ViewModels.Interfaces;
+using MELDERIA.IxleRex.ViewModels.Pdok;
 using MELDERIA.IxleRex.ViewModels.Settings;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -58,14 +60,24 @@ public class SettingsTests
         Assert.True((bool)saved["GeneralSettings"]["InsertToLocalUcs"]);
     }
 
-    // J39: a KLIC colour and a BRK line type become overrides in the file; reset and remove take them out again.
+    // J39: a KLIC colour and BGT and BRK line types become overrides in the file; reset and remove take them out again.
     [Fact]
     public async Task MappingOverrides_AreSaved_AndReset()
     {
         using var program = new TestProgram(_server);
         string key = null;
         short defaultColor = 0;
-        int brkId = 0;
+        int brkId = 0, bgtId = 0;
+
+        // Selects the BGT theme and waits for its mappings.
+        static IEnumerable<IEditBgtMappingViewModel> Theme(IPdokMappingsViewModel pdok, string theme)
+        {
+            pdok.IsBgtSelected = true;
+            SpinWait.SpinUntil(() => pdok.BgtThemes != null, 30000);
+            pdok.SelectedTheme = pdok.BgtThemes.Single(t => t.Key == theme);
+            SpinWait.SpinUntil(() => pdok.BgtMappings?.All(m => m.BgtMapping.BgtType == theme) == true, 30000);
+            return pdok.BgtMappings;
+        }
 
         var saved = await OpenSettings(program, s =>
         {
@@ -74,6 +86,10 @@ public class SettingsTests
             defaultColor = klic.Color.IndexAci;
             klic.Color = new EntityColor(250, 51, 51, 51, false);
             var pdok = s.PdokSettingsViewModel.PdokMappingsViewModel;
+            var bgt = Theme(pdok, "wegdeel").First();
+            bgtId = bgt.MappingId;
+            bgt.LineTypeOverride = "DASHED";
+            pdok.IsBgtSelected = false;
             pdok.IsBrkSelected = true;
             SpinWait.SpinUntil(() => pdok.BrkMappings != null, 30000);
             var brk = pdok.BrkMappings.First();
@@ -83,6 +99,7 @@ public class SettingsTests
 
         Assert.Equal(250, (int)saved["KlicSettings"]["LayerMappings"].Single(m => (string)m["Key"] == key)["Color"]["IndexAci"]);
         Assert.Equal("DASHED", (string)saved["PdokSettings"]["BrkOverrides"].Single(o => (int)o["Id"] == brkId)["LineType"]);
+        Assert.Equal("wegdeel", (string)saved["PdokSettings"]["BgtOverrides"].Single(o => (int)o["Id"] == bgtId)["Theme"]);
 
         saved = await OpenSettings(program, s =>
         {
@@ -93,9 +110,16 @@ public class SettingsTests
             var brk = pdok.BrkMappings.Single(m => m.MappingId == brkId);
             Assert.True(brk.IsModified);
             pdok.CommandRemoveOverride.Execute(brk);
+            pdok.IsBrkSelected = false;
+            Assert.True(Theme(pdok, "wegdeel").Single(m => m.MappingId == bgtId).IsModified);
+            var shown = pdok.BgtMappings;
+            program.Dialogs.OnOpen = prompt => ((IBgtResetOverridesPromptViewModel)prompt).CommandResetCurrent.Execute(null);
+            pdok.CommandResetOverrides.Execute(null);
+            SpinWait.SpinUntil(() => pdok.BgtMappings != shown, 30000);
         }, true);
 
         Assert.Equal(defaultColor, (short)saved["KlicSettings"]["LayerMappings"].Single(m => (string)m["Key"] == key)["Color"]["IndexAci"]);
         Assert.DoesNotContain(saved["PdokSettings"]["BrkOverrides"], o => (int)o["Id"] == brkId);
+        Assert.Empty(saved["PdokSettings"]["BgtOverrides"]);
     }
 }

@@ -33,15 +33,15 @@ public class TaludJobTests
         Assert.True(insert.Wait(TimeSpan.FromSeconds(30)), "timed out");
     }
 
-    // Model space's block references, each as the layers of its block's entities.
-    private static List<List<string>> Blocks(TestProgram program)
+    // Model space's block references, each as its own layer and the layers of its block's entities.
+    private static List<(string Layer, List<string> Lines)> Blocks(TestProgram program)
     {
         var db = program.Drawing.Database;
         using var tr = db.TransactionManager.StartTransaction();
         var model = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
         return model.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>()
-            .Select(r => ((BlockTableRecord)tr.GetObject(r.BlockTableRecord, OpenMode.ForRead)).Cast<ObjectId>()
-                .Select(id => ((Entity)tr.GetObject(id, OpenMode.ForRead)).Layer).ToList()).ToList();
+            .Select(r => (r.Layer, ((BlockTableRecord)tr.GetObject(r.BlockTableRecord, OpenMode.ForRead)).Cast<ObjectId>()
+                .Select(id => ((Entity)tr.GetObject(id, OpenMode.ForRead)).Layer).ToList())).ToList();
     }
 
     [Fact]
@@ -52,7 +52,8 @@ public class TaludJobTests
 
         Insert(program);
 
-        var block = Assert.Single(Blocks(program));
+        var (layer, block) = Assert.Single(Blocks(program));
+        Assert.Equal("N-BH-GW-TALUDARCERING-G", layer);
         Assert.Equal(10, block.Count);
         Assert.Equal(5, block.Count(l => l == "N-BH-GW-TALUDARCERING_KORT-G"));
         Assert.Equal(5, block.Count(l => l == "N-BH-GW-TALUDARCERING_LANG-G"));

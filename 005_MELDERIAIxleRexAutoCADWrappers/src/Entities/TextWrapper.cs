@@ -45,7 +45,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Entities
             // Lineweight is stored in hundredths of a millimetre, so dividing by 100 gives
             // millimetres. For example, 35 becomes 0.35. Negative enum values such as ByLayer pass
             // through as small negatives.
-            var objectItem = new ObjectItem(NLCSEntityType.Text, Handle, AutoCADWrappers.Extensions.Conversions.ConvertToEntityColor(_text.Color),
+            var objectItem = new ObjectItem(NLCSEntityType.Text, Handle, AutoCADWrappers.Extensions.Conversions.ConvertToEntityColor(_text.ColorIndex, _text.Color, _text.Transparency),
                 $"{_text.ObjectId.ObjectClass.DxfName} [{_textValue}]", _text.Layer, _text.Linetype,
                 ((int)_text.LineWeight)/100.0, source, isExternal, _textHeight, TextStyle);
             return objectItem;

@@ -183,4 +183,16 @@ public static class Conversions
         // Any non-index colour method, such as ByLayer or ByBlock, is stored as its RGB value.
         return new EntityColor(0, color.Red, color.Green, color.Blue, true);
     }
+
+    /// <summary>
+    /// An entity's colour as the checker compares it: a true colour keeps its RGB, while ByLayer
+    /// (256), ByBlock (0) and index colours keep their index. The entity colour holds no
+    /// transparency.
+    /// </summary>
+    public static IEntityColor ConvertToEntityColor(int colorIndex, Color trueColor, Transparency transparency)
+    {
+        if (trueColor.ColorMethod == ColorMethod.ByColor)
+            return EntityColor.FromRGB(trueColor.Red, trueColor.Green, trueColor.Blue);
+        return EntityColor.ByIndex((short)colorIndex);
+    }
 }

@@ -216,12 +216,10 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
                     {
                         var newBlockTableRecord = new BlockTableRecordWrapper(blockTableRecord);
 
+                        var result = blockTable.Add(transaction, newBlockTableRecord);
+
                         blockReference.Layer = layerName;
                         blockTableRecord.AppendEntity(blockReference);
-
-                        // Here the record is added only after the reference is appended, unlike
-                        // the line and hatch previews, since no entity needs an id beforehand.
-                        var result = blockTable.Add(transaction, newBlockTableRecord);
 
                         return result.Value;
                     }

@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.IO;
+using MELDERIA.Desktop.Common.Enumerations;
+using MELDERIA.Desktop.Common.Utils;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Models;
 using MELDERIA.IxleRex.Core.Settings;
 using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
 using MELDERIA.IxleRex.AutoCADInterface.Documents;
 using MELDERIA.IxleRex.AutoCADInterface.Entities;
+using MELDERIA.IxleRex.Data.DataModels;
 using MELDERIA.IxleRex.Data.DataModels.GeoData;
 using MELDERIA.IxleRex.Data.Interfaces;
 using MELDERIA.IxleRex.Interfaces.Enumerations;
@@ -92,8 +95,12 @@ namespace MELDERIA.IxleRex.Core.Services
                         {
                             polyline = t.GetObjectByHandle<IPolyline>((long)clipBoundaryHandle, DBObjectOpenMode.ForRead);
                         }
-                        // A null polyline inserts the image without clipping.
-                        doc.InsertImage(t, (long)fileId, polyline, photo.InsertionPoint, photo.Height, photo.Width);
+                        // The server gives the insertion point and size in metres; the image
+                        // is inserted in drawing units. A null polyline inserts the image without
+                        // clipping.
+                        var factor = UnitHelper.GetConversionFactor(Units.Meters, doc.Units);
+                        var insertionPoint = new Coordinate(photo.InsertionPoint.X * factor, photo.InsertionPoint.Y * factor);
+                        doc.InsertImage(t, (long)fileId, polyline, insertionPoint, photo.Height * factor, photo.Width * factor);
                         // Commit happens only after a successful insert; on the failure branch the
                         // transaction is disposed without commit.
                         t.Commit();

@@ -12,5 +12,10 @@ namespace MELDERIA.IxleRex.UI.Pdok
         }
 
         protected override void InitializeControl() => InitializeComponent();
+
+        private void Hyperlink_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
+        {
+            Desktop.Common.Utils.ProcessHandler.StartFromUri(e.Uri.AbsoluteUri);
+        }
     }
 }
