@@ -37,7 +37,7 @@ public class AnalysisJobTests
         database.SetCurrentLayer(transaction, "N-WE-WE-BERM-G", EntityColor.ByIndex(3), "CONTINUOUS", 0.18);
         program.EntityFactory.CreatePolyline(program.Document, transaction,
             new ICoordinate[] { new Coordinate(0, 0), new Coordinate(10, 0), new Coordinate(10, 4), new Coordinate(0, 4), new Coordinate(0, 0) }, null);
-        database.SetCurrentLayer(transaction, "N-RI-RI-PUT-S", EntityColor.ByIndex(30), "CONTINUOUS", 0.25);
+        database.SetCurrentLayer(transaction, "N-WA-RI-PUT-S", EntityColor.ByIndex(30), "CONTINUOUS", 0.25);
         transaction.Commit();
 
         var db = program.Drawing.Database;
@@ -111,7 +111,7 @@ public class AnalysisJobTests
         Assert.Equal(2, line.Count);
         Assert.Equal(40d.ToString("N2"), line.TotalLength);
         Assert.Equal(40000000d.ToString("N2"), Assert.Single(results.AreaBased).TotalArea);
-        Assert.Equal(new[] { ("N-RI-RI-PUT-S:RI-PUT_ROND", 4), ("N-RI-RI-PUT-S:RI-PUT_VIERKANT", 2) }, results.PointBased.Select(p => (p.Key, p.Count)));
+        Assert.Equal(new[] { ("N-WA-RI-PUT-S:RI-PUT_ROND", 4), ("N-WA-RI-PUT-S:RI-PUT_VIERKANT", 2) }, results.PointBased.Select(p => (p.Key, p.Count)));
         Assert.All(results.LineBased.Concat(results.PointBased), r => Assert.True(r.ImageBlockHandle > 0));
         var table = Assert.Single(Tables(program));
         Assert.Equal("X-XX-AL-LEGENDA-G", table.Layer);
