@@ -287,9 +287,9 @@ public class Nlcs(NlcsData d)
         if (!nameOk) faults.Add(s.Type switch { 1 => "DimensionStyle_InvalidName", 2 => "MLeaderStyle_InvalidName", _ => "TextStyle_InvalidName" } + $":{s.Name}");
         var font = s.FontName ?? "";
         var ext = Path.GetExtension(font);
-        bool fontOk = font.StartsWith("iso", IC);
+        bool fontOk = font.StartsWith("iso", IC) || font.StartsWith("NLCS-ISO", IC);
         if (!fontOk) faults.Add($"TextStyle_InvalidFontNameStart:{font}");
-        if (ext.Length > 0 && !ext.Equals(".shx", IC)) { fontOk = false; faults.Add($"TextStyle_InvalidFontExtension:{ext}"); }
+        if (ext.Length > 0 && !ext.Equals(".shx", IC) && !ext.Equals(".ttf", IC)) { fontOk = false; faults.Add($"TextStyle_InvalidFontExtension:{ext}"); }
         int entityType = s.Type switch { 1 => 3, 2 => 4, _ => 2 };
         return new
         {

@@ -27,8 +27,8 @@ public class CheckerJobTests
     public CheckerJobTests(LocalServer server) => _server = server;
 
     // A line on a layer that follows NLCS, a line on a layer with a wrong colour (3, NLCS says 1) and a polyline on
-    // that layer with a colour of its own (5), a text drawn ByLayer on an NLCS text layer, and a text style named outside
-    // NLCS. Returns the handles of the good line and of the polyline.
+    // that layer with a colour of its own (5), a text drawn ByLayer on an NLCS text layer, a text style named outside
+    // NLCS and the NLCS text style that the program loads itself. Returns the handles of the good line and of the polyline.
     private static long[] Fill(TestProgram program)
     {
         var database = program.Document.Database;
@@ -43,6 +43,7 @@ public class CheckerJobTests
         program.EntityFactory.CreateLabel(program.Document, transaction, new Coordinate(0, 15), "Rijbaan", 0, 1.8, false);
         transaction.Commit();
         database.GetCreateTextStyleRecord(new TextStyle("MIJN-TEKST", 1, "2.5", false, "mm", false, 0, 2.5, "isocp"), false);
+        program.Document.LoadTextStyle("ISO", 1000, "T25", false, false).GetAwaiter().GetResult();
         return new[] { good.Handle, own.Handle };
     }
 
@@ -80,7 +81,7 @@ public class CheckerJobTests
         Assert.Equal("5.0", summary.NlcsVersion);
         Assert.Equal((3, 2), (summary.NumberOfCheckedLayerItems, summary.NumberOfCorrectLayerItems));
         Assert.Equal((4, 3), (summary.NumberOfCheckedObjectItems, summary.NumberOfCorrectObjectItems));
-        Assert.Equal((1, 0), (summary.NumberOfCheckedStyleItems, summary.NumberOfCorrectStyleItems));
+        Assert.Equal((2, 1), (summary.NumberOfCheckedStyleItems, summary.NumberOfCorrectStyleItems));
         Assert.Equal(2, details.NumberOfItemsToRepair);
         Assert.Contains("PROPERTIES\n", program.Drawing.PendingCommands);
     }
