@@ -41,9 +41,9 @@ public class DecimalTextBoxViewModel : NumericTextBoxViewModel<double>
 
     protected override void HandleTextInput(TextCompositionEventArgs e)
     {
-        // Each typed chunk must parse alone; anything else is swallowed by marking the event
-        // handled.
-        if (double.TryParse(e.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out _)) return;
+        // Each typed chunk must parse alone or be a decimal point or minus sign; anything else is
+        // swallowed by marking the event handled.
+        if (e.Text is "." or "-" || double.TryParse(e.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out _)) return;
         e.Handled = true;
     }
 
