@@ -23,7 +23,7 @@ namespace MELDERIA.Desktop.Common.Utils
 			if (File.Exists(filePath))
 			{
 				var p = Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
-				if (waitForExit)
+				if (waitForExit && p != null)
 				{
 					// Blocks the calling thread until the started process exits.
 					p.WaitForExit();
