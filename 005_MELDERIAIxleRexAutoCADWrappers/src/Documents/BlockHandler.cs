@@ -87,7 +87,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                 // The insertion point is given in metres and converted to drawing units. A null
                 // point means the origin.
                 insertionPoint ??= new Coordinate(0, 0, 0);
-                using var blockReference = new Autodesk.AutoCAD.DatabaseServices.BlockReference(insertionPoint.ConvertToLocalUnits3d(database.Units, Units.Meters), blockId) { ScaleFactors = scale };
+                var blockReference = new Autodesk.AutoCAD.DatabaseServices.BlockReference(insertionPoint.ConvertToLocalUnits3d(database.Units, Units.Meters), blockId) { ScaleFactors = scale };
                 blockReference.AddEntityMetaData(transaction, database, metaData);
                 //Assign the current block's unit, for later use.
                 blockReference.BlockUnit = blockDatabase.Units.ConvertToUnitsValue();
