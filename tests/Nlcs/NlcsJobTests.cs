@@ -281,14 +281,16 @@ public class NlcsJobTests
         program.Drawing.Editor.SetImpliedSelection(new[] { id });
 
         UiThread.Run(() => general.Scale = PlotScale.S500);
-        (string Style, double Height, double StyleSize) Text() => Read(program, tr =>
+        (string Style, double Height, double StyleSize, AnnotativeStates Annotative) Text() => Read(program, tr =>
         {
             var text = (DBText)tr.GetObject(id, OpenMode.ForRead);
-            return (text.TextStyleName, text.Height, ((TextStyleTableRecord)tr.GetObject(text.TextStyleId, OpenMode.ForRead)).TextSize);
+            var record = (TextStyleTableRecord)tr.GetObject(text.TextStyleId, OpenMode.ForRead);
+            return (text.TextStyleName, text.Height, record.TextSize, record.Annotative);
         });
 
-        var (style, height, size) = Text();
+        var (style, height, size, annotative) = Text();
         Assert.EndsWith("-T18-500", style);
+        Assert.Equal(AnnotativeStates.False, annotative);
         Assert.Equal(size, height, 6);
         Assert.Equal(1.8 * 500 * UnitHelper.GetConversionFactor(Units.Millimeters, program.Document.Units), height, 6);
     }

@@ -90,7 +90,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                             ObjectId owner = (ObjectId)outputWrapper.ConvertToObjectId(outputWrapper.BlockTableHandle);
                             // Records that already exist in the target are ignored rather than
                             // overwritten.
-                            database.WblockCloneObjects(objectIdCollection, owner, new IdMapping(), DuplicateRecordCloning.Ignore, false);
+                            _database.WblockCloneObjects(objectIdCollection, owner, new IdMapping(), DuplicateRecordCloning.Ignore, false);
 
                             var outputHandle = outputBlockTable.GetHandle(name);
                             blockTableRecord = transaction.GetNativeObjectByHandle<BlockTableRecord>(outputHandle, DBObjectOpenMode.ForWrite);
@@ -207,7 +207,10 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
 
             // Save notifications from the native database are forwarded as this wrapper's
             // SaveComplete event.
-            _database.SaveComplete += (s, e) => SaveComplete?.Invoke();
+            if (_database != null)
+            {
+                _database.SaveComplete += (s, e) => SaveComplete?.Invoke();
+            }
         }
 
         #region Methods
@@ -315,8 +318,8 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                     // matches is bound, and the host node is included in the search.
                     var fileName = Path.GetFileName(xrefFilePath);
 
-                    if (Path.GetFileName(xrefGraphNode.Database.Filename).Equals(fileName) &&
-                        xrefGraphNode.XrefStatus == XrefStatus.Resolved)
+                    if (xrefGraphNode.XrefStatus == XrefStatus.Resolved &&
+                        Path.GetFileName(xrefGraphNode.Database.Filename).Equals(fileName))
                     {
                         targetIds.Add(xrefGraphNode.BlockTableRecordId);
                         break;
@@ -512,7 +515,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
 
             using (var tx = StartTransaction())
             {
-                var table = tx.GetNativeObjectByHandle<DimStyleTable>(_database.DimStyleTableId.Handle.Value, DBObjectOpenMode.ForWrite);
+                var table = tx.GetNativeObjectByHandle<DimStyleTable>(_database.DimStyleTableId.Handle.Value, DBObjectOpenMode.ForRead);
 
                 if (!table.Has(styleName))
                 {
@@ -740,7 +743,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             // A text size of zero falls back to the standard height looked up by style name.
             tableRecord.Dimtxt = textSize == 0.0 ? standardTextHeight : textSize;
             tableRecord.Dimtxsty = (ObjectId)ConvertToObjectId(textStyleHandle);
-            tableRecord.Annotative = dimensionStyle.Annotative ? AnnotativeStates.False : AnnotativeStates.True;
+            tableRecord.Annotative = dimensionStyle.Annotative ? AnnotativeStates.True : AnnotativeStates.False;
         }
 
         private void UpdateMultileaderStyle(MLeaderStyle tableRecord, IMultileaderStyle multiLeaderStyle,
@@ -784,7 +787,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             // A text size of zero falls back to the standard height looked up by style name.
             tableRecord.TextHeight = textSize == 0.0 ? standardTextHeight : textSize;
             tableRecord.TextStyleId = (ObjectId)ConvertToObjectId(textStyleHandle);
-            tableRecord.Annotative = multiLeaderStyle.Annotative ? AnnotativeStates.False : AnnotativeStates.True;
+            tableRecord.Annotative = multiLeaderStyle.Annotative ? AnnotativeStates.True : AnnotativeStates.False;
         }
 
         private async Task<ITextStyle> GetTextStyle(int scale, string textHeightString, bool italic, string fontName, bool annotative)
@@ -804,7 +807,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                 XScale = 1.0,
                 FileName = fontFileName,
                 ObliquingAngle = style.ObliqueAngle,
-                Annotative = style.Annotative ? AnnotativeStates.False : AnnotativeStates.True,
+                Annotative = style.Annotative ? AnnotativeStates.True : AnnotativeStates.False,
                 BigFontFileName = string.Empty,
             };
 
@@ -818,7 +821,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         {
             var tableRecord = transaction.GetNativeObjectByHandle<TextStyleTableRecord>(textStyleTable[style.StyleName].Handle.Value, DBObjectOpenMode.ForWrite);
             tableRecord.TextSize = textSizeWithUnits;
-            tableRecord.Annotative = style.Annotative ? AnnotativeStates.False : AnnotativeStates.True;
+            tableRecord.Annotative = style.Annotative ? AnnotativeStates.True : AnnotativeStates.False;
             tableRecord.FileName = fontFileName;
             tableRecord.BigFontFileName = string.Empty;
 
