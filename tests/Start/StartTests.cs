@@ -4,6 +4,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using MELDERIA.Desktop.Common.Utils;
 using MELDERIA.IxleRex.AddIn;
 using MELDERIA.IxleRex.AddIn.Cuix;
+using MELDERIA.IxleRex.AutoCADWrappers.Documents;
 using MELDERIA.IxleRex.AutoCADWrappers.Utils;
 using MELDERIA.IxleRex.Core.Constants;
 using MELDERIA.IxleRex.Data.Constants;
@@ -181,6 +182,17 @@ public class StartTests
 
         foreach (var link in new[] { Links.WebsiteInstructionVideos, Links.WebsiteSendFeedback })
             Assert.StartsWith(_server.Use() + "/site/", link);
+    }
+
+    // AppManager.Initialize builds the document manager while AutoCAD already has the drawing open.
+    [Fact]
+    public void DocumentManager_BuiltWithADrawingOpen_HasItAsTheActiveDocument()
+    {
+        using var program = new TestProgram(_server);
+
+        var manager = new DocumentManager(CoreApplication.DocumentManager, program.EntityFactory, new ProcessHandler(), program.ServiceContainer);
+
+        Assert.Same(program.Drawing, manager.ActiveDocument?.Unwrap());
     }
 
     // J7 from CuixHelper (AppManager.Initialize can't run): GWWCADCUI loads IxleRex.cuix on the next idle and refreshes

@@ -38,8 +38,14 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             _entityFactory = entityFactory;
             _processHandler = processHandler;
             _serviceContainer = serviceContainer;
-            // The current document is tracked only through this event, so ActiveDocument stays
-            // null until a document becomes current.
+            // The document already current at construction is wrapped here; later changes are
+            // tracked through this event.
+            if (_documentCollection.MdiActiveDocument != null)
+            {
+                _activeDocument = new DocumentWrapper(_documentCollection.MdiActiveDocument, _entityFactory, _serviceContainer);
+                _activeDocument.ImpliedSelectionChanged += OnImpliedSelectionChanged;
+            }
+
             _documentCollection.DocumentBecameCurrent += DocumentBecameCurrent;
         }
 
@@ -141,9 +147,13 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                 Coordinate min = new Coordinate(polyline.Coordinates.Min(c => c.X), polyline.Coordinates.Min(c => c.Y));
                 Coordinate max = new Coordinate(polyline.Coordinates.Max(c => c.X), polyline.Coordinates.Max(c => c.Y));
 
-                // This assumes an active document exists; when there is none, document is null and
-                // the next line throws.
+                // When there is no active document, nothing is done.
                 IDocument document = ActiveDocument;
+                if (document == null)
+                {
+                    return;
+                }
+
                 document.Editor.SetCurrentView(min, max);
 
                 if (setImpliedSelection)
