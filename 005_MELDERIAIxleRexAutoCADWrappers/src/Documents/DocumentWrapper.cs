@@ -145,7 +145,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         {
             // The queued commands run in this order: block editor, colour, hatch ordering, then
             // close.
-            SendCommand("-bedit", true, blockName);
+            SendCommand("-bedit", true, "\"" + blockName + "\"");
             SendCommand(AutoCADCommands.ColorCyan);
             SendCommand(AutoCADCommands.HatchToBack);
             SendCommand(AutoCADCommands.BClose);
@@ -155,7 +155,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         {
             // The external reference is reloaded by the file name without its extension, so the
             // reference's name must match it.
-            SendCommand("-xref r", true, Path.GetFileNameWithoutExtension(filePath));
+            SendCommand("-xref r", true, "\"" + Path.GetFileNameWithoutExtension(filePath) + "\"");
         }
 
         public void ShowBubbleMessage(string caption, string message, bool isError)
@@ -440,10 +440,11 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
             var isErased = false;
             foreach (var id in block)
             {
-                var reference = transaction.GetNativeObjectByHandle<Autodesk.AutoCAD.DatabaseServices.Entity>(id.Handle.Value, DBObjectOpenMode.ForWrite, false) as Autodesk.AutoCAD.DatabaseServices.BlockReference;
+                var reference = transaction.GetNativeObjectByHandle<Autodesk.AutoCAD.DatabaseServices.Entity>(id.Handle.Value, DBObjectOpenMode.ForRead, false) as Autodesk.AutoCAD.DatabaseServices.BlockReference;
                 if (reference != null && reference.Name == referenceName)
                 {
                     isErased = true;
+                    reference.UpgradeOpen();
                     reference.Erase();
                 }
             }
@@ -540,9 +541,9 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                     trayItem.ShowBubbleWindow(bubbleWindow);
                     Autodesk.AutoCAD.ApplicationServices.Application.StatusBar.Update();
 
-                    // The bubble is closed after 5000 ms on a task continuation, not on the
-                    // dispatcher thread.
-                    Task.Delay(5000).ContinueWith(t => trayItem.CloseBubbleWindows());
+                    // The bubble is closed after 5000 ms, marshalled back onto the dispatcher
+                    // thread.
+                    Task.Delay(5000).ContinueWith(t => _syncDispatcher.BeginInvoke(new Action(() => trayItem.CloseBubbleWindows())));
                 }
                 catch (Exception ex)
                 {
