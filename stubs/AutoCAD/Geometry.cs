@@ -61,6 +61,7 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
+        public bool IsZeroLength() => Length == 0;
         public Vector3d GetNormal() { var l = Length; return l == 0 ? this : this / l; }
         public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);

@@ -151,7 +151,7 @@ public class CurveWrapper : EntityWrapper, ICurve
 
             // Rotating the tangent a quarter turn about this curve's normal gives the
             // perpendicular direction in the curve's plane.
-            along = along.TransformBy(Matrix3d.Rotation(Math.PI / 2, _normal, Point3d.Origin));
+            along = along.TransformBy(Matrix3d.Rotation(Math.PI / 2, _normal.IsZeroLength() ? Vector3d.ZAxis : _normal, Point3d.Origin));
 
             using var xline = new Xline
             {
