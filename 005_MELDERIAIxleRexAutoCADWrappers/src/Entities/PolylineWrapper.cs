@@ -132,9 +132,11 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Entities
                 {
                     var newIndex = reverseJoinLine ? subPolyline.NumberOfVertices - i - 1 : i;
                     var point = subPolyline.GetPoint2dAt(newIndex);
-                    // Bulges are copied by vertex index even when the order is reversed, so arc
-                    // segments in a reversed join line keep their original bulge sign.
-                    var bulge = subPolyline.GetBulgeAt(newIndex);
+                    // When the order is reversed, each segment's bulge comes from the preceding
+                    // original vertex and its sign is negated.
+                    var bulge = reverseJoinLine
+                        ? (newIndex > 0 ? -subPolyline.GetBulgeAt(newIndex - 1) : 0)
+                        : subPolyline.GetBulgeAt(newIndex);
                     // Start and end widths are set to 0, so any width on the joined line is lost.
                     _polyline.AddVertexAt(verticeCount + i, point, bulge, 0, 0);
                 }
