@@ -114,7 +114,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers
             IEnumerable<ICoordinate> coordinates, IElementMetaData metaData, IEntityColor overrideColor = null,
             double? overrideLineWeight = null, string overrideLineType = null, IHyperLink hyperlink = null)
         {
-            using var polyline = new Polyline();
+            var polyline = new Polyline();
             polyline.SetDatabaseDefaults();
 
             var units = document.Units;
@@ -159,7 +159,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers
         public IPolyline CreateArc(IDocument document, ITransaction transaction, IEnumerable<ICoordinate> coordinates,
             IEntityColor overrideColor = null, double? overrideLineWeight = null, string overrideLineType = null)
         {
-            using var polyline = new Polyline();
+            var polyline = new Polyline();
             polyline.SetDatabaseDefaults();
 
             var units = document.Units;
@@ -229,7 +229,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers
         {
             try
             {
-                using var autocadHatch = new Hatch();
+                var autocadHatch = new Hatch();
                 if (!string.IsNullOrEmpty(layer))
                     autocadHatch.Layer = layer;
 
@@ -302,7 +302,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers
         public IEntity CreateLabel(IDocument document, ITransaction transaction, ICoordinate insertionPoint, string text,
             double rotation, double textHeight, bool isAnnotative)
         {
-            using var label = new MText();
+            var label = new MText();
             label.SetDatabaseDefaults();
 
             label.Contents = text;
@@ -466,7 +466,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers
         public IEntity CreateLine(ITransaction transaction, IDatabase database, ICoordinate startPoint, ICoordinate endPoint,
             ILayerProperties layer, IElementMetaData metaData = null)
         {
-            using var line = new Line();
+            var line = new Line();
 
             // The current layer is changed before SetDatabaseDefaults, so the new line picks it
             // up. The database keeps this as its current layer afterwards.
@@ -531,7 +531,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers
                     database.SetCurrentLayer(transaction, layer.LayerName, layer.Color, layer.LineType, layer.LineWeight);
 
                 //blockrefereence creation 
-                using var blockReference = new BlockReference(block.Origin, block.ObjectId);
+                var blockReference = new BlockReference(block.Origin, block.ObjectId);
                 // The reference uses the block origin as its position.
                 transaction.AddNewlyCreatedDBObject(blockReference, false);
 
