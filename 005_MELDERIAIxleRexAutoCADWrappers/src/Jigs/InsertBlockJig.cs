@@ -25,6 +25,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Jigs
             _editor = editor;
             _position = blockReference.Position;
             _rotation = blockReference.Rotation;
+            _blockReference.Rotation = 0.0;
             // The rotation is applied around the block's own Z axis at its insertion point before
             // dragging starts.
             var vector = _blockReference.BlockTransform.CoordinateSystem3d.Zaxis.TransformBy(_blockReference.BlockTransform);
