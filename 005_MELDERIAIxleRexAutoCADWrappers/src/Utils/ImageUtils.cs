@@ -11,6 +11,7 @@ using MELDERIA.IxleRex.AutoCADInterface.Utils;
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -22,6 +23,10 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
     public class ImageUtils : IImageUtils
     {
         private readonly IDocumentManager _documentManager;
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public ImageUtils(IDocumentManager documentManager)
         {
@@ -63,15 +68,23 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Utils
                 // open.
                 database.ReadDwgFile(filePath, FileOpenMode.OpenForReadAndReadShare, true, string.Empty);
 
-                Bitmap thumbnail = database.ThumbnailBitmap;
+                using Bitmap thumbnail = database.ThumbnailBitmap;
 
                 if (thumbnail is not null)
                 {
-                    return Imaging.CreateBitmapSourceFromHBitmap(
-                               thumbnail.GetHbitmap(),
-                               IntPtr.Zero,
-                               Int32Rect.Empty,
-                               BitmapSizeOptions.FromEmptyOptions());
+                    IntPtr hBitmap = thumbnail.GetHbitmap();
+                    try
+                    {
+                        return Imaging.CreateBitmapSourceFromHBitmap(
+                                   hBitmap,
+                                   IntPtr.Zero,
+                                   Int32Rect.Empty,
+                                   BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
 
                 return null;
