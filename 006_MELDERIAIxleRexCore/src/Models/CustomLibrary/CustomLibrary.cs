@@ -120,9 +120,8 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
         }
 
         /// <summary>
-        /// A copy under a new parent gets a fresh id. Copying to the main group keeps the original
-        /// id, which can give two entries the same id. Copying onto the current parent, or copying
-        /// a root item to the root, does nothing.
+        /// A copy under a new parent or to the main group gets a fresh id. Copying onto the current
+        /// parent, or copying a root item to the root, does nothing.
         /// </summary>
         public void Copy(INlcsObject original, INlcsObject newParent, NlcsRecordType type, string mainGroup)
         {
@@ -137,7 +136,7 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
             }
             else if (original.ParentId != 0)
             {
-                copy = CustomLibraryObject.Paste(original, mainGroup, original.Id, type);
+                copy = CustomLibraryObject.Paste(original, mainGroup, GenerateId(), type);
             }
 
             if (copy != null)
@@ -445,12 +444,13 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
                             NextId = GetLargestUsedId(LibraryObjects, Symbols, Hatchings) + 1;
                         }
 
-                        // HasChildren is cleared only when no library object names this one as
-                        // parent. Symbols and hatchings are not checked, so an object whose only
-                        // children are inserts loses the flag after a reload.
+                        // HasChildren is cleared only when no library object, symbol or hatching
+                        // names this one as parent.
                         foreach (var libraryObject in LibraryObjects.Where(x => x.HasChildren))
                         {
-                            if (!LibraryObjects.Any(x => x.ParentId == libraryObject.Id))
+                            if (!LibraryObjects.Any(x => x.ParentId == libraryObject.Id)
+                                && !Symbols.Any(x => x.ParentId == libraryObject.Id)
+                                && !Hatchings.Any(x => x.ParentId == libraryObject.Id))
                             {
                                 libraryObject.HasChildren = false;
                             }
