@@ -351,6 +351,22 @@ public class NlcsJobTests
         Assert.Equal(2, program.Dialogs.Opened.OfType<ICustomLayerViewModel>().Count());
     }
 
+    // J27 renames a custom layer through its library entry, found by the layer's name; also one made straight under a
+    // main group, whose name has no root.
+    [Fact]
+    public void CustomLayerMadeUnderAMainGroup_IsFoundByItsLayerName()
+    {
+        using var program = new TestProgram(_server);
+        var library = Library(program);
+        var custom = library.CreateObject("WE");
+        custom.CustomName = "BUSBAAN";
+        library.SaveLibraryObject(custom);
+
+        var layerName = Service(program).GetCustomLayerName("WE", custom.RootName, custom.CustomName, "", "G").GetAwaiter().GetResult();
+
+        Assert.Same(custom, library.FindByName(layerName));
+    }
+
     [Fact]
     public void J30_CustomSymbolFromADrawing_AndHatchingFromAPatFile_AreAddedToTheLibrary()
     {

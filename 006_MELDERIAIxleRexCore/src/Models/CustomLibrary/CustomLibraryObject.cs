@@ -330,10 +330,11 @@ namespace MELDERIA.IxleRex.Core.Models.CustomLibrary
             // The leading underscore that InitializeCustomObject puts on the parent-form RootName
             // is removed before it is inserted between the hyphen and the underscore.
             var rootName = RootName.StartsWith("_") ? RootName.Substring(1) : RootName;
+            var rootPrefix = string.IsNullOrEmpty(rootName) ? string.Empty : rootName + "_";
             // MainGroup, rootName and CustomName go into the pattern unescaped, so any regex
             // metacharacters in them change the match. Example: MainGroup "WE", rootName "A_B",
             // CustomName "C" give ^\w-\w{2}-WE-A_B_C-\w{1,2}$.
-            var matchPattern = $@"^\w-\w{{2}}-{MainGroup}-{rootName}_{CustomName}-\w{{1,2}}$";
+            var matchPattern = $@"^\w-\w{{2}}-{MainGroup}-{rootPrefix}{CustomName}-\w{{1,2}}$";
             return Regex.IsMatch(layerName, matchPattern);
         }
 
