@@ -85,8 +85,8 @@ namespace MELDERIA.IxleRex.Core.Services
 
         private void CreateBuildings(ITransaction transaction, IEnumerable<Building3D> buildings, IProgressHelper progressHelper)
         {
-            // Any exception stops the remaining buildings and is swallowed, so the caller still
-            // commits the buildings made before it.
+            // Any exception stops the remaining buildings and is passed on, so the caller does not
+            // commit the buildings made before it.
             try
             {
 
@@ -94,9 +94,9 @@ namespace MELDERIA.IxleRex.Core.Services
 
             progressHelper.ForEach(buildings, (Building3D building) =>
             {
-                // Starts at the origin, so for a building whose points all have positive
-                // coordinates the Math.Min steps keep 0,0,0 and the block base stays at the
-                // origin; e.g. points at (120,45,3) give a minimum of (0,0,0), not (120,45,3).
+                // Starts at the origin and is replaced by the first surface's minimum, so the
+                // block base is the building's own minimum; it stays at the origin only when no
+                // surface produced an entity.
                 ICoordinate minCoordinate = new Coordinate(0,0,0);
                 List<IEntity> entities = new List<IEntity>();
 
@@ -141,7 +141,9 @@ namespace MELDERIA.IxleRex.Core.Services
                                 // Only surfaces that produced an entity count toward the block
                                 // base point; BoundaryPoints must be non-empty here or Min throws,
                                 // and that throw ends the whole run.
-                                minCoordinate = new Coordinate(Math.Min(minCoordinate.X, surface.BoundaryPoints.Min(p => p.X)), Math.Min(minCoordinate.Y, surface.BoundaryPoints.Min(p => p.Y)), Math.Min(minCoordinate.Z, surface.BoundaryPoints.Min(p => p.Z)));
+                                minCoordinate = entities.Count == 0
+                                    ? new Coordinate(surface.BoundaryPoints.Min(p => p.X), surface.BoundaryPoints.Min(p => p.Y), surface.BoundaryPoints.Min(p => p.Z))
+                                    : new Coordinate(Math.Min(minCoordinate.X, surface.BoundaryPoints.Min(p => p.X)), Math.Min(minCoordinate.Y, surface.BoundaryPoints.Min(p => p.Y)), Math.Min(minCoordinate.Z, surface.BoundaryPoints.Min(p => p.Z)));
                                 entities.Add(entity);
                             }
                         }
@@ -163,6 +165,7 @@ namespace MELDERIA.IxleRex.Core.Services
             }
             catch (Exception)
             {
+                throw;
             }
 
         }
