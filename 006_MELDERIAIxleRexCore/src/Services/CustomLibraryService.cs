@@ -115,6 +115,17 @@ public class CustomLibraryService : ICustomLibraryService
 
     public void EditHatching(ICustomInsert customHatching, string patFilePath)
     {
+        if (!string.IsNullOrEmpty(SaveHatchingFile(customHatching, patFilePath, false)))
+        {
+            var thumbnailFile = Path.Combine(LibraryFolder, CustomLibrary.ImagesSubFolder, $"{customHatching.FullName}.png");
+
+            if (!File.Exists(thumbnailFile))
+            {
+                _imageUtils.SaveHatchImage(thumbnailFile, customHatching.FullName, HatchImageSize,
+                    HatchImageSize);
+            }
+        }
+
         _customLibrary.EditHatching(customHatching);
     }
 
