@@ -3,6 +3,7 @@ using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Data.DataModels.GeoData;
 using MELDERIA.IxleRex.Data.Interfaces;
 using MELDERIA.IxleRex.Interfaces.Models;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -23,9 +24,9 @@ namespace MELDERIA.IxleRex.Core.Services
 
         public async Task<IDrawableEntity> GetPoint(double x, double y, TextHeight textHeight, bool useGroundLevel)
         {
-            // The doubles and enum are formatted with the current culture, so a comma decimal
+            // The doubles and enum are formatted with the invariant culture, so a dot decimal
             // separator ends up in the query.
-            return await _geoDataClient.Get<DrawableEntity>($"nap?x={x}&y={y}&textCode={textHeight}&groundLevel={useGroundLevel}");
+            return await _geoDataClient.Get<DrawableEntity>(FormattableString.Invariant($"nap?x={x}&y={y}&textCode={textHeight}&groundLevel={useGroundLevel}"));
         }
 
         /// <summary>
