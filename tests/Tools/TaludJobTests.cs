@@ -61,6 +61,25 @@ public class TaludJobTests
     }
 
     [Fact]
+    public void Insert_WithTheBottomLineDrawnTheOtherWay_PairsEachTopPointWithTheBottomPointBelowIt()
+    {
+        using var program = new TestProgram(_server);
+        program.Settings.TaludSettings.DrawPerpendicular = false;
+        PickCurves(program, new ICoordinate[] { new Coordinate(0, 10), new Coordinate(20, 10) }, new ICoordinate[] { new Coordinate(20, 0), new Coordinate(0, 0) });
+
+        Insert(program);
+
+        var db = program.Drawing.Database;
+        using var tr = db.TransactionManager.StartTransaction();
+        var model = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead);
+        var reference = Assert.Single(model.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>());
+        var block = (BlockTableRecord)tr.GetObject(reference.BlockTableRecord, OpenMode.ForRead);
+        var lines = block.Cast<ObjectId>().Select(id => (Line)tr.GetObject(id, OpenMode.ForRead)).ToList();
+        Assert.Equal(10, lines.Count);
+        Assert.All(lines, l => Assert.Equal(l.StartPoint.X, l.EndPoint.X, 6));
+    }
+
+    [Fact]
     public void Insert_WithATopLineShorterThanTheDistance_DrawsNothingAndSaysSo()
     {
         using var program = new TestProgram(_server);

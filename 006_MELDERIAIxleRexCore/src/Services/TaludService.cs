@@ -140,7 +140,7 @@ public class TaludService : ITaludService
 
                 // When the bottom line runs the other way, its points are taken from its end so
                 // that each top point is paired with the matching bottom point.
-                int bottomLinePointIndex = reverseBottomLine ? numberOfLines - i - 1 : i;
+                int bottomLinePointIndex = reverseBottomLine ? numberOfLines - i : i;
                 var bottomPoint = drawPerpendicular ? bottomLine.GetPerpendicularPoint(transaction, topLine, currentPoint, _documentManager.ActiveDocument.Units) : bottomLine.GetPointAtDistance(transaction, drawDistanceBottomLine * bottomLinePointIndex);
 
                 // A pair with a missing point is skipped without a message, so the block can hold
