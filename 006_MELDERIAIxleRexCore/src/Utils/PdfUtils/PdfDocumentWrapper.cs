@@ -146,11 +146,16 @@ public class PdfDocumentWrapper : IPdfDocument
                 var imageWidth = image.PixelWidth * scale;
 
                 var rect = new XRect(new XPoint(), new XSize(imageWidth, imageHeight));
+                if (_offsetTop + 30 + imageHeight + MarginPageBottom > _xGraphics.PageSize.Height)
+                {
+                    NewPage();
+                }
                 rect.X = rect.X + (_currentPage.Width - imageWidth) / 2;
-                // The image is drawn 30 below the current offset, but only one NewLine advances
-                // _offsetTop afterwards. Any text that follows is placed at that offset.
+                // The image is drawn 30 below the current offset, and _offsetTop is moved past
+                // the image before a NewLine. Any text that follows is placed below the image.
                 rect.Y = rect.Y + _offsetTop + 30;
                 _xGraphics.DrawImage(image, rect);
+                _offsetTop += imageHeight + 30;
                 NewLine();
             }
             catch (Exception e)
