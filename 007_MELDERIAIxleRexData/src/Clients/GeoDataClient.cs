@@ -5,6 +5,7 @@ using MELDERIA.IxleRex.Data.Interfaces;
 using MELDERIA.IxleRex.Data.Utils;
 using MELDERIA.IxleRex.SignalRInterface;
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -168,17 +169,30 @@ namespace MELDERIA.IxleRex.Data.Clients
                 var jobId = string.Empty;
                 var jobFinished = false;
                 JobFailure jobFailure = null;
+                var receivedCompletions = new ConcurrentDictionary<string, bool>();
+                var receivedFailures = new ConcurrentDictionary<string, JobFailure>();
 
                 // Handlers are attached before the job is posted so that no notification is
-                // missed; they compare against jobId, which stays empty until the post returns.
+                // missed; they compare against jobId, which stays empty until the post returns,
+                // so received ids are also recorded and checked once jobId is known.
                 _signalRClient.JobCompleted += (id) =>
                 {
-                    // Assignment, not OR: a later completion for another job would reset the flag
-                    // to false.
-                    jobFinished = id == jobId;
+                    if (id != null)
+                    {
+                        receivedCompletions[id] = true;
+                    }
+                    // Only a matching id sets the flag; completions for other jobs leave it as is.
+                    if (id == jobId)
+                    {
+                        jobFinished = true;
+                    }
                 };
                 _signalRClient.JobFailed += (failure) =>
                 {
+                    if (failure.JobId != null)
+                    {
+                        receivedFailures[failure.JobId] = failure;
+                    }
                     if (failure.JobId == jobId)
                     {
                         jobFailure = failure;
@@ -194,6 +208,15 @@ namespace MELDERIA.IxleRex.Data.Clients
                     // The response body is taken as the raw job id and compared verbatim with
                     // notification ids.
                     jobId = result;
+
+                    if (receivedCompletions.ContainsKey(jobId))
+                    {
+                        jobFinished = true;
+                    }
+                    if (jobFailure == null && receivedFailures.TryGetValue(jobId, out var receivedFailure))
+                    {
+                        jobFailure = receivedFailure;
+                    }
 
                     while (!jobFinished && jobFailure == null)
                     {
