@@ -42,7 +42,7 @@ namespace MELDERIA.IxleRex.UI.Analysis.CheckReport
             if (!double.IsNaN(windowHeight))
             {
                 // window height - buffer for alignment - buttons height - margins - exander height
-                var totalListingsHeight = windowHeight - 75 - _buttonsRowHeight - _margins - 27;
+                var totalListingsHeight = System.Math.Max(0, windowHeight - 75 - _buttonsRowHeight - _margins - 27);
 
                 // Every expanded chapter gets the full listing height and a collapsed one keeps
                 // only its header row, so the heights are recomputed on every expand or collapse.
