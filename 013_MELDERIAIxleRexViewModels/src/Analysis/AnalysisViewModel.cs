@@ -338,6 +338,9 @@ public class AnalysisViewModel : ViewModelBase, IAnalysisViewModel
                 return selection.Select(x => x.Handle);
             });
 
+        // Outside all-mode, null means nothing was selected, so the checker does not run.
+        if (handles == null && !SelectionMode_All) return;
+
         // Clearing first hides an outdated report while the checker runs.
         HasRunChecker = false;
         IsRunningChecker = true;
