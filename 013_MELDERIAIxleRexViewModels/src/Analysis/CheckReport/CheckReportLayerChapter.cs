@@ -42,7 +42,7 @@ namespace MELDERIA.IxleRex.ViewModels.Analysis.CheckReport
         /// </summary>
         public bool FilterLayers_IncorrectColor
         {
-            get => _checkerSettings.FilterLayers_IncorrectColor ?? true;
+            get => _checkerSettings.FilterLayers_IncorrectColor ?? false;
 
             set
             {
@@ -57,7 +57,7 @@ namespace MELDERIA.IxleRex.ViewModels.Analysis.CheckReport
         /// </summary>
         public bool FilterLayers_IncorrectLineType
         {
-            get => _checkerSettings.FilterLayers_IncorrectLineType ?? true;
+            get => _checkerSettings.FilterLayers_IncorrectLineType ?? false;
 
             set
             {
@@ -72,7 +72,7 @@ namespace MELDERIA.IxleRex.ViewModels.Analysis.CheckReport
         /// </summary>
         public bool FilterLayers_IncorrectLineWeight
         {
-            get => _checkerSettings.FilterLayers_IncorrectLineWeight ?? true;
+            get => _checkerSettings.FilterLayers_IncorrectLineWeight ?? false;
 
             set
             {
@@ -87,7 +87,7 @@ namespace MELDERIA.IxleRex.ViewModels.Analysis.CheckReport
         /// </summary>
         public bool FilterLayers_IncorrectLayerName
         {
-            get => _checkerSettings.FilterLayers_IncorrectLayerName ?? true;
+            get => _checkerSettings.FilterLayers_IncorrectLayerName ?? false;
 
             set
             {
