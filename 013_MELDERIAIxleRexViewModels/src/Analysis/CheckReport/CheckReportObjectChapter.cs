@@ -18,8 +18,8 @@ public class CheckReportObjectChapter : CheckReportChapter<ICheckReportObjectIte
 
     public bool ShowCorrectObjects
     {
-        // An unset setting counts as true, so correct objects are shown and every fault filter is
-        // on until the user changes them.
+        // An unset setting counts as true, so correct objects are shown; an unset fault filter
+        // counts as off, as CreateFilters starts it.
         get => _checkerSettings.IncludeCorrectObjects.GetValueOrDefault(true);
         set
         {
@@ -35,7 +35,7 @@ public class CheckReportObjectChapter : CheckReportChapter<ICheckReportObjectIte
 
     public bool FilterObjects_IncorrectColor
     {
-        get => _checkerSettings.FilterObjects_IncorrectColor.GetValueOrDefault(true);
+        get => _checkerSettings.FilterObjects_IncorrectColor.GetValueOrDefault();
         set
         {
             _checkerSettings.FilterObjects_IncorrectColor = value;
@@ -48,7 +48,7 @@ public class CheckReportObjectChapter : CheckReportChapter<ICheckReportObjectIte
 
     public bool FilterObjects_IncorrectLineType
     {
-        get => _checkerSettings.FilterObjects_IncorrectLineType.GetValueOrDefault(true);
+        get => _checkerSettings.FilterObjects_IncorrectLineType.GetValueOrDefault();
         set
         {
             _checkerSettings.FilterObjects_IncorrectLineType = value;
@@ -59,7 +59,7 @@ public class CheckReportObjectChapter : CheckReportChapter<ICheckReportObjectIte
 
     public bool FilterObjects_IncorrectLineWeight
     {
-        get => _checkerSettings.FilterObjects_IncorrectLineWeight.GetValueOrDefault(true);
+        get => _checkerSettings.FilterObjects_IncorrectLineWeight.GetValueOrDefault();
         set
         {
             _checkerSettings.FilterObjects_IncorrectLineWeight = value;
@@ -70,7 +70,7 @@ public class CheckReportObjectChapter : CheckReportChapter<ICheckReportObjectIte
 
     public bool FilterObjects_IncorrectLayer
     {
-        get => _checkerSettings.FilterObjects_IncorrectLayer.GetValueOrDefault(true);
+        get => _checkerSettings.FilterObjects_IncorrectLayer.GetValueOrDefault();
         set
         {
             _checkerSettings.FilterObjects_IncorrectLayer = value;
