@@ -171,11 +171,9 @@ namespace MELDERIA.IxleRex.ViewModels.Analysis.CheckReport
         /// </summary>
         private Task EchoRepairRequest(IEnumerable<ICheckedLayerItem> layers, IEnumerable<ICheckedObjectItem> objectItems, bool fixColor, bool fixLineType, bool fixLineWeight)
         {
-            // The handler's returned Task is ignored, so the repair runs without being awaited and
-            // any fault in it is never seen here.
-            OnRequestRepair?.Invoke(layers, objectItems, fixColor, fixLineType, fixLineWeight);
-
-            return Task.CompletedTask;
+            // The handler's returned Task is passed back, so the caller can await the repair and
+            // observe any fault in it.
+            return OnRequestRepair?.Invoke(layers, objectItems, fixColor, fixLineType, fixLineWeight) ?? Task.CompletedTask;
         }
 
         /// <summary>
