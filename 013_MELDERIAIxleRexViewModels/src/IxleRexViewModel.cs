@@ -58,8 +58,8 @@ public class IxleRexViewModel : ViewModelBase, IIxleRexViewModel
         // it.
         PdokViewModel.DownloadStarted += () => HasUnseenDownloads = true;
         Buildings3DViewModel.DownloadStarted += () => HasUnseenDownloads = true;
-        // Relays IsUpdatingStyles changes so CanUpdateScale and IsUpdatingStyle refresh in the
-        // view.
+        // Relays IsUpdatingStyles changes so CanUpdateScale, IsUpdatingStyle and EnableUpdateScale
+        // refresh in the view.
         NlcsViewModel.PropertyChanged += NlcsViewModel_PropertyChanged;
     }
 
@@ -270,7 +270,7 @@ public class IxleRexViewModel : ViewModelBase, IIxleRexViewModel
     private void NlcsViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         if (e.PropertyName == nameof(NlcsViewModel.IsUpdatingStyles))
-            NotifyPropertiesChanged(nameof(CanUpdateScale), nameof(IsUpdatingStyle));
+            NotifyPropertiesChanged(nameof(CanUpdateScale), nameof(IsUpdatingStyle), nameof(EnableUpdateScale));
 
     }
 }
