@@ -285,6 +285,7 @@ namespace MELDERIA.IxleRex.ViewModels.Klic
                     var response = await _klicService.InsertKlicData(_border, KlicDrawing, _klicMessageName, _klicMessageType, KlicNumber, _klicFolder, p);
                     if (response != null)
                     {
+                        GetLoadedMessages();
                         NotifyPropertyChanged(nameof(HasLoadedMessages));
                     }
                 });
