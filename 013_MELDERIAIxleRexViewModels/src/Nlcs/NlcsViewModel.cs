@@ -533,11 +533,13 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
             if (doc != null)
             {
                 // When an update is already running, this call skips the entity update but still
-                // refreshes the three selectors below. IsUpdatingLayers is not reset in a finally
+                // refreshes the three selectors below. IsUpdatingLayers is reset in a finally
                 // block.
                 if (!IsUpdatingLayers)
                 {
                     IsUpdatingLayers = true;
+                    try
+                    {
                     using (var transaction = doc.StartTransaction(true))
                     {
                         #region Update Entitites
@@ -599,7 +601,11 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
                         transaction.Commit();
                         #endregion
                     }
-                    IsUpdatingLayers = false;
+                    }
+                    finally
+                    {
+                        IsUpdatingLayers = false;
+                    }
                 }
 
                 // The selectors are refreshed so they show the layers of the selection after the
