@@ -80,6 +80,7 @@ public class SelectableNlcsItem : ViewModelBase, IDisposable, ISelectableNlcsIte
         set
         {
             _layer = value;
+            RefreshPreview(PreviewImageFile);
 
             NotifyPropertiesChanged(nameof(Layer), nameof(PreviewImageFile), nameof(Preview));
         }
@@ -153,6 +154,7 @@ public class SelectableNlcsItem : ViewModelBase, IDisposable, ISelectableNlcsIte
     {
         _layer = layerProperties;
         NlcsId = nlcsId;
+        RefreshPreview(PreviewImageFile);
         NotifyPropertiesChanged(nameof(Layer), nameof(PreviewImageFile));
     }
 
