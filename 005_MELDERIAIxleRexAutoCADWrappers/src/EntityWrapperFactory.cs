@@ -572,7 +572,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers
                     entity.Color = overrideColor.ConvertToAutoCADColor();
 
                 if (overrideLineWeight.HasValue)
-                    entity.LineWeight = (LineWeight)(int)(100 * overrideLineWeight.Value);
+                    entity.LineWeight = (LineWeight)(int)Math.Round(100 * overrideLineWeight.Value);
 
                 if (overrideLineType != null)
                     entity.Linetype = overrideLineType;

@@ -39,7 +39,7 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
                 LineTypeOverride = pdokOverride.LineType;
                 // Stored weight is scaled by 100 to get the enum value, e.g. 0.25 becomes 25;
                 // ConvertToDataModel divides by 100 again.
-                LineWeightOverride = (LineWeight)(100 * pdokOverride.LineWeight);
+                LineWeightOverride = (LineWeight)Math.Round(100 * pdokOverride.LineWeight);
             }
             else
             {
