@@ -347,10 +347,9 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 		{
 			_zoomFactor = value;
 			NotifyPropertyChanged("ZoomFactor");
-			// Blocks the calling thread until the tiles for the new zoom level come back. Running
-			// the work on the thread pool avoids a deadlock with the UI synchronization context,
-			// but the UI still freezes while it waits.
-			Task.Run(UpdatePhotoTiles).GetAwaiter().GetResult();
+			// Requests the tiles for the new zoom level without waiting for them. The tile display
+			// updates when the request completes.
+			_ = UpdatePhotoTiles();
 		}
 	}
 
