@@ -16,8 +16,9 @@ using Table = Autodesk.AutoCAD.DatabaseServices.Table;
 
 namespace MELDERIA.IxleRex.Tests.Analysis;
 
-// J31 and J32 start at AnalysisViewModel (built as ViewModelFactory.CreateIxleRexViewModel builds it; the panel view
-// model around it holds maps that can't load here). Its preview blocks are drawing blocks, so they run as well.
+// The quantity take-off and the legend start at AnalysisViewModel (built as ViewModelFactory.CreateIxleRexViewModel
+// builds it; the panel view model around it holds maps that can't load here). Its preview blocks are drawing blocks, so
+// they run as well.
 [Collection("IXLEREX_SERVER")]
 public class AnalysisJobTests
 {

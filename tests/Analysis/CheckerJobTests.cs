@@ -16,8 +16,8 @@ using static MELDERIA.IxleRex.Tests.Analysis.AnalysisJobTests;
 
 namespace MELDERIA.IxleRex.Tests.Analysis;
 
-// J33-J36 start at AnalysisViewModel's CommandRunChecker, as the analysis tab does; the details window is the view model
-// that TestDialogs receives in OpenModal_NlcsReportDetails.
+// The check, its repair, the PDF report and the report table start at AnalysisViewModel's CommandRunChecker, as the
+// analysis tab does; the details window is the view model that TestDialogs receives in OpenModal_NlcsReportDetails.
 [Collection("IXLEREX_SERVER")]
 public class CheckerJobTests
 {

@@ -78,7 +78,7 @@ public class NlcsJobTests
     internal static string LayerOf(TestProgram p, ObjectId id) => Read(p, tr => ((Entity)tr.GetObject(id, OpenMode.ForRead)).Layer);
 
     [Fact]
-    public void J23_PickedLayerIsActivatedWithTheSelection_AndFavouritesAreKeptInTheSettings()
+    public void PickedLayerIsActivatedWithTheSelection_AndFavouritesAreKeptInTheSettings()
     {
         using var program = new TestProgram(_server);
         var line = AddLine(program, "0");
@@ -147,7 +147,7 @@ public class NlcsJobTests
         Read(p, tr => block.AttributeCollection.Cast<ObjectId>().Select(id => ((AttributeReference)tr.GetObject(id, OpenMode.ForRead)).TextString).ToList());
 
     [Fact]
-    public void J24_PickedSymbolIsInsertedWithItsAttributes_UntilThePlacementIsCancelled()
+    public void PickedSymbolIsInsertedWithItsAttributes_UntilThePlacementIsCancelled()
     {
         using var program = new TestProgram(_server);
         var found = Service(program).FindSymbolByName("TE-BOOM_LOOF").GetAwaiter().GetResult();
@@ -171,7 +171,7 @@ public class NlcsJobTests
     }
 
     [Fact]
-    public void J25_PickedHatchingIsStartedOnItsLayer()
+    public void PickedHatchingIsStartedOnItsLayer()
     {
         using var program = new TestProgram(_server);
         var found = Service(program).FindHatchByName("GW-TALUD").GetAwaiter().GetResult();
@@ -192,7 +192,7 @@ public class NlcsJobTests
     }
 
     [Fact]
-    public void J26_TextDimensionAndMultileader_AreStartedInTheNlcsStylesOfScaleAndTextHeight()
+    public void TextDimensionAndMultileader_AreStartedInTheNlcsStylesOfScaleAndTextHeight()
     {
         using var program = new TestProgram(_server);
         program.Settings.NlcsSettings.TextMainGroupLastSelected = "WE";
@@ -224,7 +224,7 @@ public class NlcsJobTests
     }
 
     [Fact]
-    public void J27_StatusDisciplineAndAspect_MoveTheSelectionToTheRenamedLayer()
+    public void StatusDisciplineAndAspect_MoveTheSelectionToTheRenamedLayer()
     {
         using var program = new TestProgram(_server);
         var line = AddLine(program, "N-XX-WE-RIJBAAN-G");
@@ -270,7 +270,7 @@ public class NlcsJobTests
     }
 
     [Fact]
-    public void J28_ScaleChange_RestylesTheSelectedText()
+    public void ScaleChange_RestylesTheSelectedText()
     {
         using var program = new TestProgram(_server);
         var general = program.Settings.GeneralSettings;
@@ -320,7 +320,7 @@ public class NlcsJobTests
     }
 
     [Fact]
-    public void J29_CustomLayers_AreCreatedMovedDuplicatedAndRemovedInTheLibraryFile()
+    public void CustomLayers_AreCreatedMovedDuplicatedAndRemovedInTheLibraryFile()
     {
         using var program = new TestProgram(_server);
         var browser = (NlcsObjectBrowserViewModel)program.ViewModelFactory.GetCreateNlcsBrowserViewModel(NlcsObjectBrowserType.Layer).GetAwaiter().GetResult();
@@ -351,8 +351,8 @@ public class NlcsJobTests
         Assert.Equal(2, program.Dialogs.Opened.OfType<ICustomLayerViewModel>().Count());
     }
 
-    // J27 renames a custom layer through its library entry, found by the layer's name; also one made straight under a
-    // main group, whose name has no root.
+    // A status, discipline or aspect change renames a custom layer through its library entry, found by the layer's
+    // name; also one made straight under a main group, whose name has no root.
     [Fact]
     public void CustomLayerMadeUnderAMainGroup_IsFoundByItsLayerName()
     {
@@ -368,7 +368,7 @@ public class NlcsJobTests
     }
 
     [Fact]
-    public void J30_CustomSymbolFromADrawing_AndHatchingFromAPatFile_AreAddedToTheLibrary()
+    public void CustomSymbolFromADrawing_AndHatchingFromAPatFile_AreAddedToTheLibrary()
     {
         using var program = new TestProgram(_server);
         var service = Service(program);

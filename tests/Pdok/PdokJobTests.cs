@@ -12,11 +12,10 @@ using Xunit;
 
 namespace MELDERIA.IxleRex.Tests.Pdok;
 
-/// <summary>
-/// PDOK jobs J12-J18. PdokViewModel.SendRequest and SelectionHandler.SelectPoint read their texts from the WPF
-/// Resource dictionary, which can't load under Mono: the ordering tests take the area and the checks from the
-/// view model and place the order through the service it calls; the NAP point test starts at the editor's pick.
-/// </summary>
+/// <summary> The PDOK jobs, from the map boundary to following the cloud jobs. PdokViewModel.SendRequest and
+/// SelectionHandler.SelectPoint read their texts from the WPF Resource dictionary, which can't load under Mono: the
+/// ordering tests take the area and the checks from the view model and place the order through the service it calls;
+/// the NAP point test starts at the editor's pick. </summary>
 [Collection("IXLEREX_SERVER")]
 public class PdokJobTests
 {
@@ -29,7 +28,7 @@ public class PdokJobTests
         new ICoordinate[] { new Coordinate(155000, 463000), new Coordinate(155000 + w, 463000), new Coordinate(155000 + w, 463000 + h), new Coordinate(155000, 463000 + h) };
 
     [Fact]
-    public async Task J12_MapClicks_AreInsertedAsClosedBoundaryOnTheProjectBoundaryLayer()
+    public async Task MapClicks_AreInsertedAsClosedBoundaryOnTheProjectBoundaryLayer()
     {
         using var program = new TestProgram(_server);
         var map = program.ViewModelFactory.CreateMapViewModel();
@@ -51,7 +50,7 @@ public class PdokJobTests
     }
 
     [Fact]
-    public async Task J13_ChosenThemes_AreKeptInTheSettingsFile()
+    public async Task ChosenThemes_AreKeptInTheSettingsFile()
     {
         using var program = new TestProgram(_server);
         var tab = await PdokTab.Open(program);
@@ -67,7 +66,7 @@ public class PdokJobTests
     }
 
     [Fact]
-    public async Task J14_BgtOrder_ForTheMapSelection_StartsACloudJobForTheInsertedBoundary()
+    public async Task BgtOrder_ForTheMapSelection_StartsACloudJobForTheInsertedBoundary()
     {
         using var program = new TestProgram(_server);
         var tab = await PdokTab.Open(program);
@@ -88,7 +87,7 @@ public class PdokJobTests
     }
 
     [Fact]
-    public async Task J15_AerialPhotoOrder_ForTheSelectedArea_StartsATileJob()
+    public async Task AerialPhotoOrder_ForTheSelectedArea_StartsATileJob()
     {
         using var program = new TestProgram(_server);
         var tab = await PdokTab.Open(program);
@@ -110,7 +109,7 @@ public class PdokJobTests
     }
 
     [Fact]
-    public async Task J16_NapHeights_AtPickedPoints_AreDrawnAsLabelsAtThosePoints()
+    public async Task NapHeights_AtPickedPoints_AreDrawnAsLabelsAtThosePoints()
     {
         using var program = new TestProgram(_server);
         var general = program.Settings.GeneralSettings;
@@ -137,7 +136,7 @@ public class PdokJobTests
     }
 
     [Fact]
-    public async Task J17_NapGrid_ForAPromptedArea_IsInsertedAsExternalReference()
+    public async Task NapGrid_ForAPromptedArea_IsInsertedAsExternalReference()
     {
         using var program = new TestProgram(_server);
         var tab = await PdokTab.Open(program);
@@ -161,7 +160,7 @@ public class PdokJobTests
     }
 
     [Fact]
-    public async Task J18_CompletedVectorJob_IsAttachedAsExternalReferenceClippedToItsBoundary()
+    public async Task CompletedVectorJob_IsAttachedAsExternalReferenceClippedToItsBoundary()
     {
         using var program = new TestProgram(_server);
         program.Settings.GeneralSettings.BindExternalReferences = false;
@@ -185,7 +184,7 @@ public class PdokJobTests
     }
 
     [Fact]
-    public async Task J18_CompletedInfraredJob_IsInsertedAsImagesClippedToTheBoundary()
+    public async Task CompletedInfraredJob_IsInsertedAsImagesClippedToTheBoundary()
     {
         using var program = new TestProgram(_server);
         var tab = await PdokTab.Open(program);
@@ -207,7 +206,7 @@ public class PdokJobTests
     }
 
     [Fact]
-    public async Task J18_RunningJob_CanBeCancelledAndRemoved()
+    public async Task RunningJob_CanBeCancelledAndRemoved()
     {
         using var program = new TestProgram(_server);
         var tab = await PdokTab.Open(program);

@@ -46,7 +46,7 @@ public class SettingsTests
         return JObject.Parse(File.ReadAllText(IxleRexSettings.SettingsFilePath));
     }
 
-    // J38: OK saves the edited settings to the file; Cancel reverts them.
+    // Settings: OK saves the edited settings to the file; Cancel reverts them.
     [Fact]
     public async Task EditSettings_OkSaves_CancelReverts()
     {
@@ -60,7 +60,8 @@ public class SettingsTests
         Assert.True((bool)saved["GeneralSettings"]["InsertToLocalUcs"]);
     }
 
-    // J39: a KLIC colour and BGT and BRK line types become overrides in the file; reset and remove take them out again.
+    // Mapping overrides: a KLIC colour and BGT and BRK line types become overrides in the file; reset and remove take
+    // them out again.
     [Fact]
     public async Task MappingOverrides_AreSaved_AndReset()
     {

@@ -21,8 +21,8 @@ public class PanelTests
 
     public PanelTests(LocalServer server) => _server = server;
 
-    // J9 from NlcsViewModel, built as ViewModelFactory builds it: a new scale gives its text style, a new text height its
-    // text layer, and annotative scaling an annotative style.
+    // The panel header's settings, from NlcsViewModel, built as ViewModelFactory builds it: a new scale gives its text
+    // style, a new text height its text layer, and annotative scaling an annotative style.
     [Fact]
     public async Task ScaleTextHeightAndAnnotativeSetting_UpdateTheTextLayerAndStyle()
     {
@@ -48,8 +48,8 @@ public class PanelTests
         await StartTests.Until(() => panel.SelectedTextStyle?.Annotative == true);
     }
 
-    // J10 from the editor wrapper that TooltipMode_Off/_Default/_Custom call: AutoCAD's rollover tips give way to the
-    // custom tooltips and come back.
+    // Custom tooltips, from the editor wrapper that TooltipMode_Off/_Default/_Custom call: AutoCAD's rollover tips give
+    // way to the custom tooltips and come back.
     [Fact]
     public void TooltipModes_SwitchAutoCADsRolloverTips()
     {

@@ -57,8 +57,8 @@ public class StartTests
         return output.Result + error.Result;
     }
 
-    // J1, in the stand-in AutoCAD host: the settings folder of the old company name is moved once and loaded; a new
-    // folder is never replaced, and an unreadable settings file gives way to the defaults.
+    // The start, in the stand-in AutoCAD host: the settings folder of the old company name is moved once and loaded; a
+    // new folder is never replaced, and an unreadable settings file gives way to the defaults.
     [Fact]
     public void Start_MovesTheOldSettingsFolderOnce_AndReplacesAnUnreadableFileByDefaults()
     {
@@ -92,8 +92,9 @@ public class StartTests
         }
     }
 
-    // J1's template step (IxleRexApplication.AddTemplateFile; the start reaches it only after AppManager.Initialize): the
-    // drawing template goes to AutoCAD's template folder and the plot styles to its Plot Styles folder.
+    // The start's template step (IxleRexApplication.AddTemplateFile; the start reaches it only after
+    // AppManager.Initialize): the drawing template goes to AutoCAD's template folder and the plot styles to its Plot
+    // Styles folder.
     [Fact]
     public void Start_CopiesTheTemplateAndPlotStyles()
     {
@@ -109,7 +110,8 @@ public class StartTests
         Assert.True(File.Exists(plotStyle));
     }
 
-    // J2 from SoftwareUpdatesViewModel (its window is WPF): an out-of-date version is checked and its installer downloaded.
+    // The software update, from SoftwareUpdatesViewModel (its window is WPF): an out-of-date version is checked and its
+    // installer downloaded.
     [Fact]
     public async Task SoftwareUpdate_ChecksAndDownloadsTheInstaller()
     {
@@ -125,8 +127,9 @@ public class StartTests
         Assert.StartsWith("IXLEREX 2.5.0.0 for AutoCAD 2024", File.ReadAllText(Path.Combine(Path.GetTempPath(), "IXLEREX_2024_2.5.0.0.msi")));
     }
 
-    // J3 from the resource updater AppManager builds (no installed version) and SupportFolderHelper over the stand-in's
-    // support path: the resource installer is downloaded, the support folder added and the legacy one removed.
+    // The NLCS resource package, from the resource updater AppManager builds (no installed version) and
+    // SupportFolderHelper over the stand-in's support path: the resource installer is downloaded, the support folder
+    // added and the legacy one removed.
     [Fact]
     public async Task ResourcePackage_IsDownloaded_AndTheSupportFolderSet()
     {
@@ -150,7 +153,8 @@ public class StartTests
         Assert.Equal("C:\\Fonts;" + ApplicationFolders.SupportFolder, supportPath.GetValue(files));
     }
 
-    // J5 from InfoViewModel.Create (its window is WPF; UserInfo is left out: the licence chain names WPF types).
+    // The info window, from InfoViewModel.Create (its window is WPF; UserInfo is left out: the licence chain names WPF
+    // types).
     [Fact]
     public async Task InfoWindow_ShowsVersionsLinksAndLicences()
     {
@@ -172,8 +176,8 @@ public class StartTests
         Assert.NotEmpty(info.ThirdPartyText);
     }
 
-    // J6 from the links that the start loads (LoadWebsiteUrls: GeneralInformationService, then Links.Initialize):
-    // help and feedback link to the server's pages.
+    // Help and feedback, from the links that the start loads (LoadWebsiteUrls: GeneralInformationService, then
+    // Links.Initialize): help and feedback link to the server's pages.
     [Fact]
     public async Task HelpAndFeedback_LinkToTheServedPages()
     {
@@ -195,8 +199,8 @@ public class StartTests
         Assert.Same(program.Drawing, manager.ActiveDocument?.Unwrap());
     }
 
-    // J7 from CuixHelper (AppManager.Initialize can't run): GWWCADCUI loads IxleRex.cuix on the next idle and refreshes
-    // the workspace.
+    // The menu file, from CuixHelper (AppManager.Initialize can't run): GWWCADCUI loads IxleRex.cuix on the next idle
+    // and refreshes the workspace.
     [Fact]
     public void MenuFile_IsLoadedOnIdle()
     {

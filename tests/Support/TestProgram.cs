@@ -44,7 +44,7 @@ public sealed class TestProgram : IDisposable
     {
         server?.Use();
         Directory.CreateDirectory(Folder);
-        // The NLCS resource package is installed (J3): SetCurrentLayer reads the line type files of its support folder.
+        // The NLCS resource package is installed: SetCurrentLayer reads the line type files of its support folder.
         Directory.CreateDirectory(ApplicationFolders.SupportFolder);
         Settings = IxleRexSettings.LoadFromFile(Path.Combine(Folder, "User settings - IXLEREX.json"));
 

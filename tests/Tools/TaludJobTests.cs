@@ -7,8 +7,8 @@ using Xunit;
 
 namespace MELDERIA.IxleRex.Tests.Tools;
 
-// J37 starts at TaludService.Insert, which ToolsViewModel.CommandInsert awaits: ToolsViewModel can't load under Mono
-// (its DecimalTextBoxViewModel overrides a method that names WPF's TextCompositionEventArgs).
+// The slope hatching starts at TaludService.Insert, which ToolsViewModel.CommandInsert awaits: ToolsViewModel can't
+// load under Mono (its DecimalTextBoxViewModel overrides a method that names WPF's TextCompositionEventArgs).
 [Collection("IXLEREX_SERVER")]
 public class TaludJobTests
 {
