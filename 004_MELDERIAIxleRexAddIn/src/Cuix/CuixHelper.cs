@@ -51,13 +51,13 @@ namespace MELDERIA.IxleRex.AddIn.Cuix
             IDocument doc = AppManager.DocumentManager.ActiveDocument;
             if (doc != null)
             {
-                //#ELW-82 - Command <UNKNOWN> unknown not found error when loaded from (command prompt) directly.
+                // Avoids the "Command <UNKNOWN> unknown not found" error when loaded from (command prompt) directly.
                 string msRefreshCommand = "(command \"_WSCURRENT\" \"\")";
                 // Refresh the ribbon when switching the current workspace.
                 // This is basically what the AutoCAD app does when you change the workspace.
                 doc.SendCommand(msRefreshCommand, false);
 
-                //#TECH-1339 - Close the Activity Insights when running the load ixlerex cui, otherwise it will be stuck on.
+                // Close the Activity Insights when running the load ixlerex cui, otherwise it will be stuck on.
                 string closeAI = "(command \"_ACTIVITYINSIGHTSCLOSE\")";
                 doc.SendCommand(closeAI, false);
             }

@@ -332,7 +332,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                 _database.BindXrefs(targetIds, true);
             }
 
-            // #MELDERIA-10672:In sommige gevallen: xref-tekening kan niet worden gelinkt: het originele DWG-bestand blijft achter in de out-folder. Oorzaak?
+            // In sommige gevallen: xref-tekening kan niet worden gelinkt: het originele DWG-bestand blijft achter in de out-folder. Oorzaak?
             if (File.Exists(xrefFilePath))
             {
                 File.Delete(xrefFilePath);
