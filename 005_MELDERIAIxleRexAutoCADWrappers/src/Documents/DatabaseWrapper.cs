@@ -35,7 +35,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         {
             List<IBlockTableRecord> documentBlockTableRecords = new List<IBlockTableRecord>();
 
-            BlockTable blockTable = (BlockTable)transaction.GetNativeObjectByHandle<BlockTable>(BlockTableHandle, DBObjectOpenMode.ForRead);
+            BlockTable blockTable = transaction.GetNativeObjectByHandle<BlockTable>(BlockTableHandle, DBObjectOpenMode.ForRead);
 
             foreach (ObjectId id in blockTable)
             {
@@ -184,8 +184,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         {
             get
             {
-                var style = (string)AcadApplication.GetSystemVariable("TEXTSTYLE");
-                return style;
+                return (string)AcadApplication.GetSystemVariable("TEXTSTYLE");
             }
 
             set
@@ -341,7 +340,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
 
         public long CreateUpdateTableStyle(ITransaction transaction, ITableStyle tableStyle)
         {
-            using (DBDictionary styleDict = (DBDictionary)transaction.GetNativeObjectByHandle<DBDictionary>(_database.TableStyleDictionaryId.Handle.Value, DBObjectOpenMode.ForWrite))
+            using (DBDictionary styleDict = transaction.GetNativeObjectByHandle<DBDictionary>(_database.TableStyleDictionaryId.Handle.Value, DBObjectOpenMode.ForWrite))
             {
                 // SetAt replaces any existing entry with the same name.
                 ObjectId styleId = styleDict.SetAt(tableStyle.Name, ((IDBObject)tableStyle).Unwrap<TableStyle>(transaction));

@@ -12,9 +12,9 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         /// <summary>
         /// Handles are exposed as long so that callers stay free of the native Handle type.
         /// </summary>
-        public long Handle => (long)_layout.ObjectId.Handle.Value;
+        public long Handle => _layout.ObjectId.Handle.Value;
 
-        public long BlockTableRecordHandle => (long)_layout.BlockTableRecordId.Handle.Value;
+        public long BlockTableRecordHandle => _layout.BlockTableRecordId.Handle.Value;
 
         public string Name => _layout.LayoutName;
     }

@@ -36,7 +36,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Tables
             set
             {
                 _color = value;
-                var color = (Color)_color.ConvertToAutoCADColor();
+                var color = _color.ConvertToAutoCADColor();
                 _tableStyle.SetColor(color, _rowType);
             }
         }

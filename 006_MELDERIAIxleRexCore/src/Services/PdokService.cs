@@ -102,8 +102,7 @@ namespace MELDERIA.IxleRex.Core.Services
                 Year = year
             };
 
-            var res = await _geoDataClient.PostAsJson<IxleRex.Interfaces.DataContracts.IWebMapTilesRequest, IEnumerable<WebMapTile>>("AerialPhoto/gettiles", requestData);
-            return res;
+            return await _geoDataClient.PostAsJson<IxleRex.Interfaces.DataContracts.IWebMapTilesRequest, IEnumerable<WebMapTile>>("AerialPhoto/gettiles", requestData);
         }
 
         public async Task<string> GetPdokStateUrl(IxleRex.Data.Enumerations.PdokDatasetState dataset)
@@ -125,9 +124,7 @@ namespace MELDERIA.IxleRex.Core.Services
 
         public async Task<IEnumerable<IxleRex.Interfaces.Enumerations.AerialPhotoVersion>> GetAerialPhotoYears()
         {
-            var endpoint = "AerialPhoto/years";
-            var years = await _geoDataClient.Get<IEnumerable<IxleRex.Interfaces.Enumerations.AerialPhotoVersion>>(endpoint);
-            return years;
+            return await _geoDataClient.Get<IEnumerable<IxleRex.Interfaces.Enumerations.AerialPhotoVersion>>("AerialPhoto/years");
         }
 
         private async Task<bool> SendBackgroundImageRequest(IEnumerable<IWebMapTile> tiles, string endpoint, int zoomLevel, IxleRex.Interfaces.Enumerations.MapType mapType, IxleRex.Interfaces.Enumerations.AerialPhotoVersion year, string boundaryHandle, long boundaryHandleValue)

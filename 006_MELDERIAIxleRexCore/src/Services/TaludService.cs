@@ -72,7 +72,7 @@ public class TaludService : ITaludService
                         {
                             // The setting is taken as meters and turned into millimetres when the
                             // drawing units are millimetres, so 0.5 becomes 500.
-                            double drawDistance = (double) _taludSettings.DrawDistance.Value;
+                            double drawDistance = _taludSettings.DrawDistance.Value;
 
                             if (_documentManager.ActiveDocument.Units == Units.Millimeters)
                             {
