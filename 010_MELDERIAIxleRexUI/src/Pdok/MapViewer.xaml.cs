@@ -14,8 +14,8 @@ namespace MELDERIA.IxleRex.UI.Pdok
             // Left drag pans the map; the wrapper treats a short left press as a click.
             MapView.DragButton = MouseButton.Left;
             // These bounds also limit the wrapper's Zoom setter.
-            MapView.MinZoom = 2;
-            MapView.MaxZoom = 20;
+            MapView.MinZoom = GMapInfo.MinZoom;
+            MapView.MaxZoom = GMapInfo.MaxZoom;
             MapView.MouseWheelZoomType = GMapInfo.MouseWheelZoomType;
             MapView.CanDragMap = true;
 

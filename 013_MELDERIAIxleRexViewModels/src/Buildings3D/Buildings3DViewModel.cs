@@ -6,6 +6,7 @@ using MELDERIA.IxleRex.AutoCADInterface.Entities;
 using MELDERIA.IxleRex.AutoCADInterface.Enumerations;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Models;
+using MELDERIA.IxleRex.Data.Constants;
 using MELDERIA.IxleRex.ViewModels.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -185,11 +186,10 @@ public class Buildings3DViewModel : ViewModelBase, IBuildings3DViewModel
     {
         if (_documentManager.ActiveDocument != null
             && SelectedArea != null
-            && SelectedArea.GetAreaIn(_documentManager.ActiveDocument, Desktop.Common.Enumerations.Units.Kilometers) > 10)
+            && SelectedArea.GetAreaIn(_documentManager.ActiveDocument, Desktop.Common.Enumerations.Units.Kilometers) > PdokConstants.MaxAreaKm2)
         {
-            // The limit of 10 is passed in as the format argument and must match the comparison
-            // above.
-            CannotStartMessage = string.Format(_languageResourceManager.GetTranslatedTextValue("Pdok", "CannotStart", "TooLarge"), 10);
+            // The limit is passed in as the format argument.
+            CannotStartMessage = string.Format(_languageResourceManager.GetTranslatedTextValue("Pdok", "CannotStart", "TooLarge"), PdokConstants.MaxAreaKm2);
             return false;
         }
 

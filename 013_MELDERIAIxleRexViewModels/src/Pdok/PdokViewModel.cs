@@ -9,6 +9,7 @@ using MELDERIA.IxleRex.Core.Enumerations;
 using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Models;
 using MELDERIA.IxleRex.Core.Settings;
+using MELDERIA.IxleRex.Data.Constants;
 using MELDERIA.IxleRex.Data.Enumerations;
 using MELDERIA.IxleRex.Interfaces.Enumerations;
 using MELDERIA.IxleRex.Interfaces.Models;
@@ -828,11 +829,11 @@ public class PdokViewModel : ViewModelBase, IPdokViewModel
 			if (SelectedArea != null)
 			{
 				PdokDataset? selectedDataset = SelectedDataset;
-				// The 10 limit is in the units returned by GetAreaIn and does not apply to aerial
-				// photos. The message shows the same 10, so the two values must change together.
-				if (selectedDataset.GetValueOrDefault() != PdokDataset.Aerial && SelectedArea.GetAreaIn(_documentManager.ActiveDocument, Units.Kilometers) > 10.0)
+				// The limit is in the units returned by GetAreaIn and does not apply to aerial
+				// photos. The message shows the same limit.
+				if (selectedDataset.GetValueOrDefault() != PdokDataset.Aerial && SelectedArea.GetAreaIn(_documentManager.ActiveDocument, Units.Kilometers) > PdokConstants.MaxAreaKm2)
 				{
-					CannotStartMessage = string.Format(_languageResourceManager.GetTranslatedTextValue("Pdok", "CannotStart", "TooLarge"), 10);
+					CannotStartMessage = string.Format(_languageResourceManager.GetTranslatedTextValue("Pdok", "CannotStart", "TooLarge"), PdokConstants.MaxAreaKm2);
 					return false;
 				}
 			}
