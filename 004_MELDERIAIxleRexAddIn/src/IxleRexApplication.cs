@@ -262,9 +262,9 @@ namespace MELDERIA.IxleRex.AddIn
         {
             if (!string.IsNullOrEmpty(acadPlotStylesFolder))
             {
-                var stl_files = Directory.GetFiles(ApplicationFolders.AssemblyFolder, "*.ctb");
+                var plotStyleFiles = Directory.GetFiles(ApplicationFolders.AssemblyFolder, "*.ctb");
 
-                foreach (var file in stl_files)
+                foreach (var file in plotStyleFiles)
                 {
                     var destinationPath = Path.Combine(acadPlotStylesFolder, Path.GetFileName(file));
                     if (ShouldCopyFile(file, destinationPath))

@@ -612,12 +612,12 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
    
         public string ResolveXrefPath(string name)
         {
-            var backStop = name;
+            var resolvedPath = name;
             // A rooted path to an existing file is returned unchanged, without consulting the
             // graph.
             if (Path.IsPathRooted(name) && File.Exists(name))
             {
-                return backStop;
+                return resolvedPath;
             }
 
             // check if dwg is present in the xrefgraph of the current database
@@ -640,7 +640,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                             // file exists on disk wins.
                             if (nodeRefFileName == name.ToLower())
                             {
-                                backStop = fileName;
+                                resolvedPath = fileName;
                                 break;
                             }
                         }
@@ -648,7 +648,7 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
                 }
             }
             // Without a match, the original argument is returned, including any directory part.
-            return backStop;
+            return resolvedPath;
         }
 
         public void SaveAs(string filePath)

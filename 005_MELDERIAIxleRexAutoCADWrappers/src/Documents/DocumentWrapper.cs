@@ -88,15 +88,15 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
         {
             // The lock is handed to the transaction wrapper. Pass false only when the caller
             // already holds a lock or none is needed.
-            var lockright = lockDocument ? _document.LockDocument() : null;
-            return new TransactionWrapper(Database, _document.Database.TransactionManager.StartTransaction(), lockright);
+            var documentLock = lockDocument ? _document.LockDocument() : null;
+            return new TransactionWrapper(Database, _document.Database.TransactionManager.StartTransaction(), documentLock);
         }
 
         public ITransaction StartOpenCloseTransaction(bool lockDocument = true)
         {
             // Same lock handling as StartTransaction, but over an open-close transaction.
-            var lockright = lockDocument ? _document.LockDocument() : null;
-            return new TransactionWrapper(Database, _document.Database.TransactionManager.StartOpenCloseTransaction(), lockright);
+            var documentLock = lockDocument ? _document.LockDocument() : null;
+            return new TransactionWrapper(Database, _document.Database.TransactionManager.StartOpenCloseTransaction(), documentLock);
         }
 
         public object Unwrap() => _document;
@@ -301,28 +301,28 @@ namespace MELDERIA.IxleRex.AutoCADWrappers.Documents
 
                         // Placement and rotation each run in their own transaction, so cancelling
                         // either jig aborts that step and returns false.
-                        using (var transaction2 = StartTransaction())
+                        using (var placementTransaction = StartTransaction())
                         {
-                            if (!InsertBlockJig.Run(transaction2, Editor, blockReference, attReferences))
+                            if (!InsertBlockJig.Run(placementTransaction, Editor, blockReference, attReferences))
                             {
-                                transaction2.Abort();
+                                placementTransaction.Abort();
                                 return false;
                             }
 
                             blockReference.Highlight();
-                            transaction2.Commit();
+                            placementTransaction.Commit();
                         }
 
-                        using (var transaction3 = StartTransaction())
+                        using (var rotationTransaction = StartTransaction())
                         {
-                            if (!RotateBlockJig.Run(Editor, blockReference, transaction3, attReferences))
+                            if (!RotateBlockJig.Run(Editor, blockReference, rotationTransaction, attReferences))
                             {
-                                transaction3.Abort();
+                                rotationTransaction.Abort();
                                 return false;
                             }
 
                             blockReference.Highlight();
-                            transaction3.Commit();
+                            rotationTransaction.Commit();
                         }
 
                         // Attributes are handed to the handler only after both jigs succeed, and

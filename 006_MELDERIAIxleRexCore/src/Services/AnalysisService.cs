@@ -229,7 +229,7 @@ namespace MELDERIA.IxleRex.Core.Services
 			// Every report column is 5 × 5 = 25 base units wide before the scale factor is
 			// applied.
 			double columnScale = 5;
-			double columnHeight = columnScale * scaleFactor;
+			double columnWidth = columnScale * scaleFactor;
 
 			// Colour indices for the result mark: the first colour is used for a pass, the second
 			// for a fail.
@@ -238,13 +238,13 @@ namespace MELDERIA.IxleRex.Core.Services
 
 			List<ITableColumn<ICheckReport>> checkReportColumns = new List<ITableColumn<ICheckReport>>
 			{
-				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText($"{nameof(ICheckReport.NlcsVersion)}"), r => r.NlcsVersion, columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
-				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("GwwVersion"), r => r.IxleRexVersion, columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
-				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("Date"), r => DateTime.Now.ToString("dd MMMM yyyy"), columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
-				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidLayers"), r => $"{r.LayerItems.Count(x => x.IsValid)}/{r.LayerItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
-				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidObjects"), r => $"{r.ObjectItems.Count(x => x.IsValid)}/{r.ObjectItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
-				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidStyles"), r => $"{r.StyleItems.Count(x => x.IsValid)}/{r.StyleItems.Count()}", columnHeight * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
-				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("Result"), r => HasPassed(r) ? "✔" : "❌", columnHeight * 5, null, r => HasPassed(r) ? green : red, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText($"{nameof(ICheckReport.NlcsVersion)}"), r => r.NlcsVersion, columnWidth * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("GwwVersion"), r => r.IxleRexVersion, columnWidth * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("Date"), r => DateTime.Now.ToString("dd MMMM yyyy"), columnWidth * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidLayers"), r => $"{r.LayerItems.Count(x => x.IsValid)}/{r.LayerItems.Count()}", columnWidth * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidObjects"), r => $"{r.ObjectItems.Count(x => x.IsValid)}/{r.ObjectItems.Count()}", columnWidth * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(_languageResourceManager.GetTranslatedTextValue("Analysis", "Checker", "ValidStyles"), r => $"{r.StyleItems.Count(x => x.IsValid)}/{r.StyleItems.Count()}", columnWidth * 5, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ICheckReport>(GetReportHeaderText("Result"), r => HasPassed(r) ? "✔" : "❌", columnWidth * 5, null, r => HasPassed(r) ? green : red, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
 			};
 
 			return checkReportColumns;
@@ -291,27 +291,27 @@ namespace MELDERIA.IxleRex.Core.Services
 			// Base width unit is 5 at 1:200, multiplied by the per-column scale from the settings.
 			// The preview and description columns are always present, while the count, length and
 			// area columns appear only when their setting is true. A null setting counts as false.
-			double columnHeight = 5 * scaleFactor;
+			double columnWidth = 5 * scaleFactor;
 
 			List<ITableColumn<ITableModelItemGroup>> columns = new List<ITableColumn<ITableModelItemGroup>>
 			{
-				_entityFactory.CreateTableColumn<ITableModelItemGroup>(string.Empty, i => i.ImageBlockHandle, columnHeight * tableSettings.ColumnScale_Preview, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleCenter),
-				_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Description"), i => i.Description, columnHeight * tableSettings.ColumnScale_Description, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft)
+				_entityFactory.CreateTableColumn<ITableModelItemGroup>(string.Empty, i => i.ImageBlockHandle, columnWidth * tableSettings.ColumnScale_Preview, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleCenter),
+				_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Description"), i => i.Description, columnWidth * tableSettings.ColumnScale_Description, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft)
 			};
 
 			if (tableSettings.Quantities_ShowCount ?? false)
 			{
-				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Count"), i => i.Count, columnHeight * tableSettings.ColumnScale_Count, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
+				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Count"), i => i.Count, columnWidth * tableSettings.ColumnScale_Count, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
 			}
 
 			if (tableSettings.Quantities_ShowLength ?? false)
 			{
-				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Length"), i => i.TotalLength, columnHeight * tableSettings.ColumnScale_Length, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
+				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Length"), i => i.TotalLength, columnWidth * tableSettings.ColumnScale_Length, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
 			}
 
 			if (tableSettings.Quantities_ShowArea ?? false)
 			{
-				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Area"), i => i.TotalArea, columnHeight * tableSettings.ColumnScale_Area, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
+				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetQuantitiesText("Area"), i => i.TotalArea, columnWidth * tableSettings.ColumnScale_Area, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
 			}
 
 			return columns;
@@ -319,19 +319,19 @@ namespace MELDERIA.IxleRex.Core.Services
 
 		private List<ITableColumn<ITableModelItemGroup>> GenerateLegendTableColumns(TableSettings tableSettings, double scaleFactor)
 		{
-			double columnHeight = 5 * scaleFactor;
+			double columnWidth = 5 * scaleFactor;
 
 			List<ITableColumn<ITableModelItemGroup>> columns = new List<ITableColumn<ITableModelItemGroup>>
 			{
-				_entityFactory.CreateTableColumn<ITableModelItemGroup>(string.Empty, i => i.ImageBlockHandle, columnHeight * tableSettings.ColumnScale_Preview, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleCenter),
-				_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetLegendText("Description"), i => i.Description, columnHeight * tableSettings.ColumnScale_Description, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
+				_entityFactory.CreateTableColumn<ITableModelItemGroup>(string.Empty, i => i.ImageBlockHandle, columnWidth * tableSettings.ColumnScale_Preview, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleCenter),
+				_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetLegendText("Description"), i => i.Description, columnWidth * tableSettings.ColumnScale_Description, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleLeft),
 			};
 
 			// A null setting counts as false, so the count column is shown only when the setting
 			// is explicitly true.
 			if (tableSettings.Legend_ShowCount ?? false)
 			{
-				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetLegendText("Count"), i => i.Count, columnHeight * tableSettings.ColumnScale_Count, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
+				columns.Add(_entityFactory.CreateTableColumn<ITableModelItemGroup>(GetLegendText("Count"), i => i.Count, columnWidth * tableSettings.ColumnScale_Count, null, null, TableCellAlignment.MiddleLeft, TableCellAlignment.MiddleRight));
 			}
 
 			return columns;

@@ -262,12 +262,12 @@ public class AnalysisViewModel : ViewModelBase, IAnalysisViewModel
         }
         else
         {
-            var layers = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Polyline)).OrderBy(x => x.Key);
-            var inserts = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Hatching)).OrderBy(x => x.Key);
-            var xrefs = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Symbol)).OrderBy(x => x.Key);
+            var lines = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Polyline)).OrderBy(x => x.Key);
+            var hatches = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Hatching)).OrderBy(x => x.Key);
+            var symbols = ConvertToViewModels(progressHelper, _analysisResults.Where(x => x.Type == ModelItemType.Symbol)).OrderBy(x => x.Key);
 
             QuantitiesResults = null;
-            Legend = _viewModelFactory!.CreateLegendViewModel(layers, inserts, xrefs);
+            Legend = _viewModelFactory!.CreateLegendViewModel(lines, hatches, symbols);
         }
     }
 

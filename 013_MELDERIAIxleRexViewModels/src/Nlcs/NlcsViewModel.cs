@@ -451,9 +451,9 @@ namespace MELDERIA.IxleRex.ViewModels.Nlcs
                                             // style scale and others use ScaledTextSize alone. The
                                             // result is in millimeters, as the text style's size,
                                             // and is converted to drawing units on the next line.
-                                            var lWeight = textStyle.Annotative ? textStyle.ScaledTextSize * textStyle.Scale : textStyle.ScaledTextSize;
+                                            var textSize = textStyle.Annotative ? textStyle.ScaledTextSize * textStyle.Scale : textStyle.ScaledTextSize;
 
-                                            var scaledTextsize = lWeight * UnitHelper.GetConversionFactor(Units.Millimeters, activeDocument.Units);
+                                            var scaledTextsize = textSize * UnitHelper.GetConversionFactor(Units.Millimeters, activeDocument.Units);
                                             text.UpdateStyle(activeDocument.Database, transaction, (long)textStyleTableRecordId, scaledTextsize, textStyle.Annotative);
                                         }
                                     }

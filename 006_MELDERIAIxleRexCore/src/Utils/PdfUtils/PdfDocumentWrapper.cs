@@ -455,21 +455,21 @@ public class PdfDocumentWrapper : IPdfDocument
     private string SplitWordIntoMultipleLines(string word, XFont font, int maxWidth)
     {
 	    string result = string.Empty;
-	    string tmp = string.Empty;
+	    string currentLine = string.Empty;
 	    foreach (char c in word)
 	    {
-		    var tmpWidth = _xGraphics.MeasureString(tmp + c, font);
-		    if(tmpWidth.Width > maxWidth - TableColumnMargin)
+		    var lineSize = _xGraphics.MeasureString(currentLine + c, font);
+		    if(lineSize.Width > maxWidth - TableColumnMargin)
 		    {
 			    // Starts a new line with the character that would push the line past maxWidth
 			    // minus TableColumnMargin.
 			    result += Environment.NewLine + c;
-				tmp = c.ToString();
+				currentLine = c.ToString();
 		    }
 		    else
 		    {
 			    result += c;
-				tmp += c;
+				currentLine += c;
 		    }
 	    }
 

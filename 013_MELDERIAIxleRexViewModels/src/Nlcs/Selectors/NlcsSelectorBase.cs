@@ -262,7 +262,7 @@ public abstract class NlcsSelectorBase : ViewModelBase, IViewModelBase, INlcsSel
         {
             // The layer code starts with S for symbols, A for hatchings and G otherwise, and gets
             // D or N appended for the Profile or Hidden aspect.
-            string nlcsLayerID = _type == NlcsObjectBrowserType.Symbol
+            string element = _type == NlcsObjectBrowserType.Symbol
                                 ? "S"
                                 : _type == NlcsObjectBrowserType.Hatching
                                     ? "A"
@@ -270,15 +270,15 @@ public abstract class NlcsSelectorBase : ViewModelBase, IViewModelBase, INlcsSel
 
             if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Profile)
             {
-                nlcsLayerID += "D";
+                element += "D";
             }
             else if (_nlcsSettingsViewModel.AspectLastSelected == NlcsAspect.Hidden)
             {
-                nlcsLayerID += "N";
+                element += "N";
             }
 
-            string nlcsSubject = _nlcsSettingsViewModel.StatusLastSelected.ToString();
-            string nlcsObjectType = _nlcsSettingsViewModel.DisciplineLastSelected.ToString();
+            string status = _nlcsSettingsViewModel.StatusLastSelected.ToString();
+            string discipline = _nlcsSettingsViewModel.DisciplineLastSelected.ToString();
 
             if (Selection.IsCustomLayer)
             {
@@ -289,9 +289,9 @@ public abstract class NlcsSelectorBase : ViewModelBase, IViewModelBase, INlcsSel
                     Selection.Layer = await _nlcsService.CreateCustomLayer(
                         layer,
                         Selection.MainGroup,
-                        nlcsSubject,
-                        nlcsObjectType,
-                        nlcsLayerID);
+                        status,
+                        discipline,
+                        element);
                 }
             }
             else
@@ -299,9 +299,9 @@ public abstract class NlcsSelectorBase : ViewModelBase, IViewModelBase, INlcsSel
                 Selection.Layer = await _nlcsService.GetLayer(
                     Selection.MainGroup,
                     Selection.Layer?.NlcsId ?? Selection.NlcsId,
-                    nlcsSubject,
-                    nlcsObjectType,
-                    nlcsLayerID);
+                    status,
+                    discipline,
+                    element);
             }
 
             // Moves the refreshed item to the top of the history, replacing the entry with the
