@@ -48,12 +48,6 @@ public class Buildings3DJobTests
         return owner.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
     }
 
-    private static BlockTableRecord ReadRecord(TestProgram program, ObjectId id)
-    {
-        using var transaction = program.Drawing.Database.TransactionManager.StartTransaction();
-        return (BlockTableRecord)transaction.GetObject(id, OpenMode.ForRead);
-    }
-
     [Fact]
     public async Task Request_WhenTheJobCompletes_DrawsEachBuildingAsABlockOfRoofAndWallSurfaces()
     {
@@ -73,8 +67,8 @@ public class Buildings3DJobTests
         // Each block carries the building's metadata (its BAG id first).
         Assert.All(buildings, b => Assert.Contains(b.XData.AsArray(), v => v.Value is string text && text.Contains("NL.IMBAG.Pand.")));
         var surfaces = Read<Entity>(program, buildings[0].BlockTableRecord);
-        // The block's base point is the building's lowest corner, inside the area.
-        var basePoint = ReadRecord(program, buildings[0].BlockTableRecord).Origin;
+        // The block's base point, where its reference is placed, is the building's lowest corner, inside the area.
+        var basePoint = buildings[0].Position;
         Assert.InRange(basePoint.X, 155000, 155060);
         Assert.InRange(basePoint.Y, 463000, 463040);
         Assert.Equal(new[] { "B-XX-BW-PAND_DAK-G", "B-XX-BW-PAND_GEVEL-G" }, surfaces.Select(s => s.Layer).Distinct().OrderBy(l => l));
