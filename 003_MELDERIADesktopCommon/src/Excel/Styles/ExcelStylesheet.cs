@@ -136,8 +136,8 @@ public class ExcelStylesheet : IExcelStylesheet
     }
 
     /// <summary>
-    /// Appends the font element every time, but the key keeps only the first index, so a repeated
-    /// key adds an element that no key points to.
+    /// Appends the font element only for a new key, so element positions and key indexes stay
+    /// equal.
     /// </summary>
     public void AddFont(double fontSize, [NotNull] string fontName, uint colorTheme, int fontFamily, bool bold)
     {
@@ -186,9 +186,8 @@ public class ExcelStylesheet : IExcelStylesheet
         if (!_fontsDictionary.ContainsKey(fontKey))
         {
             _fontsDictionary.Add(fontKey, (uint)_fontsDictionary.Count);
+            _fonts.Append(new[] { font });
         }
-        _fonts.Append(new[] { font });
-        // Count follows the dictionary, so it falls behind the element count after a repeated key.
         _fonts.Count = (uint)_fontsDictionary.Count;
     }
 
