@@ -1,6 +1,9 @@
 using MELDERIA.IxleRex.AddIn;
+using MELDERIA.IxleRex.Core.Interfaces;
 using MELDERIA.IxleRex.Core.Settings;
 using MELDERIA.IxleRex.Data.DataModels.GeoData;
+using MELDERIA.IxleRex.Interfaces.DataContracts;
+using MELDERIA.IxleRex.Interfaces.Models;
 using MELDERIA.IxleRex.Tests.Start;
 using MELDERIA.IxleRex.Tests.Support;
 using MELDERIA.IxleRex.ViewModels.Interfaces;
@@ -122,5 +125,70 @@ public class SettingsTests
         Assert.Equal(defaultColor, (short)saved["KlicSettings"]["LayerMappings"].Single(m => (string)m["Key"] == key)["Color"]["IndexAci"]);
         Assert.DoesNotContain(saved["PdokSettings"]["BrkOverrides"], o => (int)o["Id"] == brkId);
         Assert.Empty(saved["PdokSettings"]["BgtOverrides"]);
+    }
+
+    // KLIC mappings: after reset all, a mapping that is edited and then reset gets the service's default back.
+    [Fact]
+    public async Task KlicMappingReset_AfterResetAll_BringsBackTheDefault()
+    {
+        using var program = new TestProgram(_server);
+        short defaultColor = 0, reset = 0;
+
+        await OpenSettings(program, s =>
+        {
+            var klic = s.KlicSettingsViewModel.MappingsViewModel;
+            defaultColor = klic.Mappings.First().Color.IndexAci;
+            klic.CommandResetAll.Execute(null);
+            var mapping = klic.Mappings.First();
+            mapping.Color = new EntityColor(250, 51, 51, 51, false);
+            klic.CommandReset.Execute(mapping);
+            reset = mapping.Color.IndexAci;
+        }, false);
+
+        Assert.Equal(defaultColor, reset);
+    }
+
+    // BGT mappings: a theme chosen while the list of the one before it is still loading; the chosen theme's list is the
+    // one shown.
+    [Fact]
+    public async Task BgtThemeChosenWhileAnotherLoads_ShowsTheChosenThemesMappings()
+    {
+        using var program = new TestProgram(_server);
+        var service = program.ServiceFactory.GetCreateMappingService(program.Settings.PdokSettings);
+        var themes = (await service.GetThemes("Bgt")).Select(t => t.Key).ToList();
+        var slow = new SlowTheme(service, themes[0]);
+        var pdok = await PdokMappingsViewModel.Create(program.DocumentManager, program.ViewModelFactory, slow, program.Dialogs,
+            program.Settings.PdokSettings);
+        var shown = 0;
+        pdok.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(pdok.BgtMappings)) Interlocked.Increment(ref shown); };
+        pdok.IsBgtSelected = true;
+
+        pdok.SelectedTheme = pdok.BgtThemes.Single(t => t.Key == themes[0]);
+        Assert.True(slow.Asked.Wait(30000));
+        pdok.SelectedTheme = pdok.BgtThemes.Single(t => t.Key == themes[1]);
+
+        Assert.True(SpinWait.SpinUntil(() => shown == 2, 30000));
+        Assert.All(pdok.BgtMappings, m => Assert.Equal(themes[1], m.BgtMapping.BgtType));
+    }
+
+    // The mapping service, answering later for one theme.
+    private sealed class SlowTheme(IMappingService service, string theme) : IMappingService
+    {
+        public ManualResetEventSlim Asked { get; } = new();
+
+        public async Task<IEnumerable<IBgtMapping>> GetBgtMappings(string key)
+        {
+            if (key == theme)
+            {
+                Asked.Set();
+                await Task.Delay(2000);
+            }
+
+            return await service.GetBgtMappings(key);
+        }
+
+        public Task<IEnumerable<IBrkMapping>> GetBrkMappings() => service.GetBrkMappings();
+        public Task<IEnumerable<IKlicLayerMapping>> GetKlicMappings() => service.GetKlicMappings();
+        public Task<IEnumerable<IPdokTheme>> GetThemes(string topic) => service.GetThemes(topic);
     }
 }

@@ -124,9 +124,9 @@ namespace MELDERIA.IxleRex.ViewModels.Klic
 
         private void ResetAll()
         {
-            // Reuses the default instances instead of copying them, so later edits also change the
-            // defaults.
-            Mappings = _defaultMappings.ToList();
+            // Resets each mapping in place instead of sharing the default instances, so later
+            // edits leave the defaults untouched.
+            Mappings.ForEach(Reset);
         }
 
         private void Reset(IKlicMappingViewModel mapping)

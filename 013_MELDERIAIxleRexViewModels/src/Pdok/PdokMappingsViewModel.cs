@@ -30,6 +30,7 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
         private IPdokTheme _selectedTheme;
         private IDictionary<string, bool> _showColumns;
         private IEnumerable<IPdokTheme> _bgtThemes;
+        private readonly SemaphoreSlim _loadLock = new SemaphoreSlim(1, 1);
 
         #endregion
 
@@ -82,7 +83,8 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
                 if (value && SelectedTheme != null && !string.IsNullOrEmpty(SelectedTheme.Key))
                 {
                     // The reload runs off the calling thread and is not awaited, so the property
-                    // setter returns before the mappings are replaced.
+                    // setter returns before the mappings are replaced; LoadMappings runs the
+                    // reloads one at a time.
                     Task.Run(async () => await LoadMappings());
                 }
             }
@@ -191,19 +193,29 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
 
         private async Task LoadMappings()
         {
-            // Pending edits are written back to the settings before the lists are rebuilt;
-            // otherwise switching theme or layer would drop unsaved changes made in the current
-            // list.
-            SaveOverrides();
-            
-            // BGT takes precedence when both flags are set; only one list is loaded per call.
-            if (IsBgtSelected)
+            // Reloads run one at a time, so each one saves the list that the one before it showed
+            // and the last one shows the current theme or layer.
+            await _loadLock.WaitAsync();
+            try
             {
-                await LoadBgtMappings();
+                // Pending edits are written back to the settings before the lists are rebuilt;
+                // otherwise switching theme or layer would drop unsaved changes made in the current
+                // list.
+                SaveOverrides();
+
+                // BGT takes precedence when both flags are set; only one list is loaded per call.
+                if (IsBgtSelected)
+                {
+                    await LoadBgtMappings();
+                }
+                else if (IsBrkSelected)
+                {
+                    await LoadBrkMappings();
+                }
             }
-            else if (IsBrkSelected)
+            finally
             {
-                await LoadBrkMappings();
+                _loadLock.Release();
             }
         }
 
