@@ -27,14 +27,17 @@ public class PdokJobTests
     internal static ICoordinate[] Field(double w = 200, double h = 150) =>
         new ICoordinate[] { new Coordinate(155000, 463000), new Coordinate(155000 + w, 463000), new Coordinate(155000 + w, 463000 + h), new Coordinate(155000, 463000 + h) };
 
-    [Fact]
-    public async Task MapClicks_AreInsertedAsClosedBoundaryOnTheProjectBoundaryLayer()
+    // The first click's RD New position: at the projection's reference point, and in Zeeland, far from it.
+    [Theory]
+    [InlineData(52.15517, 5.38721, 155000, 463000)]
+    [InlineData(51.44, 3.57, 28662.4, 385007.8)]
+    public async Task MapClicks_AreInsertedAsClosedBoundaryOnTheProjectBoundaryLayer(double latitude, double longitude, double x, double y)
     {
         using var program = new TestProgram(_server);
         var map = program.ViewModelFactory.CreateMapViewModel();
-        foreach (var (lat, lng) in new[] { (52.15517, 5.38721), (52.15517, 5.39021), (52.15717, 5.39021), (52.15717, 5.38721) })
+        foreach (var (lat, lng) in new[] { (0, 0), (0, 0.003), (0.002, 0.003), (0.002, 0) })
         {
-            map.AddPoint(new PointLatLng(lat, lng));
+            map.AddPoint(new PointLatLng(latitude + lat, longitude + lng));
         }
 
         map.CommandInsert.Execute(null);
@@ -43,10 +46,10 @@ public class PdokJobTests
         var boundary = Assert.Single(PdokTab.ModelSpace<Polyline>(program.Drawing.Database));
         Assert.Equal("X-XX-AL-GRENS_PROJECT-G", boundary.Layer);
         Assert.True(boundary.Closed);
-        // RD (155000, 463000) in a millimetre drawing.
-        var corner = boundary.GeometricExtents.MinPoint;
-        Assert.InRange(corner.X, 154995e3, 155005e3);
-        Assert.InRange(corner.Y, 462995e3, 463005e3);
+        // In a millimetre drawing, within a metre.
+        var corner = boundary.GetPoint2dAt(0);
+        Assert.InRange(corner.X, (x - 1) * 1e3, (x + 1) * 1e3);
+        Assert.InRange(corner.Y, (y - 1) * 1e3, (y + 1) * 1e3);
     }
 
     [Fact]

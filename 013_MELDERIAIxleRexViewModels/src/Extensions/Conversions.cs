@@ -23,7 +23,9 @@ public static class Conversions
         var p =
             190094.945   * dLam
             + -11832.228 * dPhi * dLam
-            + -144.221   * Math.Pow(dPhi, 2) * dLam
+            + -114.221   * Math.Pow(dPhi, 2) * dLam
+            + -32.391    * Math.Pow(dLam, 3)
+            + -0.705     * dPhi
             + -2.34      * Math.Pow(dPhi, 3) * dLam
             + -0.608     * dPhi * Math.Pow(dLam, 3)
             + -0.008     * Math.Pow(dLam, 2)
