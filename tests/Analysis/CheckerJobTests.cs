@@ -154,6 +154,11 @@ public class CheckerJobTests
         });
         Assert.Equal("Analysis_Checker_Report_Title Drawing", read.Info.Title);
         Assert.True(read.PageCount >= 2, $"{read.PageCount} pages");
+        // The checked parts are labelled layers, objects and styles, one row each.
+        Assert.Equal(new[] { "Layers", "Objects", "Styles" }, program.Texts.Asked.Where(k => k.StartsWith("Analysis_Checker_Report_Pdf_Topics_"))
+            .Take(3).Select(k => k.Substring("Analysis_Checker_Report_Pdf_Topics_".Length)));
+        // Opening the report fails here (nothing opens a PDF on this machine); the view is still freed.
+        Wait(() => !Details(program)[0].IsRunningExport);
     }
 
     [Fact]

@@ -304,8 +304,7 @@ namespace MELDERIA.IxleRex.Core.Services
             pdfDocument.AddText(languageResourceManager.ConvertBooleanToYesNo(includeLayers), 120, true);
             pdfDocument.AddText(GetPdfText("Topics", "Objects"));
             pdfDocument.AddText(languageResourceManager.ConvertBooleanToYesNo(includeObjects), 120, true);
-            // This row reports includeStyles but reuses the "Layers" topic text as its label.
-            pdfDocument.AddText(GetPdfText("Topics", "Layers"));
+            pdfDocument.AddText(GetPdfText("Topics", "Styles"));
             pdfDocument.AddText(languageResourceManager.ConvertBooleanToYesNo(includeStyles), 120, true);
 
             pdfDocument.NewLine();

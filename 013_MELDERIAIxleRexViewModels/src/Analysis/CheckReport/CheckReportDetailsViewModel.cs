@@ -1,4 +1,5 @@
 using MELDERIA.Desktop.Common.Models;
+using MELDERIA.Desktop.Common.Utils;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -309,23 +310,31 @@ public class CheckReportDetailsViewModel : ViewModelBase, ICheckReportDetailsVie
 
 			Task.Run(() =>
 			{
-				IPdfDocument createdFile = _checkerService.ExportToPDF(
-						checkReport: _checkReport,
-						saveFilePath: saveFilePath,
-						includeLayers: Export_IncludeLayers,
-						includeObjects: Export_IncludeObjects,
-						includeStyles: Export_IncludeStyles,
-						includeDefaults: (bool)_checkerSettings.IncludeDefaults,
-						includeExternalReferences: (bool)_checkerSettings.IncludeExternalReferences,
-						includeCorrectItems: Export_IncludeCorrectItems,
-						screenshotPath: screenshotFile);
+				try
+				{
+					IPdfDocument createdFile = _checkerService.ExportToPDF(
+							checkReport: _checkReport,
+							saveFilePath: saveFilePath,
+							includeLayers: Export_IncludeLayers,
+							includeObjects: Export_IncludeObjects,
+							includeStyles: Export_IncludeStyles,
+							includeDefaults: (bool)_checkerSettings.IncludeDefaults,
+							includeExternalReferences: (bool)_checkerSettings.IncludeExternalReferences,
+							includeCorrectItems: Export_IncludeCorrectItems,
+							screenshotPath: screenshotFile);
 
-				// Opens the created file when the service returns one; a null result skips this.
-				createdFile?.Open();
-
-				// Cleared from the worker thread, and only after a successful export. An exception
-				// in the export leaves the view busy.
-				IsRunningExport = false;
+					// Opens the created file when the service returns one; a null result skips this.
+					createdFile?.Open();
+				}
+				catch (Exception ex)
+				{
+					Logger.LogException(ex, "Unexpected error occurred while exporting or opening the check report: {0}.");
+				}
+				finally
+				{
+					// Cleared from the worker thread, also when the export or the opening failed.
+					IsRunningExport = false;
+				}
 			});
 		}
 		else
