@@ -52,6 +52,16 @@ namespace MELDERIA.IxleRex.UI.Pdok
             _mapControl.MouseLeftButtonUp += MapControl_MouseLeftButtonUp;
         }
 
+        /// <summary>
+        /// Unhooks the map's mouse events, so a replaced wrapper no longer feeds clicks to its view
+        /// model.
+        /// </summary>
+        public void Detach()
+        {
+            _mapControl.MouseLeftButtonDown -= MapControl_MouseLeftButtonDown;
+            _mapControl.MouseLeftButtonUp -= MapControl_MouseLeftButtonUp;
+        }
+
         public double Zoom
         {
             get => _mapControl.Zoom;

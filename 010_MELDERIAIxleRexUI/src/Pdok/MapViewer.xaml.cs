@@ -9,6 +9,8 @@ namespace MELDERIA.IxleRex.UI.Pdok
 {
     public partial class MapViewer
     {
+        private GMapControlWrapper _wrapper;
+
         public MapViewer()
         {
             // Left drag pans the map; the wrapper treats a short left press as a click.
@@ -31,11 +33,13 @@ namespace MELDERIA.IxleRex.UI.Pdok
         private void MapViewer_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // A new wrapper is made for each view model, and it hooks the map's mouse events
-            // again.
+            // again; the one before it lets go of them, so clicks reach the current view model
+            // once.
+            _wrapper?.Detach();
             if (ViewModel != null)
             {
-                var wrapper = new GMapControlWrapper(MapView, ViewModel);
-                ViewModel.MapControl = wrapper;
+                _wrapper = new GMapControlWrapper(MapView, ViewModel);
+                ViewModel.MapControl = _wrapper;
             }
         }
 
