@@ -24,13 +24,13 @@ namespace MELDERIA.IxleRex.ViewModels.Pdok
         private readonly IMappingService _mappingService;
         private readonly IDialogManager _dialogManager;
         private readonly PdokSettings _pdokSettings;
+        private readonly SemaphoreSlim _loadLock = new SemaphoreSlim(1, 1);
         
         private IEnumerable<IEditBgtMappingViewModel> _bgtMappings;
         private IEnumerable<IEditBrkMappingViewModel> _brkMappings;
         private IPdokTheme _selectedTheme;
         private IDictionary<string, bool> _showColumns;
         private IEnumerable<IPdokTheme> _bgtThemes;
-        private readonly SemaphoreSlim _loadLock = new SemaphoreSlim(1, 1);
 
         #endregion
 
